@@ -1,0 +1,18 @@
+using System;
+using UnityEngine;
+
+
+[Serializable]
+public class RevertMultiplePrefabs : MonoBehaviour
+{
+	public RevertMultiplePrefabs()
+	{
+	}
+
+	/// <summary>
+	/// Empty body, so attaching this component changes nothing at runtime.
+	/// </summary>
+	public virtual void Main()
+	{
+	}
+}

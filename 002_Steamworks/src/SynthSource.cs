@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs when the network is connected, so the node already has its network; settings are pushed
+/// each time that message arrives.
+/// </summary>
+[RequireComponent(typeof(SynthNode))]
+public class SynthSource : MonoBehaviour {
+
+	public SynthInstrument instrument;
+	public Material beamMaterial;
+	public bool activate = true;
+	public bool connectOutputs = true;
+
+	void OnNetworkConnected() {
+		SynthNode s = GetComponent<SynthNode>();
+		s.SetInstrument(instrument);
+		s.SetMaterial(beamMaterial);
+		s.SetActive(activate);
+		if (connectOutputs) s.ActivateAllOutputs();
+	}
+}
