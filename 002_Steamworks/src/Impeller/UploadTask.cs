@@ -1,0 +1,12 @@
+// Stands in for Impeller's UploadTask: the handle that YouTubeUploader fills in while it uploads.
+namespace Impeller
+{
+	public class UploadTask
+	{
+		public bool ShouldCancel;
+		public float Progress;
+		public string YouTubeURL;
+		public bool ErrorOccurred;
+		public bool Completed;
+	}
+}

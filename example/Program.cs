@@ -1,0 +1,80 @@
+// The start: does the engine's part and no more. It builds the scene in code from the game's classes, registers it
+// under the scene names the game loads, and runs the frame loop on input read from standard input, one line each:
+//   wait <seconds> | frames <n> | key <name> [down|up] | button <name> [down|up] | axis <name> <value>
+//   mouse <x> <y> | click | type <text> | tree | quit        (a key or button without down/up is pressed and released)
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+static class Program
+{
+	static int Main(string[] args)
+	{
+		Engine.FrameStep = 1f / 60f;
+		Engine.RegisterScene("Studio", Scene.Build);
+		Engine.RegisterScene("world2", Scene.Build);
+		Engine.LoadScene("Studio");
+		PrintTree();
+		string line;
+		while (Engine.Running && (line = Console.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			Console.WriteLine("> " + line);
+			try { Command(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), line); }
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine("? " + e.Message); }
+		}
+		if (Engine.Running) Application.Quit();
+		Console.WriteLine("Quit after " + Time.frameCount + " frames, at " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s.");
+		return 0;
+	}
+
+	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	static void Command(string[] w, string line)
+	{
+		bool press = w.Length < 3 || (w[2] != "down" && w[2] != "up");
+		bool down = !press && w[2] == "down";
+		switch (w[0])
+		{
+			case "wait": Run((int)Math.Ceiling(F(w[1]) / Engine.FrameStep)); break;
+			case "frames": Run(int.Parse(w[1])); break;
+			case "key":
+				if (press) { Input.SetKey(w[1], true); Run(1); Input.SetKey(w[1], false); Run(1); }
+				else Input.SetKey(w[1], down);
+				break;
+			case "button":
+				if (press) { Input.SetButton(w[1], true); Run(1); Input.SetButton(w[1], false); Run(1); }
+				else Input.SetButton(w[1], down);
+				break;
+			case "axis": Input.SetAxis(w[1], F(w[2])); break;
+			case "mouse": Input.SetMousePosition(new Vector3(F(w[1]), F(w[2]), 0)); break;
+			case "click": Input.SetMouseButton(0, true); Run(1); Input.SetMouseButton(0, false); Run(1); break;
+			case "type": Input.Type(line.Substring(5)); Run(1); break;
+			case "tree": PrintTree(); break;
+			case "quit": Application.Quit(); break;
+			default: Console.WriteLine("? unknown command"); break;
+		}
+	}
+
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames && Engine.Running; i++) Engine.Frame();
+		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[frame {0}, {1:0.00} s] {2}", Time.frameCount, Time.time, Scene.Status()));
+	}
+
+	static void PrintTree()
+	{
+		Console.WriteLine("Scene '" + Application.loadedLevelName + "':");
+		foreach (GameObject g in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+			if (g.transform.parent == null) Print(g.transform, "  ");
+	}
+
+	static void Print(Transform t, string indent)
+	{
+		var names = t.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name);
+		Console.WriteLine(indent + t.name + " [" + string.Join(", ", names) + "]");
+		foreach (Transform child in t) Print(child, indent + "  ");
+	}
+}
