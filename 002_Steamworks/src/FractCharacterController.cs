@@ -1,4 +1,3 @@
-using Gamepd;
 using UnityEngine;
 
 /// <summary>

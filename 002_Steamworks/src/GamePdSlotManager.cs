@@ -40,6 +40,15 @@ public class GamePdSlotManager : MonoBehaviour {
 	}
 
 	public static void ReleaseSlotDelayed (string name, float delay) {
+		foreach (GamePdSlotManager manager in FindObjectsOfType(typeof(GamePdSlotManager))) {
+			manager.StartCoroutine(ReleaseSlot(name, delay));
+		}
+	}
+
+	private static System.Collections.IEnumerator ReleaseSlot (string name, float delay) {
+		yield return new WaitForSeconds(delay);
+		GamePd.SendPdMessage("pd-" + name, "clear");
+		slots[NameToNumber(name)] = false;
 	}
 
 	private static string NumberToName (int number) {
@@ -72,5 +81,6 @@ public class GamePdSlotManager : MonoBehaviour {
 		if (needsDspReset) {
 			needsDspReset = false;
 		}
+		GamePd.Process(Time.deltaTime);
 	}
 }

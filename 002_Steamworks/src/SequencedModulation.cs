@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GamePd;
 
 /// <summary>
 /// Plays through the sequencer rows, modulating the components of a Synthesizer.

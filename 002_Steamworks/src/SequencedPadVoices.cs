@@ -10,9 +10,9 @@ public class SequencedPadVoices : MonoBehaviour
 	
 	// This component will hold PureData instructions to pass through to the
 	// supporting voices.
-	private GamePd.GamePdComponent padPolyComponent;
+	private GamePdComponent padPolyComponent;
 	
-	public GamePd.GamePdComponent GetGamePdComponent()
+	public GamePdComponent GetGamePdComponent()
 	{
 		return padPolyComponent;
 	}
@@ -30,7 +30,7 @@ public class SequencedPadVoices : MonoBehaviour
 		SynthPuzzleNetwork network = voiceNodes[0].GetNetwork();
 		
 		// Register the polyphonic indirection component.
-		padPolyComponent = gameObject.AddComponent<GamePd.GamePdComponent>();
+		padPolyComponent = gameObject.AddComponent<GamePdComponent>();
 		padPolyComponent.Create("pad-poly", network.GetGamePdComponent().GetComponentName());
 		
 		// Assign indices to said component.		

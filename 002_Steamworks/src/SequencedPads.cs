@@ -62,7 +62,7 @@ public class SequencedPads : MonoBehaviour
 		if (sequencerStateChanged)
 		{
 			// The voices component must already have run OnNetworkConnected, or this returns null.
-			GamePd.GamePdComponent voiceGraph = voices.GetGamePdComponent();
+			GamePdComponent voiceGraph = voices.GetGamePdComponent();
 			
 			sequencer.Clear();
 			
