@@ -527,7 +527,7 @@ namespace UnityEngine
 			unscaledTime += dt;
 			Input.BeginFrame();
 			RunStarts();
-			while (fixedTime + Time.fixedDeltaTime <= Time.time + dt)
+			while (fixedTime + Time.fixedDeltaTime <= unscaledTime + 1e-5f)
 			{
 				fixedTime += Time.fixedDeltaTime;
 				Time.time = fixedTime;

@@ -120,7 +120,10 @@ namespace UnityEngine
 			Physics.Shape s = World();
 			Vector3 pos = transform.position;
 			var probe = new Physics.Shape { a = s.a - pos, b = s.b - pos, r = s.r };
-			Physics.Sweep(this, ref pos, motion, new[] { probe }, Math.Max(s.r * 0.5f, 0.01f), (c, n, p) => {
+			// Up by stepOffset, across, then down again, so steps lower than stepOffset are climbed.
+			float up = motion.x != 0 || motion.z != 0 ? stepOffset : 0;
+			var moves = new[] { new Vector3(0, up + Math.Max(motion.y, 0), 0), new Vector3(motion.x, 0, motion.z), new Vector3(0, Math.Min(motion.y, 0) - up, 0) };
+			Physics.Sweep(this, ref pos, moves, true, new[] { probe }, Math.Max(s.r * 0.5f, 0.01f), (c, n, p) => {
 				flags |= n.y > 0.01f ? CollisionFlags.Below : n.y < -0.01f ? CollisionFlags.Above : CollisionFlags.Sides;
 				hits.RemoveAll(h => ReferenceEquals(h.collider, c));
 				hits.Add(new ControllerColliderHit { collider = c, point = p, normal = n });
@@ -168,7 +171,7 @@ namespace UnityEngine
 					probes.Add(new Physics.Shape { a = k, b = k });
 				}
 			}
-			Physics.Sweep(c, ref pos, velocity * dt, probes.ToArray(), Math.Max(step, 0.01f), (o, n, p) => {
+			Physics.Sweep(c, ref pos, new[] { velocity * dt }, false, probes.ToArray(), Math.Max(step, 0.01f), (o, n, p) => {
 				float v = Vector3.Dot(velocity, n);
 				if (v < 0) velocity -= n * v;
 			});
@@ -235,12 +238,13 @@ namespace UnityEngine
 			foreach (Rigidbody rb in Object.FindObjectsOfType(typeof(Rigidbody)))
 				rb.Step(dt);
 			var all = new List<Collider>(Live());
+			var shapes = all.ConvertAll(c => c.World());
 			var now = new List<Collider[]>();
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider x = all[i], y = all[j];
-					if ((x.isTrigger || y.isTrigger) && x.gameObject != y.gameObject && Interact(x, y, true) && Overlap(x.World(), y.World()))
+					if ((x.isTrigger || y.isTrigger) && x.gameObject != y.gameObject && Interact(x, y, true) && Overlap(shapes[i], shapes[j]))
 						now.Add(new[] { x, y });
 				}
 			foreach (var p in touching)
@@ -276,12 +280,14 @@ namespace UnityEngine
 			return !ignored.Exists(p => Same(p, x, y));
 		}
 
-		// Moves pos by motion in steps, pushing the probes (segments relative to pos, with radii) out of solids.
-		internal static void Sweep(Collider self, ref Vector3 pos, Vector3 motion, Shape[] probes, float step, Action<Collider, Vector3, Vector3> onHit)
+		// Moves pos by each motion in steps, pushing the probes (segments relative to pos, with radii) out of
+		// solids along the contact normal, or straight up off ground during the last motion when lift is set.
+		internal static void Sweep(Collider self, ref Vector3 pos, Vector3[] motions, bool lift, Shape[] probes, float step, Action<Collider, Vector3, Vector3> onHit)
 		{
-			float ext = 0.1f;
+			float ext = 0.1f, path = 0;
 			foreach (var p in probes) ext = Math.Max(ext, Math.Max(p.a.magnitude, p.b.magnitude) + p.r + 0.1f);
-			var area = new Shape { a = pos, b = pos + motion, r = ext };
+			foreach (var m in motions) path += m.magnitude;
+			var area = new Shape { a = pos, b = pos, r = ext + path };
 			var solids = new List<Collider>();
 			var shapes = new List<Shape>();
 			foreach (Collider c in Live())
@@ -292,24 +298,28 @@ namespace UnityEngine
 				solids.Add(c);
 				shapes.Add(s);
 			}
-			int n = Mathf.Clamp((int)Math.Ceiling(motion.magnitude / step), 1, 100);
-			for (int i = 0; i < n; i++)
+			for (int j = 0; j < motions.Length; j++)
 			{
-				pos += motion / n;
-				for (int it = 0; it < 4; it++)
+				Vector3 motion = motions[j];
+				int n = Mathf.Clamp((int)Math.Ceiling(motion.magnitude / step), 1, 100);
+				for (int i = 0; i < n; i++)
 				{
-					bool moved = false;
-					for (int k = 0; k < solids.Count; k++)
-						foreach (var p in probes)
-						{
-							Vector3 at, nrm;
-							float d = shapes[k].SegMin(pos + p.a, pos + p.b, out at, out nrm);
-							if (d >= p.r) continue;
-							pos += nrm * (p.r - d);
-							moved = true;
-							onHit(solids[k], nrm, at - nrm * d);
-						}
-					if (!moved) break;
+					pos += motion / n;
+					for (int it = 0; it < 4; it++)
+					{
+						bool moved = false;
+						for (int k = 0; k < solids.Count; k++)
+							foreach (var p in probes)
+							{
+								Vector3 at, nrm;
+								float d = shapes[k].SegMin(pos + p.a, pos + p.b, out at, out nrm);
+								if (d >= p.r) continue;
+								pos += lift && j == motions.Length - 1 && nrm.y > 0.1f ? Vector3.up * ((p.r - d) / nrm.y) : nrm * (p.r - d);
+								moved = true;
+								onHit(solids[k], nrm, at - nrm * d);
+							}
+						if (!moved) break;
+					}
 				}
 			}
 		}

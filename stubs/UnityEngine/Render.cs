@@ -3,11 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1 }
-	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
-	[System.Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
-	public enum TransparencySortMode { Default = 0, Perspective = 1, Orthographic = 2 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum RenderTextureFormat { ARGB32 = 0 }
+	public enum FogMode { Linear = 1, ExponentialSquared = 3 }
+	[System.Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
+	public enum TransparencySortMode { Default = 0, Orthographic = 2 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Camera : Behaviour {
@@ -91,8 +91,6 @@ namespace UnityEngine {
 			set { shared = value; ownMaterial = true; }
 		}
 	}
-
-	public class MeshRenderer : Renderer {}
 
 	public class Texture : Object {
 		public int width { get; set; }
@@ -199,7 +197,7 @@ namespace UnityEngine {
 		// The play position in samples from Time.time, or -1 when not playing.
 		long Position() {
 			if (!playing || clip == null) return -1;
-			long s = (long)System.Math.Max(0, (Time.time - start) * clip.frequency);
+			long s = (long)System.Math.Max(0, System.Math.Round((Time.time - start) * clip.frequency));
 			if (loop) return clip.samples > 0 ? s % clip.samples : 0;
 			return s < clip.samples ? s : -1;
 		}
