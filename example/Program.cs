@@ -1,7 +1,7 @@
 // The start: does the engine's part and no more. It builds the scene in code from the game's classes, registers it
 // under the scene names the game loads, and runs the frame loop on input read from standard input, one line each:
 //   wait <seconds> | frames <n> | key <name> [down|up] | button <name> [down|up] | axis <name> <value>
-//   mouse <x> <y> | click | type <text> | tree | quit        (a key or button without down/up is pressed and released)
+//   mouse <x> <y> | click | type <text> | move <object> <x> <y> <z> | tree | quit        (a key or button without down/up is pressed and released)
 using System;
 using System.Globalization;
 using System.Linq;
@@ -52,6 +52,7 @@ static class Program
 			case "mouse": Input.SetMousePosition(new Vector3(F(w[1]), F(w[2]), 0)); break;
 			case "click": Input.SetMouseButton(0, true); Run(1); Input.SetMouseButton(0, false); Run(1); break;
 			case "type": Input.Type(line.Substring(5)); Run(1); break;
+			case "move": GameObject.Find(w[1]).transform.position = new Vector3(F(w[2]), F(w[3]), F(w[4])); Run(1); break;
 			case "tree": PrintTree(); break;
 			case "quit": Application.Quit(); break;
 			default: Console.WriteLine("? unknown command"); break;

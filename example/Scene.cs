@@ -44,6 +44,14 @@ public static partial class Scene
 	public static void Build()
 	{
 		BuildLogic();
+		BuildAudio();
+		BuildSaves();
+		BuildMenus();
+		BuildPlayer();
+		BuildSynth();
+		BuildStudio();
+		BuildPuzzles();
+		BuildRecording();
 		Activate();
 	}
 
@@ -51,10 +59,32 @@ public static partial class Scene
 	{
 		var parts = new List<string>();
 		LogicStatus(parts);
+		AudioStatus(parts);
+		SavesStatus(parts);
+		MenusStatus(parts);
+		PlayerStatus(parts);
+		SynthStatus(parts);
+		StudioStatus(parts);
+		PuzzlesStatus(parts);
+		RecordingStatus(parts);
 		return string.Join("; ", parts);
 	}
 
-	// Each part of the game builds its objects and reports its state in a file of its own.
-	public static partial void BuildLogic();
-	static partial void LogicStatus(List<string> parts);
+	// Each part of the game builds its objects, and adds to the state printed after each command, in a file of its own.
+	static partial void BuildAudio();
+	static partial void BuildSaves();
+	static partial void BuildMenus();
+	static partial void BuildPlayer();
+	static partial void BuildSynth();
+	static partial void BuildStudio();
+	static partial void BuildPuzzles();
+	static partial void BuildRecording();
+	static partial void AudioStatus(List<string> parts);
+	static partial void SavesStatus(List<string> parts);
+	static partial void MenusStatus(List<string> parts);
+	static partial void PlayerStatus(List<string> parts);
+	static partial void SynthStatus(List<string> parts);
+	static partial void StudioStatus(List<string> parts);
+	static partial void PuzzlesStatus(List<string> parts);
+	static partial void RecordingStatus(List<string> parts);
 }

@@ -10,7 +10,7 @@ public static partial class Scene
 	public static Interpolator[] switches;
 	public static Interpolator door, lamp, dial, dialInRange, lever, leverSteps, leverMoving, goalDone, goalHighlight;
 
-	public static partial void BuildLogic()
+	public static void BuildLogic()
 	{
 		var settings = Add<Settings>(Node("Settings"));
 		Value("VSync", settings.transform, i => i.initialValue = 1);
@@ -37,9 +37,8 @@ public static partial class Scene
 		Add<Goal>(Node("FinalGoal", puzzle), g => { g.dependencies.Add(doorGoal); g.satisfied = goalDone; g.highlight.Add(goalHighlight); });
 	}
 
-	static partial void LogicStatus(List<string> parts)
+	static void LogicStatus(List<string> parts)
 	{
-		if (door == null) return;
 		parts.Add(string.Format(CultureInfo.InvariantCulture, "switches {0:0.0} {1:0.0} {2:0.0}, lamp {3:0.00}, door {4:0.00}, dial {5:0.00} in range {6:0.0}, goal highlight {7:0.0}",
 			switches[0].Value, switches[1].Value, switches[2].Value, lamp.Value, door.Value, dial.Value, dialInRange.Value, goalHighlight.Value));
 	}
