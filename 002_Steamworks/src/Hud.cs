@@ -138,7 +138,7 @@ public class Hud : MonoBehaviour
                 if (timeButtonHeld >= 0)
                 {
                     timeButtonHeld += Time.deltaTime;
-                    cursorMovement += InputManager.GetCursorAxes().magnitude;
+                    cursorMovement += InputManager.GetCursorAxes(false).magnitude;
                 }
             }
             else if (InputManager.GetAlternateButtonUp())

@@ -7,8 +7,8 @@ using UnityEngine;
 public class SequencerPlaybackBar : MonoBehaviour
 {
 	public GameObject buttonPrefab;
-	public List<SequencedActivation> sequencers;
-	public List<SequencedLoops> loopSequencers;
+	public List<SequencedModulation> sequencers;
+	public List<SequencedSamples> loopSequencers;
 	public Interpolator stepScrollInterpolator;
 	public int displayedSteps = 8;
 	public Vector3 stepDelta = new Vector3(0.8f, 0, 0);
@@ -46,11 +46,11 @@ public class SequencerPlaybackBar : MonoBehaviour
 				// sequencers' own loop settings are not changed here.
 				loopStart = 0;
 				loopEnd = sequencers[0].GetSequencer().StepCount;
-				foreach (SequencedActivation sequencer in sequencers)
+				foreach (SequencedModulation sequencer in sequencers)
 				{
 					sequencer.GetSequencer().SeekTo(step);
 				}
-				foreach (SequencedLoops sequencer in loopSequencers)
+				foreach (SequencedSamples sequencer in loopSequencers)
 				{
 					sequencer.GetSequencer().SeekTo(step);
 				}
@@ -68,11 +68,11 @@ public class SequencerPlaybackBar : MonoBehaviour
 			// Loop bounds go to the sequencers only once the drag is finalized, so intermediate
 			// lengths only change the display.
 			newButton.LoopLengthFinalized += delegate(SequencerPlaybackButton s) {
-				foreach (SequencedActivation sequencer in sequencers)
+				foreach (SequencedModulation sequencer in sequencers)
 				{
 					sequencer.GetSequencer().SetLoop(loopStart, loopEnd);
 				}
-				foreach (SequencedLoops sequencer in loopSequencers)
+				foreach (SequencedSamples sequencer in loopSequencers)
 				{
 					sequencer.GetSequencer().SetLoop(loopStart, loopEnd);
 				}

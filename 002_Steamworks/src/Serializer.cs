@@ -73,6 +73,23 @@ public class Serializer
         }
     }
 
+    public void DoVariable(string name, ref List<int> variable)
+    {
+        if (isLoading)
+        {
+            // A JSON array comes back as object[] of numbers; an unsaved one is still the list.
+            if (data.ContainsKey(name))
+            {
+                variable = new List<int>();
+                foreach (object item in (System.Collections.IEnumerable)data[name]) variable.Add(Convert.ToInt32(item));
+            }
+        }
+        else
+        {
+            data[name] = variable;
+        }
+    }
+
     public void DoSavableComponent(string name, ISavableComponent savableComponent)
     {
         // Saving creates the child object on demand; loading skips a component whose key is

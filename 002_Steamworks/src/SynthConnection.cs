@@ -112,7 +112,7 @@ public class SynthConnection : MonoBehaviour {
 		if (destination == null) {
 			return;
 		}
-		RaycastHit hit;
+		RaycastHit hit = default;
 		// Only colliders on the "Synth Obstacle" layer block. Pairs where neither node is
 		// blockable are never blocked.
 		bool newBlocked = (source.isBlockable || destination.isBlockable) 
@@ -124,6 +124,12 @@ public class SynthConnection : MonoBehaviour {
 			);
 		if (newBlocked) {
 			hitPoint = hit.point;
+		}
+		Transform obstacle = newBlocked && connectionActive ? hit.transform : null;
+		if (obstacle != lastHitObstacle) {
+			if (lastHitObstacle) lastHitObstacle.SendMessage("OnSynthObstacleRelease", SendMessageOptions.DontRequireReceiver);
+			if (obstacle) obstacle.SendMessage("OnSynthObstacleHit", GetSignal(), SendMessageOptions.DontRequireReceiver);
+			lastHitObstacle = obstacle;
 		}
 		// The network is told only on a change, which avoids repeated messages every 0.2 s.
 		if (newBlocked != blocked) {
