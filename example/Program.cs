@@ -23,7 +23,7 @@ static class Program
 			if (line.Length == 0 || line.StartsWith("#")) continue;
 			Console.WriteLine("> " + line);
 			try { Command(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), line); }
-			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine("? " + e.Message); }
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is NullReferenceException) { Console.WriteLine("? " + e.Message); }
 		}
 		if (Engine.Running) Application.Quit();
 		Console.WriteLine("Quit after " + Time.frameCount + " frames, at " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s.");
@@ -34,29 +34,38 @@ static class Program
 
 	static void Command(string[] w, string line)
 	{
-		bool press = w.Length < 3 || (w[2] != "down" && w[2] != "up");
-		bool down = !press && w[2] == "down";
+		// A name may have spaces ("Mouse X", "left shift"): it is every word between the command and its value.
+		bool press = w[w.Length - 1] != "down" && w[w.Length - 1] != "up";
+		bool down = w[w.Length - 1] == "down";
+		string name = string.Join(" ", w.Skip(1).Take(w.Length - (press ? 1 : 2)));
 		switch (w[0])
 		{
 			case "wait": Run((int)Math.Ceiling(F(w[1]) / Engine.FrameStep)); break;
 			case "frames": Run(int.Parse(w[1])); break;
 			case "key":
-				if (press) { Input.SetKey(w[1], true); Run(1); Input.SetKey(w[1], false); Run(1); }
-				else Input.SetKey(w[1], down);
+				if (press) { Input.SetKey(name, true); Run(1); Input.SetKey(name, false); Run(1); }
+				else Input.SetKey(name, down);
 				break;
 			case "button":
-				if (press) { Input.SetButton(w[1], true); Run(1); Input.SetButton(w[1], false); Run(1); }
-				else Input.SetButton(w[1], down);
+				if (press) { Input.SetButton(name, true); Run(1); Input.SetButton(name, false); Run(1); }
+				else Input.SetButton(name, down);
 				break;
-			case "axis": Input.SetAxis(w[1], F(w[2])); break;
+			case "axis": Input.SetAxis(string.Join(" ", w.Skip(1).Take(w.Length - 2)), F(w[w.Length - 1])); break;
 			case "mouse": Input.SetMousePosition(new Vector3(F(w[1]), F(w[2]), 0)); break;
-			case "click": Input.SetMouseButton(0, true); Run(1); Input.SetMouseButton(0, false); Run(1); break;
+			// The left mouse button is also the game's "Interact" button, as its input settings bind it.
+			case "click": Click(true); Run(1); Click(false); Run(1); break;
 			case "type": Input.Type(line.Substring(5)); Run(1); break;
 			case "move": GameObject.Find(w[1]).transform.position = new Vector3(F(w[2]), F(w[3]), F(w[4])); Run(1); break;
 			case "tree": PrintTree(); break;
 			case "quit": Application.Quit(); break;
 			default: Console.WriteLine("? unknown command"); break;
 		}
+	}
+
+	static void Click(bool down)
+	{
+		Input.SetMouseButton(0, down);
+		Input.SetButton("Interact", down);
 	}
 
 	static void Run(int frames)
