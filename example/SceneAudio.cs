@@ -1,0 +1,122 @@
+// The scene's sound: the scene manager and its fade, the Pd slots (whose LateUpdate runs the audio clock), the sample
+// pools and the synth network they name, the listener, a chime played by what steps into its zone, and a door (a menu
+// button to world2, pressed by stepping into it) that fades the scene out. `move Listener x y z` walks the listener,
+// which has a body for the zones to feel: the chime's zone is at (-10, 1, 6), the door at (-10, 1, 12).
+// Messages reaching the Pd engine stand-in are printed ("pd: ..."); a patch made in a slot is one "pd: new" line.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+public static partial class Scene
+{
+	public static SceneManager sceneManager;
+	public static SampleManager sampleManager;
+	public static SynthPuzzleNetwork network;
+	public static GamePdAudioListener listener;
+	public static SampledSound chime;
+	static PdLog pdLog = new PdLog();
+
+	static partial void BuildAudio()
+	{
+		PdEngine.Log = pdLog;
+		AudioScene();
+		Add<SphereCollider>(listener.gameObject, c => { c.isTrigger = true; c.radius = 0.5f; });
+		chime = MakeSound("Chime", new Vector3(-10, 1, 6), "samples/chime.wav", 0.5f);
+		MakeDoor("WorldDoor", new Vector3(-10, 1, 12), SceneManager.Scene.SynthWorld);
+	}
+
+	/// <summary>What each scene holds for its sound; the slot manager wakes before the network makes its patch.</summary>
+	public static void AudioScene()
+	{
+		var m = Node("SceneManager");
+		sceneManager = Add<SceneManager>(m, s => s.fadeInterpolator = Value("Fade", m.transform));
+		Add<GamePdSlotManager>(Node("GamePd"));
+		network = Add<SynthPuzzleNetwork>(Node("SynthPuzzleNetwork"));
+		sampleManager = Add<SampleManager>(Node("SampleManager"));
+		listener = Add<GamePdAudioListener>(Node("Listener", null, new Vector3(-10, 1, 0)));
+	}
+
+	/// <summary>A sampled sound on a WAV file of that length, written under StreamingAssets/Pd; its zone plays it.</summary>
+	public static SampledSound MakeSound(string name, Vector3 at, string file, float seconds)
+	{
+		WriteWav(Path.Combine(Path.Combine(Application.streamingAssetsPath, "Pd"), file), seconds);
+		var sample = ScriptableObject.CreateInstance<Sample>();
+		sample.filename = file;
+		var sound = Add<SampledSound>(Node(name, null, at), s => s.sample = sample);
+		var zone = Node(name + "Zone", sound.transform);
+		zone.layer = LayerMask.NameToLayer("Ignore Raycast");
+		Add<BoxCollider>(zone, c => { c.isTrigger = true; c.size = new Vector3(2, 2, 2); });
+		Add<Subtrigger>(zone, t => t.enterMessage = "Play");
+		return sound;
+	}
+
+	/// <summary>A menu button to a scene whose widget (a prefab, kept under an inactive holder) is pressed by what steps into it.</summary>
+	public static MenuButtonToScene MakeDoor(string name, Vector3 at, SceneManager.Scene target)
+	{
+		var prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		var w = Node(name + "Widget", prefabs.transform);
+		var button = Add<MenuButton>(w, b => { b.textMesh = Add<TextMesh>(w); b.interpolator = Add<Interpolator>(w); });
+		Add<BoxCollider>(w, c => { c.isTrigger = true; c.size = new Vector3(2, 2, 2); });
+		Add<TriggerInterpolation>(w, t => t.interpolators = new List<Interpolator> { button.interpolator });
+		var door = Node(name, null, at);
+		var spawner = Add<MenuWidgetSpawner>(door, s => { s.widgetPrefab = button; s.text = "To " + target; });
+		return Add<MenuButtonToScene>(door, b => { b.widget = spawner; b.target = target; });
+	}
+
+	static void WriteWav(string path, float seconds)
+	{
+		int bytes = (int)(seconds * 44100) * 2;
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		using (var w = new BinaryWriter(File.Create(path)))
+		{
+			w.Write(Encoding.ASCII.GetBytes("RIFF"));
+			w.Write(36 + bytes);
+			w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(44100); w.Write(88200); w.Write((short)2); w.Write((short)16);
+			w.Write(Encoding.ASCII.GetBytes("data"));
+			w.Write(bytes);
+			w.Write(new byte[bytes]);
+		}
+	}
+
+	static partial void AudioStatus(List<string> parts)
+	{
+		pdLog.Flush();
+		if (sceneManager == null || chime == null) return;
+		var pool = sampleManager.MonoPool;
+		bool loaded = sampleManager.SampleList().Contains(chime.sample.filename) && PdEngine.Loaded.ContainsKey(sampleManager.GetSampleComponent(chime.sample).GetComponentName());
+		parts.Add(string.Format(CultureInfo.InvariantCulture, "{4}: fade {0:0.00}, {1} mono voices free, chime {2}loaded, {3} audio fade-outs",
+			sceneManager.fadeInterpolator.Value, pool != null ? pool.Count : 0, loaded ? "" : "not ", PdEngine.FadeOuts, sceneManager.CurrentScene));
+	}
+
+	// Prints the engine's messages; the canvas edits that make a patch in a slot become one line, a run of alike ones counted.
+	class PdLog : TextWriter
+	{
+		string last;
+		int more;
+
+		public override Encoding Encoding { get { return Encoding.UTF8; } }
+
+		public override void WriteLine(string line)
+		{
+			var w = line.Split(' ');
+			bool canvas = w[1].StartsWith("pd-"), made = canvas && w[1].StartsWith("pd-slot-") && w[2] == "obj";
+			if (canvas && !made) return;
+			if (made && w[5] == last) { more++; return; }
+			Flush();
+			if (made) line = "pd: new " + (last = w[5]);
+			Console.WriteLine(line);
+		}
+
+		public override void Flush()
+		{
+			if (more > 0) Console.WriteLine("pd: ... " + more + " more " + last);
+			last = null;
+			more = 0;
+		}
+	}
+}
