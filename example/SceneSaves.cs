@@ -1,0 +1,104 @@
+// The saves: GameSaver keeps the world (the puzzle's interpolators and the player's homes) through a SaveGroup; a home
+// is a zone, and the last one entered is home; the intro. Also the makers of the new game button and of the song
+// save and load menus, for the parts whose menus and studio hold them.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scene
+{
+	public static GameSaver gameSaver;
+	public static SaveGroup world;
+	public static PlayerHome[] homes;
+	public static Intro intro;
+
+	static partial void BuildSavesInterim();
+	static partial void BuildSaves() { BuildSavesInterim(); MakeSaves(); }
+
+	public static void MakeSaves()
+	{
+		var saves = Node("Saves").transform;
+		homes = new[] { MakeHome("HomeA", saves, new Vector3(0, 0, 10)), MakeHome("HomeB", saves, new Vector3(20, 0, 10)) };
+		world = Add<SaveGroup>(Node("World", saves), g =>
+		{
+			foreach (var i in switches.Concat(new[] { door, lamp, dial, dialInRange, lever, leverSteps, leverMoving, goalDone, goalHighlight }))
+				g.objectsToSave.Add(new SaveGroup.SaveObject { name = i.name, component = i });
+			foreach (var h in homes) g.objectsToSave.Add(new SaveGroup.SaveObject { name = h.name, component = h });
+		});
+		gameSaver = Add<GameSaver>(saves.gameObject, s => s.savableComponent = world);
+		var start = Node("Intro", saves, new Vector3(0, 1, -10)).transform;
+		intro = Add<Intro>(start.gameObject, i => { i.followInterpolator = Value("Follow", start, f => f.time = 3f); i.followTransform = start; i.followLookTransform = homes[0].transform; });
+	}
+
+	public static PlayerHome MakeHome(string name, Transform parent, Vector3 position)
+	{
+		var g = Node(name, parent, position);
+		var zone = Value("Zone", g.transform);
+		Add<BoxCollider>(g, c => { c.isTrigger = true; c.size = new Vector3(4, 4, 4); });
+		Add<TriggerInterpolation>(g, t => t.interpolators.Add(zone));
+		return Add<PlayerHome>(g, h => h.interpolator = zone);
+	}
+
+	static Menu MakeMenu(string name) { return Add<Menu>(Node(name), m => m.showingInterpolator = Value("Showing", m.transform)); }
+
+	static MenuWidgetSpawner Widget(string name, Transform parent, MenuWidget prefab)
+	{
+		return Add<MenuWidgetSpawner>(Node(name, parent), s => { s.widgetPrefab = prefab; s.text = name; });
+	}
+
+	/// <summary>A menu's new game button, with its confirmation menu whose OK unlocks after a countdown.</summary>
+	public static MenuButtonStartNewGame MakeNewGameButton(Transform menu, MenuWidget widgetPrefab)
+	{
+		var confirm = MakeMenu("NewGameConfirmation");
+		var ok = Add<MenuButtonConfirm>(confirm.gameObject, b => b.widget = Widget("DISCARD SAVEGAME", confirm.transform, widgetPrefab));
+		var g = Node("NewGame", menu);
+		return Add<MenuButtonStartNewGame>(g, b => { b.widget = Widget("NEW GAME", g.transform, widgetPrefab); b.confirmationMenu = confirm; b.confirmationOkButton = ok; });
+	}
+
+	/// <summary>A file menu: a name typed or picked from its category's list, then OK; a saving one warns before overwriting.</summary>
+	public static MenuFile MakeFileMenu(string name, bool saving, MenuWidget widgetPrefab)
+	{
+		var menu = MakeMenu(name);
+		var t = menu.transform;
+		var field = Add<MenuTextField>(Node("Name", t), f => { f.thisMenu = menu; f.textMesh = Add<TextMesh>(f.gameObject); });
+		var list = Add<MenuList>(Node("List", t), l =>
+		{
+			l.thisMenu = menu;
+			l.listMesh = Add<TextMesh>(l.gameObject);
+			l.textField = field;
+			l.listYInterpolator = Value("Row", l.transform);
+			l.listPressInterpolator = Value("Press", l.transform);
+			l.scrollInterpolator = Value("Scroll", l.transform);
+			l.scrollShowingInterpolator = Value("ScrollShowing", l.transform);
+			l.scrollPad = Add<XYPadInterpolation>(Node("ScrollPad", l.transform), p => p.yInterpolators.Add(l.scrollInterpolator));
+		});
+		Menu warning = null;
+		if (saving)
+		{
+			warning = MakeMenu(name + "Overwrite");
+			Add<MenuButtonConfirm>(warning.gameObject, b => b.widget = Widget("OVERWRITE", warning.transform, widgetPrefab));
+		}
+		return Add<MenuFile>(menu.gameObject, f => { f.thisMenu = menu; f.fileList = list; f.okWidget = Widget("OK", t, widgetPrefab); f.overwriteWarningMenu = warning; });
+	}
+
+	/// <summary>The studio's song saved or loaded in the "Songs" category: the trigger's interpolator at 1 opens the file menu.</summary>
+	public static SongSaveLoadTrigger MakeSongTrigger(SongSaveLoadTrigger.Type type, Interpolator open, SavableComponent song,
+		List<SynthInstrumentControlPanelSwitcher> switchers, Interpolator advancedUnlocked, MenuWidget widgetPrefab)
+	{
+		var file = MakeFileMenu("Song" + type, type == SongSaveLoadTrigger.Type.Save, widgetPrefab);
+		return Add<SongSaveLoadTrigger>(Node("Song" + type + "Trigger"), t =>
+		{
+			t.type = type;
+			t.interpolator = open;
+			t.saveLoadMenu = file.thisMenu;
+			t.switchers = switchers;
+			t.isAdvancedSynthUnlocked = advancedUnlocked;
+			t.savableComponent = song;
+		});
+	}
+
+	static partial void SavesStatus(List<string> parts)
+	{
+		parts.Add("home " + (PlayerHome.ActiveHome != null ? PlayerHome.ActiveHome.name : "none"));
+	}
+}
