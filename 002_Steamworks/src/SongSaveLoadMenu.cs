@@ -22,6 +22,7 @@ public class SongSaveLoadMenu : MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
+        fileMenu.Category = category;
         fileMenu.Confirmed += ( string filename ) =>
             {
                 if (dialogType == DialogType.Save)
