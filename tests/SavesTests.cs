@@ -22,6 +22,7 @@ public class SavesTests : World, IDisposable
 	{
 		ResetSaves();
 		InputManager.InputActive = true;
+		Intro.ResetIntro();
 		base.Dispose();
 	}
 
@@ -112,7 +113,7 @@ public class SavesTests : World, IDisposable
 		Run(1f);
 		Scene.homes[0].interpolator.MoveTo(1);
 		Run(1f);
-		Application.Quit();
+		GameState.WaitForPendingWrite();
 		var first = button;
 		var ok = first.confirmationOkButton.widget;
 		Click(first.widget);
@@ -196,14 +197,30 @@ public class SavesTests : World, IDisposable
 
 	static string Song(string name) { return Path.Combine(GameState.GetPath("Songs"), name + ".fract"); }
 
-	void LoadSong(string name)
+	// A row of the list pressed and released, as its pad does.
+	static void Pick(MenuList list, string name)
 	{
-		openLoad.MoveTo(1);
-		Run(1f);
-		var list = FileMenu(loadSong).fileList;
 		list.listYInterpolator.MoveTo(list.listMesh.text.Split('\n').ToList().IndexOf(name));
 		list.listPressInterpolator.MoveTo(1);
 		Run(2f);
+		list.listPressInterpolator.MoveTo(0);
+	}
+
+	void SaveSong(string name)
+	{
+		openSave.MoveTo(1);
+		Run(2f);
+		Input.Type(name);
+		Run(2f);
+		Click(FileMenu(saveSong).okWidget);
+		GameState.WaitForPendingWrite();
+	}
+
+	void LoadSong(string name)
+	{
+		openLoad.MoveTo(1);
+		Run(2f);
+		Pick(FileMenu(loadSong).fileList, name);
 		Click(FileMenu(loadSong).okWidget);
 	}
 
@@ -212,17 +229,94 @@ public class SavesTests : World, IDisposable
 	{
 		Songs();
 		song.WarpTo(0.7f);
-		openSave.MoveTo(1);
-		Run(1f);
-		Input.Type("My song");
-		Run(2f);
-		Click(FileMenu(saveSong).okWidget);
-		GameState.WaitForPendingWrite();
+		SaveSong("My song");
 		Assert.True(File.Exists(Song("My song")));
 		Assert.False(saveSong.saveLoadMenu.IsOpen);
 
 		song.WarpTo(0);
 		LoadSong("My song");
 		Assert.Equal(0.7f, song.Value);
+	}
+
+	[Fact]
+	public void ASongTooNewOrNeedingLockedSynthsIsRefusedSayingWhy()
+	{
+		Songs();
+		switchers[1].UseAdvancedControls = true;
+		song.WarpTo(0.7f);
+		SaveSong("Advanced");
+		File.WriteAllText(Song("Future"), "{\"minVersion\":\"1.1.0\",\"Content\":{\"value\":0.2}}");
+		song.WarpTo(0);
+		LoadSong("Future");
+		Assert.StartsWith("You are using a version of FRACT OSC that\nis too old for the song", Error);
+		Run(2f);
+		Click(errors.okButton);
+		LoadSong("Advanced");
+		Assert.StartsWith("You are trying to load a song that uses advanced", Error);
+		Assert.Equal(0f, song.Value);
+		Run(2f);
+		Click(errors.okButton);
+		unlocked.WarpTo(1);
+		LoadSong("Advanced");
+		Assert.Equal(0.7f, song.Value);
+	}
+
+	[Fact]
+	public void NamesAreFilteredAndShippedSongsCantBeSavedOverButOthersCanAfterAWarning()
+	{
+		Application.streamingAssetsPath = Path.GetFullPath("TestAssets");
+		Directory.CreateDirectory("TestAssets/Presets/Songs");
+		File.WriteAllText("TestAssets/Presets/Songs/FRACT Demo.fract", "{\"Content\":{\"value\":0.3}}");
+		Songs();
+		var name = "ab" + new string('c', 38);
+		SaveSong("a/b" + new string('c', 45));
+		Assert.True(File.Exists(Song(name)));
+
+		song.WarpTo(0.7f);
+		openSave.MoveTo(1);
+		Run(2f);
+		var file = FileMenu(saveSong);
+		Pick(file.fileList, "FRACT Demo");
+		Click(file.okWidget);
+		Assert.True(saveSong.saveLoadMenu.IsOpen);
+		Pick(file.fileList, name);
+		Click(file.okWidget);
+		Assert.True(file.overwriteWarningMenu.IsOpen);
+		Click(file.overwriteWarningMenu.GetComponent<MenuButtonConfirm>().widget);
+		GameState.WaitForPendingWrite();
+		Assert.Equal(0.7, ((Dictionary<string, object>)GameState.LoadSaveState("Songs", name)["Content"])["value"]);
+		Assert.Equal(0.3, ((Dictionary<string, object>)GameState.LoadSaveState("Songs", "FRACT Demo")["Content"])["value"]);
+	}
+
+	[Fact]
+	public void ASynthIsSavedInItsMenusCategoryAndPickedFromItsListButAMissingOneIsAnError()
+	{
+		Rig();
+		var synth = Scene.Value("Synth", null);
+		var menus = new[] { Scene.MakeFileMenu("SaveSynth", true, prefab), Scene.MakeFileMenu("LoadSynth", false, prefab) };
+		foreach (var f in menus)
+			Scene.Add<SongSaveLoadMenu>(f.gameObject, m => { m.dialogType = f == menus[0] ? SongSaveLoadMenu.DialogType.Save : SongSaveLoadMenu.DialogType.Load; m.category = "Synths"; m.savableComponent = synth; m.fileMenu = f; });
+		Scene.Activate();
+		IntroShown();
+		Run(1f);
+		synth.WarpTo(0.4f);
+		MenuManager.PushMenu(menus[0].thisMenu); // as a submenu button would
+		Run(2f);
+		Input.Type("Bass");
+		Run(2f);
+		Click(menus[0].okWidget);
+		synth.WarpTo(0);
+		MenuManager.PushMenu(menus[1].thisMenu);
+		Run(2f);
+		Pick(menus[1].fileList, "Bass");
+		Click(menus[1].okWidget);
+		Assert.Equal(0.4f, synth.Value);
+
+		MenuManager.PushMenu(menus[1].thisMenu);
+		Run(2f);
+		Input.Type("Lead");
+		Run(2f);
+		Click(menus[1].okWidget);
+		Assert.Equal("There was an error loading the song.", Error);
 	}
 }
