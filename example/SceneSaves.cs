@@ -1,6 +1,6 @@
 // The saves: GameSaver keeps the world (the puzzle's interpolators and the player's homes) through a SaveGroup; a home
-// is a zone, and the last one entered is home; the intro. Also the makers of the new game button and of the song
-// save and load menus, for the parts whose menus and studio hold them.
+// is a zone, and the last one entered is home. Makers of the intro (the player plays it) and of the song save and
+// load menus, for the parts whose player and studio hold them.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -26,8 +26,14 @@ public static partial class Scene
 			foreach (var h in homes) g.objectsToSave.Add(new SaveGroup.SaveObject { name = h.name, component = h });
 		});
 		gameSaver = Add<GameSaver>(saves.gameObject, s => s.savableComponent = world);
-		var start = Node("Intro", saves, new Vector3(0, 1, -10)).transform;
-		intro = Add<Intro>(start.gameObject, i => { i.followInterpolator = Value("Follow", start, f => f.time = 3f); i.followTransform = start; i.followLookTransform = homes[0].transform; });
+	}
+
+	/// <summary>The intro of a first start: the player is held at its start, looking at the first home, while it plays.
+	/// It turns input off until played, so only a scene whose player plays it (Player, on InitializationDone) has it.</summary>
+	public static Intro MakeIntro()
+	{
+		var start = Node("Intro", null, new Vector3(0, 1, -10)).transform;
+		return intro = Add<Intro>(start.gameObject, i => { i.followInterpolator = Value("Follow", start, f => f.time = 3f); i.followTransform = start; i.followLookTransform = homes[0].transform; });
 	}
 
 	public static PlayerHome MakeHome(string name, Transform parent, Vector3 position)
@@ -44,15 +50,6 @@ public static partial class Scene
 	static MenuWidgetSpawner Widget(string name, Transform parent, MenuWidget prefab)
 	{
 		return Add<MenuWidgetSpawner>(Node(name, parent), s => { s.widgetPrefab = prefab; s.text = name; });
-	}
-
-	/// <summary>A menu's new game button, with its confirmation menu whose OK unlocks after a countdown.</summary>
-	public static MenuButtonStartNewGame MakeNewGameButton(Transform menu, MenuWidget widgetPrefab)
-	{
-		var confirm = MakeMenu("NewGameConfirmation");
-		var ok = Add<MenuButtonConfirm>(confirm.gameObject, b => b.widget = Widget("DISCARD SAVEGAME", confirm.transform, widgetPrefab));
-		var g = Node("NewGame", menu);
-		return Add<MenuButtonStartNewGame>(g, b => { b.widget = Widget("NEW GAME", g.transform, widgetPrefab); b.confirmationMenu = confirm; b.confirmationOkButton = ok; });
 	}
 
 	/// <summary>A file menu: a name typed or picked from its category's list, then OK; a saving one warns before overwriting.</summary>

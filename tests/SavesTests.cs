@@ -38,7 +38,7 @@ public class SavesTests : World, IDisposable
 	static string SaveFile(string suffix = "") { return Path.Combine(GameState.SavePath, "game", "world.fract" + suffix); }
 
 	// What other parts own, at its least: the scene's manager, the camera and cursor, the HUD, the menu stack, a
-	// widget prefab and the error menu; then the saves as the example builds them.
+	// widget prefab and the error menu; then the saves as the example builds them, and the intro as the player has it.
 	void Rig()
 	{
 		Scene.BuildLogic();
@@ -55,8 +55,8 @@ public class SavesTests : World, IDisposable
 			b.clickableInterpolator = Scene.Value("Clickable", b.transform);
 			b.textMesh = Scene.Add<TextMesh>(b.gameObject);
 		});
-		var menu = Scene.Add<Menu>(Scene.Node("ErrorMenu"), m => m.showingInterpolator = Scene.Value("Showing", m.transform));
-		var ok = Scene.Add<MenuWidgetSpawner>(Scene.Node("OK", menu.transform), s => s.widgetPrefab = prefab);
+		var menu = MakeMenu("ErrorMenu");
+		var ok = Widget("OK", menu.transform);
 		Scene.Add<MenuButtonReturn>(ok.gameObject, r => { r.widget = ok; r.menuToClose = menu; });
 		errors = Scene.Add<ErrorMenu>(menu.gameObject, e =>
 		{
@@ -66,7 +66,12 @@ public class SavesTests : World, IDisposable
 			e.openSaveFolderShowingInterpolator = Scene.Value("SaveFolder", menu.transform);
 		});
 		Scene.MakeSaves();
+		Scene.MakeIntro();
 	}
+
+	static Menu MakeMenu(string name) { return Scene.Add<Menu>(Scene.Node(name), m => m.showingInterpolator = Scene.Value("Showing", m.transform)); }
+
+	MenuWidgetSpawner Widget(string name, Transform parent) { return Scene.Add<MenuWidgetSpawner>(Scene.Node(name, parent), s => s.widgetPrefab = prefab); }
 
 	// The player has seen the intro (which holds errors back until then).
 	static void IntroShown() { typeof(Intro).GetProperty("AlreadyShown").SetValue(null, true); }
@@ -107,7 +112,15 @@ public class SavesTests : World, IDisposable
 	public void NewGameAfterTheCountdownPutsTheSaveAsideAndStartsTheStudioAgain()
 	{
 		MenuButtonStartNewGame button = null;
-		Engine.RegisterScene("Studio", () => { Rig(); button = Scene.MakeNewGameButton(Scene.Node("MainMenu").transform, prefab); Scene.Activate(); });
+		Engine.RegisterScene("Studio", () =>
+		{
+			Rig();
+			var confirm = MakeMenu("NewGameMenu");
+			var discard = Scene.Add<MenuButtonConfirm>(confirm.gameObject, b => b.widget = Widget("Discard", confirm.transform));
+			var g = Scene.Node("NewGame");
+			button = Scene.Add<MenuButtonStartNewGame>(g, b => { b.widget = Widget("New game", g.transform); b.confirmationMenu = confirm; b.confirmationOkButton = discard; });
+			Scene.Activate();
+		});
 		Engine.LoadScene("Studio");
 		IntroShown();
 		Run(1f);
