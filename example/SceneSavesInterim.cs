@@ -7,7 +7,6 @@ public static partial class Scene
 {
 	static partial void BuildSavesInterim()
 	{
-		Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform));
 		var body = Node("Player", null, new Vector3(0, 1, -10));
 		Add<CapsuleCollider>(body);
 		Add<Camera>(body).gameObject.tag = "MainCamera";
