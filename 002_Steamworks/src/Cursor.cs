@@ -459,8 +459,11 @@ public class Cursor : MonoBehaviour
                 }
                 if (Hud.IsActive) {
                     // Only the Hologram layer on the HUD camera is hit. When that raycast is
-                    // skipped or misses, the hover collider is null.
+                    // skipped or misses, the main camera's ray is cast into the world.
                     Physics.Raycast(Hud.HudCamera.ScreenPointToRay(mousePosition), out hit, distance, 1 << LayerMask.NameToLayer("Hologram"));
+                }
+                if (hit.collider == null) {
+                    Physics.Raycast(Camera.main.ScreenPointToRay(mousePosition), out hit, distance);
                 }
             }
             Collider hoverCollider = hit.collider;
