@@ -1,0 +1,144 @@
+// The player and what it touches: the player with its camera, cursor and character controller on a floor that ends
+// over a pit, a trigger zone that lights up while the player stands in it, a button ahead over the pit (a click
+// steps it and plays its animation), a respawn zone that sets the checkpoint, the pit that kills, and the debug tools.
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+public static partial class Scene
+{
+	public static Player player;
+	public static Interpolator zoneLit, buttonState, buttonHover, debugOn;
+	public static GameObject button;
+	public static Transform checkpoint;
+
+	static partial void BuildPlayer() { PlayerScene(); }
+
+	public static void PlayerScene()
+	{
+		PlayerNeeds();
+		MakePlayer(new Vector3(0, 1, 0));
+		Solid<BoxCollider>("Floor", new Vector3(0, -0.5f, 4.5f), new Vector3(10, 1, 19));
+		zoneLit = Value("ZoneLit", null);
+		MakeTriggerZone(new Vector3(0, 1.1f, 5), new Vector3(4, 2, 2), zoneLit);
+		buttonState = Value("ButtonState", null);
+		buttonHover = Value("ButtonHover", null);
+		button = MakeButton("Button", new Vector3(0, 1.7f, 16), buttonState, buttonHover).gameObject;
+		Add<Animation>(button);
+		Add<ClickPlayAnim>(button);
+		checkpoint = Node("Checkpoint", null, new Vector3(0, 1, 0)).transform;
+		MakeRespawnZone(new Vector3(0, 1.1f, 4.5f), new Vector3(10, 2, 19), checkpoint);
+		Add<Respawn>(Solid<BoxCollider>("Pit", new Vector3(0, -10, 16), new Vector3(60, 2, 60), true).gameObject);
+		var debug = Node("Debug");
+		debugOn = Value("DebugOn", debug.transform);
+		Add<DebugMode>(debug, d => d.onDebugMode = debugOn);
+		Add<DebugConsole>(debug);
+		Add<PlaytestKeys>(debug);
+	}
+
+	// What the player needs from the audio, menus and logic parts, built here only when those parts have not.
+	static void PlayerNeeds()
+	{
+		var settings = roots.Find(g => g.GetComponent<Settings>() != null).transform;
+		foreach (var name in new[] { "Autorun", "MouseInvertY" })
+			if (settings.Find(name) == null) Value(name, settings);
+		if (!AnyBuilt<SceneManager>()) Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform));
+		if (!AnyBuilt<Hud>())
+		{
+			var hud = Node("Hud");
+			Add<Hud>(hud, h => { h.hudCamera = Add<Camera>(Node("HudCamera", hud.transform)); h.hudActiveInterpolator = Value("HudActive", hud.transform); });
+		}
+		if (!AnyBuilt<NotificationDisplay>())
+		{
+			var n = Node("Notification");
+			Add<NotificationDisplay>(n, d => d.textMesh = Add<TextMesh>(n));
+		}
+	}
+
+	static bool AnyBuilt<T>() where T : Component { return roots.Exists(g => AnyBuilt<T>(g.transform)); }
+
+	static bool AnyBuilt<T>(Transform t) where T : Component
+	{
+		if (t.GetComponent<T>() != null) return true;
+		foreach (Transform c in t) if (AnyBuilt<T>(c)) return true;
+		return false;
+	}
+
+	/// <summary>The player: a character controller walked by input, its camera (the main one), the cursor that
+	/// aims and clicks, and the "Player" and "PlayerGrounded" contact triggers that zones answer to.</summary>
+	public static Player MakePlayer(Vector3 at)
+	{
+		var p = Node("Player", null, at);
+		Add<CharacterController>(p, c => c.radius = 0.4f);
+		var body = Add<FractCharacterController>(p);
+		Add<PlayerInputController>(p);
+		var cam = Node("Camera", p.transform, new Vector3(0, 0.7f, 0));
+		cam.tag = "MainCamera";
+		Add<Camera>(cam);
+		var aim = Node("CursorDirection", p.transform, new Vector3(0, 0.7f, 0));
+		var inAir = Value("InAir", p.transform);
+		var grounded = Value("Grounded", p.transform);
+		var look = new Cursor.AnimatedCursor { foreground = new List<Texture2D> { new Texture2D(32, 32) }, background = new List<Texture2D> { new Texture2D(32, 32) } };
+		Add<Cursor>(p, c => {
+			c.cursorDirection = aim.transform;
+			c.jumpInterpolator = inAir;
+			c.exploreTextures = c.cursorTextures = c.hoverTextures = c.dragHorizontalTextures = c.dragVerticalTextures = look;
+		});
+		Add<ContactTrigger>(Solid<CapsuleCollider>("PlayerTrigger", Vector3.zero, Vector3.zero, true, p.transform).gameObject, t => t.triggerName = "Player");
+		Add<ContactTrigger>(Solid<CapsuleCollider>("PlayerGroundedTrigger", Vector3.zero, Vector3.zero, true, p.transform).gameObject, t => { t.triggerName = "PlayerGrounded"; t.conditionInterpolators.Add(grounded); });
+		var death = Value("Death", p.transform, i => i.time = 0.5f);
+		return player = Add<Player>(p, x => {
+			x.deathInterpolator = death;
+			x.jumpInterpolators = new List<Interpolator> { inAir };
+			x.groundedInterpolators = new List<Interpolator> { grounded };
+			x.characterController = body;
+		});
+	}
+
+	/// <summary>A collider on its own object: a box of that size, or a player-sized capsule.</summary>
+	public static T Solid<T>(string name, Vector3 at, Vector3 size, bool trigger = false, Transform parent = null) where T : Collider
+	{
+		return Add<T>(Node(name, parent, at), c => {
+			c.isTrigger = trigger;
+			var box = c as BoxCollider;
+			if (box != null) box.size = size;
+			var capsule = c as CapsuleCollider;
+			if (capsule != null) capsule.radius = 0.4f;
+		});
+	}
+
+	/// <summary>A button clicked with the crosshair: each click steps its interpolator between 0 and 1; hover is 1 while aimed at.</summary>
+	public static ClickInterpolation MakeButton(string name, Vector3 at, Interpolator state, Interpolator hover)
+	{
+		var b = Solid<BoxCollider>(name, at, new Vector3(1, 1, 0.2f)).gameObject;
+		return Add<ClickInterpolation>(b, c => { c.interpolators = new List<Interpolator> { state }; c.hoverInterpolators = new List<Interpolator> { hover }; });
+	}
+
+	/// <summary>A zone counting what stands in it (on "Ignore Raycast", so clicks pass through it).</summary>
+	public static TriggerInterpolation MakeTriggerZone(Vector3 at, Vector3 size, Interpolator lit)
+	{
+		var z = Solid<BoxCollider>("TriggerZone", at, size, true).gameObject;
+		z.layer = LayerMask.NameToLayer("Ignore Raycast");
+		return Add<TriggerInterpolation>(z, t => t.interpolators = new List<Interpolator> { lit });
+	}
+
+	public static RespawnZone MakeRespawnZone(Vector3 at, Vector3 size, Transform respawnPoint)
+	{
+		return Add<RespawnZone>(Solid<BoxCollider>("RespawnZone", at, size, true).gameObject, r => r.respawnPoint = respawnPoint);
+	}
+
+	static partial void PlayerStatus(List<string> parts)
+	{
+		if (player == null) return;
+		Vector3 p = player.transform.position;
+		Vector2 c = Cursor.CursorPosition;
+		var anim = button != null ? button.GetComponent<Animation>().lastPlayed : null;
+		var shown = Object.FindObjectsOfType(typeof(NotificationDisplay));
+		var note = shown.Length > 0 ? ((NotificationDisplay)shown[0]).textMesh.text : null;
+		parts.Add(string.Format(CultureInfo.InvariantCulture, "player ({0:0.0}, {1:0.0}, {2:0.0}) {3}, death {4:0.00}, {5} ({6:0}, {7:0}), zone {8:0.0}, button {9:0.0} hover {10:0.0}{11}, debug {12}{13}",
+			p.x, p.y, p.z, player.characterController.Grounded ? "grounded" : "in air", player.deathInterpolator.Value,
+			Cursor.GetCursorMode() == Cursor.CursorMode.Fixed ? "crosshair" : Cursor.GetCursorMode().ToString().ToLower() + " cursor", c.x, c.y,
+			zoneLit.Value, buttonState.Value, buttonHover.Value, anim != null ? " anim " + anim : "", DebugMode.IsOn() ? "on" : "off",
+			!string.IsNullOrEmpty(note) ? ", note '" + note + "'" : ""));
+	}
+}

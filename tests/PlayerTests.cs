@@ -1,0 +1,198 @@
+// Jobs 6 and 20: walking, looking and touching things, and the debug tools, in the example's scene.
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests;
+using Assert = Xunit.Assert;
+
+public class PlayerTests : World
+{
+	public PlayerTests()
+	{
+		typeof(DebugMode).GetField("on", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		InputManager.InputActive = true;
+		Scene.BuildLogic();
+		Scene.PlayerScene();
+	}
+
+	static Vector3 At { get { return Scene.player.transform.position; } }
+
+	static void Near(Vector3 expected) { Assert.True((At - expected).magnitude < 0.05f, At + " is not at " + expected); }
+
+	static void Press(KeyCode key) { Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1); }
+
+	static void Interact() { Input.SetButton("Interact", true); Frames(1); Input.SetButton("Interact", false); Frames(1); }
+
+	static void Walk(float seconds) { Input.SetAxis("Vertical", 1); Run(seconds); Input.SetAxis("Vertical", 0); Run(0.5f); }
+
+	static void Click(float x, float y)
+	{
+		Input.SetMousePosition(new Vector3(x, y, 0));
+		Input.SetMouseButton(0, true); Frames(1); Input.SetMouseButton(0, false); Frames(1);
+	}
+
+	[Fact]
+	public void WalkOntoTheZoneClickTheButtonFallIntoThePitAndComeBack()
+	{
+		Scene.Activate();
+		Run(1);
+		Walk(0.8f);
+		Assert.Equal(1f, Scene.zoneLit.TargetValue);
+		Walk(1f);
+		Assert.Equal(0f, Scene.zoneLit.TargetValue);
+		Assert.Equal(1f, Scene.buttonHover.TargetValue);
+		Click(100, 100);
+		Assert.Null(Scene.button.GetComponent<Animation>().lastPlayed);
+		Click(640, 360);
+		Assert.Equal("OnActivate", Scene.button.GetComponent<Animation>().lastPlayed);
+		Interact();
+		Run(0.5f);
+		Assert.Equal(1f, Scene.buttonState.TargetValue);
+		Walk(1f);
+		Assert.True(At.y < 0);
+		Run(2);
+		Near(Scene.checkpoint.position);
+		Assert.True(Scene.player.characterController.Grounded);
+		Assert.Equal(0f, Scene.player.deathInterpolator.TargetValue);
+	}
+
+	[Fact]
+	public void DebugModeScreenshotRespawnKeyAndFlying()
+	{
+		Scene.Activate();
+		Run(1);
+		Press(KeyCode.Backspace);
+		Assert.False(DebugMode.IsOn());
+		Input.SetKey(KeyCode.Period, true); Input.SetKey(KeyCode.Alpha1, true);
+		Press(KeyCode.Backspace);
+		Assert.True(DebugMode.IsOn());
+		Input.SetKey(KeyCode.R, true); Run(0.1f); Input.SetKey(KeyCode.R, false); Frames(1);
+		Assert.InRange(At.z, 9f, 11f);
+		Press(KeyCode.K);
+		Near(Scene.checkpoint.position);
+
+		string folder = Path.Combine(GameState.SavePath, "Screenshots");
+		Press(KeyCode.F12);
+		string shot = Assert.Single(Directory.GetFiles(folder, "Screenshot_*_x0y2z0.png"));
+		File.Delete(shot);
+		Assert.Equal("SCREENSHOT TAKEN", ((NotificationDisplay)Object.FindObjectsOfType(typeof(NotificationDisplay))[0]).textMesh.text);
+
+		Press(KeyCode.Backspace);
+		Assert.False(DebugMode.IsOn());
+		Assert.Equal(0f, Scene.debugOn.TargetValue);
+	}
+
+	[Fact]
+	public void AClickReachesOnlyWhatTheRayHitsOnTheRightLayer()
+	{
+		var shield = Scene.Solid<BoxCollider>("Shield", new Vector3(0, 1.7f, 5), new Vector3(2, 2, 0.2f)).gameObject;
+		shield.layer = LayerMask.NameToLayer("Ignore Raycast");
+		var hologram = Scene.Value("Hologram", null);
+		var hudButton = Scene.MakeButton("HudButton", new Vector3(0, 0, 5), hologram, Scene.Value("HologramHover", null));
+		hudButton.gameObject.layer = LayerMask.NameToLayer("Hologram");
+		hudButton.onCursor = true;
+		Scene.Activate();
+		Run(1);
+		Interact();
+		Run(0.5f);
+		Assert.Equal(1f, Scene.buttonState.TargetValue);
+
+		shield.layer = 0;
+		Run(0.1f);
+		Assert.Equal(0f, Scene.buttonHover.TargetValue);
+		Interact();
+		Assert.Equal(1f, Scene.buttonState.TargetValue);
+		shield.layer = LayerMask.NameToLayer("Ignore Raycast");
+
+		Hud.IsActive = true;
+		Interact();
+		Assert.Equal(1f, hologram.TargetValue);
+		Assert.Equal(1f, Scene.buttonState.TargetValue);
+	}
+
+	[Fact]
+	public void TriggersCountWhatComesInAndGoesOut()
+	{
+		var zone = Scene.MakeTriggerZone(new Vector3(-3, 1.1f, 10), new Vector3(3, 2, 3), Scene.Value("Count", null));
+		zone.maxObjectCount = 2;
+		var crate = Scene.Solid<BoxCollider>("Crate", new Vector3(-3, 10, 10), Vector3.one).transform;
+		var lockOpen = Scene.Value("LockOpen", null);
+		var power = Scene.Value("Power", null, i => i.initialValue = 1);
+		var door = Scene.Node("Lock", null, new Vector3(-20, 1, 0));
+		Scene.Add<ContactTrigger>(door, c => { c.activatedBy = "Key"; c.interpolators.Add(lockOpen); c.conditionInterpolators.Add(power); });
+		Scene.Add<Subtrigger>(Scene.Solid<BoxCollider>("Keyhole", Vector3.zero, Vector3.one, true, door.transform).gameObject);
+		var keys = new Transform[2];
+		for (int i = 0; i < 2; i++)
+			keys[i] = Scene.Add<ContactTrigger>(Scene.Solid<SphereCollider>("Key" + i, new Vector3(-20, 10 + i * 5, 0), Vector3.zero, true).gameObject, c => c.triggerName = "Key").transform;
+		Scene.Activate();
+		Run(1);
+
+		Scene.player.transform.position = new Vector3(-3, 1, 10);
+		Run(0.5f);
+		Assert.Equal(1f, zone.interpolators[0].TargetValue);
+		crate.position = new Vector3(-3, 1, 11);
+		Run(0.5f);
+		Assert.Equal(2f, zone.interpolators[0].TargetValue);
+		Scene.player.transform.position = new Vector3(0, 1, 0);
+		Run(0.5f);
+		Assert.Equal(1f, zone.interpolators[0].TargetValue);
+
+		keys[0].position = keys[1].position = door.transform.position;
+		Run(0.5f);
+		Assert.Equal(1f, lockOpen.TargetValue);
+		keys[0].position = new Vector3(-20, 10, 0);
+		Run(0.5f);
+		Assert.Equal(1f, lockOpen.TargetValue);
+		power.MoveTo(0);
+		Run(0.5f);
+		Assert.Equal(0f, lockOpen.TargetValue);
+		power.MoveTo(1);
+		Run(0.5f);
+		Assert.Equal(1f, lockOpen.TargetValue);
+		keys[1].position = new Vector3(-20, 15, 0);
+		Run(0.5f);
+		Assert.Equal(0f, lockOpen.TargetValue);
+	}
+
+	[Fact]
+	public void DeathMovesThePlayerToTheRespawnPointAndHomeOverridesItOnce()
+	{
+		var homeSet = Scene.Value("HomeSet", null);
+		var home = Scene.Add<PlayerHome>(Scene.Node("Home", null, new Vector3(-3, 1, 3)), h => h.interpolator = homeSet);
+		Scene.Activate();
+		Run(1);
+		Scene.checkpoint.position = new Vector3(2, 1, 2);
+		Scene.player.transform.position = new Vector3(0, 1, 9);
+		Scene.player.RespawnInstantly();
+		Frames(2);
+		Near(Scene.checkpoint.position);
+
+		homeSet.MoveTo(1);
+		Scene.player.ReturnToHome();
+		Frames(2);
+		Near(home.transform.position);
+		Run(1);
+		Press(KeyCode.K);
+		Near(Scene.checkpoint.position);
+	}
+
+	[Fact]
+	public void OnAFirstStartThePlayerFollowsTheIntroWithInputOff()
+	{
+		Intro.ResetIntro();
+		var path = Scene.Node("IntroPath", null, new Vector3(0, 1, -5));
+		var follow = Scene.Value("IntroFollow", path.transform, i => { i.time = 1; i.linear = true; });
+		Scene.Add<Intro>(path, i => { i.followInterpolator = follow; i.followTransform = path.transform; i.followLookTransform = Scene.button.transform; });
+		Scene.Activate();
+		Run(0.5f);
+		Assert.False(InputManager.InputActive);
+		Assert.Equal(Cursor.CursorMode.Hidden, Cursor.GetCursorMode());
+		Near(path.transform.position);
+		Run(1.5f);
+		Assert.True(InputManager.InputActive);
+		Assert.True(Intro.AlreadyShown);
+		Assert.Equal(Cursor.CursorMode.Fixed, Cursor.GetCursorMode());
+	}
+}
