@@ -542,6 +542,7 @@ namespace UnityEngine
 			ForEach("Update");
 			ResumeCoroutines(false);
 			ForEach("LateUpdate");
+			GUI.Labels.Clear();
 			foreach (var e in Event.FrameEvents())
 			{
 				Event.current = e;

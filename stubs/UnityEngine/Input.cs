@@ -196,7 +196,8 @@ namespace UnityEngine {
 		public static GUISkin skin { get; set; }
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
-		public static void Label(Rect position, string text) { }
+		public static readonly List<(Rect position, string text)> Labels = new List<(Rect, string)>(); // drawn in this frame's repaint
+		public static void Label(Rect position, string text) { if (Event.current != null && Event.current.type == EventType.Repaint) Labels.Add((position, text)); }
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Clicked(position); }
 		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) { return Clicked(position) ? !value : value; }
