@@ -1,0 +1,90 @@
+// The synth beam puzzle: a source's beam goes to a splitter and on to two receiving nodes (A triggers B on), and an
+// obstacle on the "Synth Obstacle" layer that blocks a beam and flashes white while hit: `move SynthObstacle 13.5 1 8.5`
+// puts it on the splitter's beam to B. The scene's SynthPuzzleNetwork copies synthBeam for each node output.
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scene
+{
+	public static SynthNode synthSource, synthSplitter, synthNodeA, synthNodeB;
+	public static SynthConnection synthBeam;
+	public static GameObject synthObstacle;
+	public static Interpolator synthMute;
+
+	static partial void BuildSynth()
+	{
+		SynthNeeds();
+		MakeSynth();
+		foreach (var g in roots) if (g.GetComponent<SynthPuzzleNetwork>() != null) g.GetComponent<SynthPuzzleNetwork>().connectionPrefab = synthBeam;
+	}
+
+	// Until the Audio part is on main: the scene manager, Pd slots, samples and the synth network.
+	static void SynthNeeds()
+	{
+		if (roots.Exists(g => g.GetComponent<SceneManager>() != null)) return;
+		var audio = Node("SynthAudio");
+		Add<SceneManager>(audio, m => m.fadeInterpolator = Value("Fade", audio.transform));
+		Add<GamePdSlotManager>(audio);
+		Add<SampleManager>(audio);
+		Add<SynthPuzzleNetwork>(audio);
+	}
+
+	/// <summary>The nodes, the obstacle, the source's muter (synthMute) and the beam prefab (kept inactive; the network
+	/// switches its copies on). Needs Settings, EffectsManager and the Audio part's objects; the network must come after
+	/// the muter, whose Start has to hear the source's instrument being made.</summary>
+	public static void MakeSynth()
+	{
+		var prefab = new GameObject("SynthBeam");
+		prefab.SetActive(false);
+		synthBeam = Add<SynthConnection>(prefab);
+		Add<SynthConnectionGraphics>(prefab);
+		var beam = Node("Beam", prefab.transform);
+		Add<Renderer>(beam);
+		var caps = new List<Transform>();
+		foreach (var z in new[] { 1f, -1f })
+		{
+			var cap = Node("Cap", beam.transform, new Vector3(0, 0, (1 + z) / 2));
+			cap.transform.localScale = new Vector3(1, 1, z);
+			Add<Renderer>(cap);
+			caps.Add(cap.transform);
+		}
+		Add<FractBeam>(beam, b => b.caps = caps);
+
+		var synth = Node("Synth").transform;
+		synthSource = SynthNodeAt("SynthSource", synth, new Vector3(8, 1, 10));
+		var instrument = Add<SynthInstrument>(synthSource.gameObject);
+		Add<SynthSource>(synthSource.gameObject, s => { s.instrument = instrument; s.beamMaterial = new Material(Shader.Find("SynthBeam")); });
+		synthSplitter = SynthNodeAt("SynthSplitter", synth, new Vector3(12, 1, 10));
+		Add<SynthSplitter>(synthSplitter.gameObject);
+		synthNodeA = SynthNodeAt("SynthNodeA", synth, new Vector3(15, 1, 13));
+		Add<SynthSplitter>(synthNodeA.gameObject);
+		synthNodeB = SynthNodeAt("SynthNodeB", synth, new Vector3(15, 1, 7));
+		Add<SynthTrigger>(synthNodeA.gameObject, t => { t.targetNodes.Add(synthNodeB); t.onStart = t.onActivate = SynthTrigger.ActionType.ActivateTargets; });
+		synthSource.outputs.Add(synthSplitter);
+		synthSplitter.outputs.AddRange(new[] { synthNodeA, synthNodeB });
+		synthMute = Value("SynthMute", synth);
+		Add<SynthMuter>(synthMute.gameObject, m => { m.interpolator = synthMute; m.targetNodes = new List<SynthNode> { synthSource }; });
+
+		synthObstacle = Node("SynthObstacle", null, new Vector3(13.5f, 1, 4));
+		synthObstacle.layer = LayerMask.NameToLayer("Synth Obstacle");
+		Add<SphereCollider>(synthObstacle);
+		Add<FlareOnSynthHit>(synthObstacle);
+	}
+
+	static SynthNode SynthNodeAt(string name, Transform parent, Vector3 position)
+	{
+		return Add<SynthNode>(Node(name, parent, position));
+	}
+
+	static partial void SynthStatus(List<string> parts)
+	{
+		if (synthSource == null || synthSource.GetNetwork() == null) return;
+		var nodes = new[] { synthSource, synthSplitter, synthNodeA, synthNodeB };
+		var beams = nodes.SelectMany(n => n.GetComponentsInChildren<SynthConnection>()).Select(c => c.GetSource().name.Substring(5) + ">" + c.GetDestination().name.Substring(5) + " "
+			+ (!c.GetActive() ? "off" : c.GetHitPoint() == c.GetDestination().transform.position ? "on" : "hit at " + (c.GetHitPoint() - c.transform.position).magnitude.ToString("0.0", CultureInfo.InvariantCulture)));
+		parts.Add("synth out " + string.Join(" ", nodes.Select(n => n.name.Substring(5) + " " + n.GetOutputSignal().amplitude.ToString("0.0", CultureInfo.InvariantCulture)).ToArray())
+			+ ", beams " + string.Join(", ", beams.ToArray()) + string.Format(CultureInfo.InvariantCulture, ", flash {0:0.00}", EffectsManager.Get().WhiteInterpolator.TargetValue));
+	}
+}
