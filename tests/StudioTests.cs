@@ -1,0 +1,164 @@
+// Jobs 11 and 12: the studio's step grid, playback bar and synth panel, and the rules the sequencers rest on.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests;
+using Assert = Xunit.Assert;
+
+public class StudioTests : World
+{
+	readonly List<int> steps = new List<int>(), triggered = new List<int>();
+	readonly string synth;
+
+	public StudioTests()
+	{
+		PdEngine.Reset();
+		Scene.BuildLogic();
+		// Until the Audio part is on main: the scene manager, Pd slots, samples and the synth network.
+		var audio = Scene.Node("Audio");
+		Scene.Add<SceneManager>(audio, m => m.fadeInterpolator = Scene.Value("Fade", audio.transform));
+		Scene.Add<GamePdSlotManager>(audio);
+		Scene.Add<SampleManager>(audio);
+		Scene.Add<SynthPuzzleNetwork>(audio);
+		Scene.MakeStudio();
+		Scene.Activate();
+		Frames(3);
+		synth = Scene.padSequence.GetComponent<SynthNode>().GetInstrument().GetComponent().GetComponentName();
+		int seen = 0;
+		Scene.padSequence.GetSequencer().StepChanged += (s, step) => {
+			steps.Add(step);
+			int n = PdEngine.Sent(synth + "-trigger").Count;
+			if (n > seen) triggered.Add(step);
+			seen = n;
+		};
+	}
+
+	void Bar(int button, string control, float value) { Scene.BarControl(button, control).MoveTo(value); }
+
+	void Loop(int button, int length)
+	{
+		Bar(button, "LoopLengthIsSlidingInterpolator", 1);
+		Bar(button, "LoopLengthInterpolator", length - 1);
+		Bar(button, "LoopLengthIsSlidingInterpolator", 0);
+	}
+
+	void Seek(int button)
+	{
+		Bar(button, "SeekInterpolator", 1);
+		while (Scene.BarControl(button, "SeekInterpolator").TargetValue != 0) Frames(1);
+	}
+
+	[Fact]
+	public void GridButtonsPlayAsStepsAdvanceAndTheBarSeeksLoopsAndSlows()
+	{
+		Scene.PadButton(2, 1).MoveTo(1);
+		Scene.PadButton(5, 0).MoveTo(1);
+		Run(2f);
+		Assert.Equal(Enumerable.Range(0, 16), steps);
+		Assert.Equal(new[] { 2, 5 }, triggered);
+		var note = PdEngine.Messages.First(m => m.Selector == "set-node-signal" && (float)m.Args[1] == 64);
+		Assert.Equal(note.Block, PdEngine.Sent(synth + "-trigger")[0].Block);
+
+		Seek(6);
+		steps.Clear();
+		Run(0.2f);
+		Assert.Equal(6, steps[0]);
+		Assert.Equal(1f, Scene.BarControl(steps.Last(), "PlayInterpolator").TargetValue);
+
+		Loop(1, 3);
+		Run(0.5f);
+		Assert.Equal(new[] { 0f, 1, 1, 1, 0, 0, 0, 0 }, Enumerable.Range(0, 8).Select(i => Scene.BarControl(i, "LoopMiddleIndicator").TargetValue));
+		steps.Clear();
+		Run(1f);
+		Assert.Equal(new[] { 1, 2, 3, 1, 2, 3, 1, 2 }, steps);
+
+		Scene.padSpeed.MoveTo(1);
+		steps.Clear();
+		Run(1f);
+		Assert.Equal(4, steps.Count);
+	}
+
+	[Fact]
+	public void PanelSendsSettingsToTheInstrumentRestoresDefaultsAndIsSavedAndLoaded()
+	{
+		System.Func<float> cutoff = () => (float)PdEngine.Sent(synth + "-set-cutoff").Last().Args[0];
+		Run(0.5f);
+		Assert.Equal(0.2f, (float)PdEngine.Sent(synth + "-set-resonance").Last().Args[0]);
+		Scene.padCutoff.Value = 0.9f;
+		Run(1f);
+		Assert.Equal(0.9f, cutoff());
+		var saved = new Dictionary<string, object>();
+		Scene.padPanel.SaveLoad(new Serializer(false, saved));
+
+		Scene.padRestore.MoveTo(1);
+		Run(1.5f);
+		Assert.Equal(0.5f, cutoff());
+		Assert.Equal(0f, Scene.padRestore.Value);
+
+		Scene.padPanel.SaveLoad(new Serializer(true, saved));
+		Run(0.2f);
+		Assert.Equal(0.9f, Scene.padCutoff.Value);
+		Assert.Equal(0.9f, cutoff());
+	}
+
+	[Fact]
+	public void APatternIsClearedAndRebuiltOnEachStateChange()
+	{
+		Scene.padPattern.SetState(3, 0, 1);
+		Run(2f);
+		Assert.Equal(new[] { 3 }, triggered);
+		Scene.padPattern.SetState(3, 0, 0);
+		Scene.padPattern.SetState(6, 2, 1);
+		Assert.Equal(1f, Scene.PadButton(6, 2).TargetValue);
+		triggered.Clear();
+		Run(2f);
+		Assert.Equal(new[] { 6 }, triggered);
+
+		// Without sustain, steps with no button on silence the note.
+		Scene.padSequence.sustain = false;
+		Scene.padPattern.Clear();
+		triggered.Clear();
+		Run(2f);
+		Assert.Empty(triggered);
+		Assert.Equal(0f, (float)PdEngine.Messages.Last(m => m.Selector == "set-node-signal").Args[3]);
+	}
+
+	[Fact]
+	public void ALoopEndsAtTheLastStepAndAFullLoopShowsNoMarkers()
+	{
+		Scene.padScroll.WarpTo(8);
+		Loop(4, 8);
+		Run(0.5f);
+		Assert.Equal(1f, Scene.BarControl(4, "LoopStartIndicator").TargetValue);
+		Assert.Equal(1f, Scene.BarControl(7, "LoopEndIndicator").TargetValue);
+		steps.Clear();
+		Run(2f);
+		Assert.Equal(new[] { 12, 13, 14, 15, 12, 13, 14, 15 }, steps.Skip(8));
+
+		Seek(0);
+		Assert.All(Enumerable.Range(0, 8), i => Assert.Equal(0f, Scene.BarControl(i, "LoopMiddleIndicator").TargetValue));
+	}
+
+	[Fact]
+	public void ASongsGridIsSavedAndLoadedThroughTheSongsCategory()
+	{
+		Scene.padPattern.SetState(1, 2, 1);
+		Scene.padPattern.SetState(9, 0, 1);
+		var content = new Dictionary<string, object>();
+		Scene.padPattern.SaveLoad(new Serializer(false, content));
+		// Cells from a bigger grid and a partial triple are skipped on loading.
+		((List<int>)content["activeButtons"]).AddRange(new[] { 20, 0, 1, 3 });
+		GameState.WriteSaveState("Songs", "studio-test", new Dictionary<string, object> { { "Content", content } });
+		Scene.padPattern.Clear();
+
+		var song = GameState.LoadSaveState("Songs", "studio-test");
+		File.Delete(Path.Combine(GameState.GetPath("Songs"), "studio-test.fract"));
+		Scene.padPattern.SaveLoad(new Serializer(true, (Dictionary<string, object>)song["Content"]));
+		Assert.Equal(new[] { new Vector2(1, 2), new Vector2(9, 0) }, Scene.padPattern.ActiveButtonIndexes.OrderBy(v => v.x));
+		Run(2f);
+		Assert.Equal(new[] { 1, 9 }, triggered);
+	}
+}
