@@ -217,7 +217,7 @@ public static partial class Scene
 		var g = Node(name, parent, position);
 		return Add<FastTravelNode>(g, n => {
 			n.unlockInterpolator = Value("Unlocked", g.transform, i => i.initialValue = 1);
-			n.activationInterpolator = Value("Activation", g.transform, i => i.time = 1);
+			n.activationInterpolator = Value("Activation", g.transform, i => i.time = 0.5f);
 			n.fadeOutInterpolator = Value("FadeOut", g.transform);
 		});
 	}
