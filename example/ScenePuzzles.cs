@@ -1,9 +1,10 @@
-// The puzzles and the world around them. Power bars (x 100): a synth beam that a mirror ("move Mirror 100 1 10") turns
-// onto a receiver, which solves the beam puzzle and powers a chain of pods; a drum maze. The bass grid (x 100, z -30):
-// clicking its second tile turns it and lets the signal through. Gondolas (z 100): stepping onto both station platforms
-// activates and lights the shortest cable, then the boarding zone rides it; two fast-travel pads. The world (x -100): day
-// and night, weather nodes, lights, an environment spawner and what fills it. Parts that need the player, the HUD and the
-// SceneManager (built by their own parts) are only built when those are there.
+// The puzzles and the world around them, each solved by input (the player part's player faces +z):
+// power bars (x 100): "move Mirror 100 1 10" turns the synth beam onto the receiver, which solves the beam puzzle, whose
+// success beam powers two pods (that beam at each other); drum maze (x 130, z 60): walk in at z 52, then onto the four
+// drums at z 66, and the walls go down; bass grid (x 100, z -30): from (101.5, 1, -34) press Interact on the second tile
+// to turn it and let the signal through; gondolas (z 100): stand on station B (x 40), then A (x 0), then board at z 95;
+// a fast-travel pad at x -8; the world (x -100): day and night, weather nodes, lights and an environment spawner (z 30).
+// What needs the player, the HUD and the SceneManager (built by their own parts) is only built when those are there.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
