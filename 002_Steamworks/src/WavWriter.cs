@@ -85,8 +85,10 @@ class WavWriter
             output.Write(new byte[44], 0, 44);
             Log(string.Format("wrote dummy header\n"));
 
-            while (recording)
+            // The flag is read before each pass, so the pass after Stop still writes what was queued before it.
+            for (bool more = true; more; Thread.Sleep(1))
             {
+                more = recording;
                 while (input.ReadAvailable > 0)
                 {
                     if (input.WriteAvailable == 0)
@@ -117,8 +119,6 @@ class WavWriter
                         length = (uint)(uint.MaxValue - 36);
                     }
                 }
-
-                Thread.Sleep(1);
             }
         }
         catch (Exception ex)
