@@ -101,13 +101,6 @@ public static partial class Scene
 		return new Vector3(x, y, 0) * (depth * Mathf.Tan(30 * Mathf.Deg2Rad) / 360);
 	}
 
-	static Menu MakeMenu(string name)
-	{
-		var menu = Add<Menu>(Node(name));
-		menu.showingInterpolator = Value("Showing", menu.transform);
-		return menu;
-	}
-
 	/// <summary>A collider that the cursor hits on the HUD.</summary>
 	static void Clickable(GameObject g, Vector3 size)
 	{
