@@ -24,6 +24,7 @@ public struct Vector2 {
 	public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 	public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
 	public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2;
+	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
 }
 
 [Serializable]
