@@ -271,12 +271,13 @@ namespace UnityEngine
 				if (c.enabled) yield return c;
 		}
 
-		// The project's layer matrix is not in the repository: "Ignore All" meets nothing, and
-		// trigger events with a "Contact Trigger" collider need both on that layer.
+		// The project's layer matrix is not in the repository: "Ignore All" and "Hologram" (what the cursor clicks
+		// on the HUD, riding on the player's camera) meet nothing, and trigger events with a "Contact Trigger"
+		// collider need both on that layer.
 		static bool Interact(Collider x, Collider y, bool trigger)
 		{
-			int lx = x.gameObject.layer, ly = y.gameObject.layer, none = LayerMask.NameToLayer("Ignore All"), ct = LayerMask.NameToLayer("Contact Trigger");
-			if (lx == none || ly == none || trigger && (lx == ct) != (ly == ct)) return false;
+			int lx = x.gameObject.layer, ly = y.gameObject.layer, none = LayerMask.NameToLayer("Ignore All"), ct = LayerMask.NameToLayer("Contact Trigger"), holo = LayerMask.NameToLayer("Hologram");
+			if (lx == none || ly == none || lx == holo || ly == holo || trigger && (lx == ct) != (ly == ct)) return false;
 			return !ignored.Exists(p => Same(p, x, y));
 		}
 
