@@ -75,6 +75,7 @@ public static partial class Scene
 		var cam = Node("Camera", p.transform, new Vector3(0, 0.7f, 0));
 		cam.tag = "MainCamera";
 		Add<Camera>(cam);
+		if (hud != null) { hud.transform.parent = cam.transform; hud.transform.localPosition = Vector3.zero; }
 		var aim = Node("CursorDirection", p.transform, new Vector3(0, 0.7f, 0));
 		var inAir = Value("InAir", p.transform);
 		var grounded = Value("Grounded", p.transform);

@@ -1,8 +1,8 @@
 // Recording what plays (Recorder with its record and tempo buttons), the recordings menu that logs in to YouTube and
 // starts an upload, the upload's progress menu, and Steam's achievements (SteamManager). The cursor starts at the
 // screen's centre; the buttons sit that many pixels from it: record (-300, -200), tempo (-100, -200), and in the
-// recordings menu (the Menu button opens it) the list's first row (0, 285), login (-200, -100), upload (0, -100),
-// unlisted (200, -100); the error menu's OK (0, -250).
+// recordings menu (Recordings in the main menu opens it) the list's first row (0, 285), login (-200, -100), upload
+// (0, -100), unlisted (200, -100); the error menu's OK (0, -78).
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -40,6 +40,7 @@ public static partial class Scene
 		Button(tempo, Px(-100, -200, 2) + 2 * Vector3.forward, new Vector3(0.3f, 0.3f, 0.1f));
 
 		recordingsMenu = MakeMenu("RecordingsMenu");
+		if (recordingsButton != null) recordingsButton.submenu = recordingsMenu;
 		var m = recordingsMenu.transform;
 		// Typed text goes to both fields: the file's name and the video's title.
 		var field = Add<MenuTextField>(Node("Filename", m), f => { f.thisMenu = recordingsMenu; f.textMesh = f.gameObject.AddComponent<TextMesh>(); });

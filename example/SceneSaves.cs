@@ -45,7 +45,13 @@ public static partial class Scene
 		return Add<PlayerHome>(g, h => h.interpolator = zone);
 	}
 
-	static Menu MakeMenu(string name) { return Add<Menu>(Node(name), m => m.showingInterpolator = Value("Showing", m.transform)); }
+	// A menu takes clicks only while it is open: a Hologram turns its colliders off while it is not.
+	static Menu MakeMenu(string name)
+	{
+		var m = Add<Menu>(Node(name), x => x.showingInterpolator = Value("Showing", x.transform));
+		Add<Hologram>(m.gameObject, h => h.showingInterpolators.Add(m.showingInterpolator));
+		return m;
+	}
 
 	static MenuWidgetSpawner Widget(string name, Transform parent, MenuWidget prefab)
 	{
