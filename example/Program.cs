@@ -1,9 +1,10 @@
 // The start: does the engine's part and no more. It builds the scene in code from the game's classes, registers it
 // under the scene names the game loads, and runs the frame loop on input read from standard input, one line each:
-//   wait <seconds> | frames <n> | key <name> [down|up] | button <name> [down|up] | axis <name> <value>
+//   wait <seconds> | frames <n> | sleep <seconds> | key <name> [down|up] | button <name> [down|up] | axis <name> <value>
 //   mouse <x> <y> | click | type <text> | move <object> <x> <y> <z> | tree | quit        (a key or button without down/up is pressed and released)
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -12,6 +13,8 @@ static class Program
 	static int Main(string[] args)
 	{
 		Engine.FrameStep = 1f / 60f;
+		// The system's file browser (`open`) is a stand-in in the program's bin folder.
+		Environment.SetEnvironmentVariable("PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
 		Engine.RegisterScene("Studio", Scene.Build);
 		Engine.RegisterScene("world2", Scene.Build);
 		Engine.LoadScene("Studio");
@@ -42,6 +45,7 @@ static class Program
 		{
 			case "wait": Run((int)Math.Ceiling(F(w[1]) / Engine.FrameStep)); break;
 			case "frames": Run(int.Parse(w[1])); break;
+			case "sleep": System.Threading.Thread.Sleep((int)(F(w[1]) * 1000)); break;
 			case "key":
 				if (press) { Input.SetKey(name, true); Run(1); Input.SetKey(name, false); Run(1); }
 				else Input.SetKey(name, down);

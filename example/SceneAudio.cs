@@ -1,7 +1,7 @@
 // The scene's sound: the scene manager and its fade, the Pd slots (whose LateUpdate runs the audio clock), the sample
 // pools and the synth network they name, the listener, a chime played by what steps into its zone, and a door (a menu
-// button to world2, pressed by stepping into it) that fades the scene out. `move Listener x y z` walks the listener,
-// which has a body for the zones to feel: the chime's zone is at (-10, 1, 6), the door at (-10, 1, 12).
+// button to world2, pressed by stepping into it) that fades the scene out: the chime's zone is at (-3.5, 1, 8), the door
+// at (3.5, 1, 8), beside the player's way.
 // Messages reaching the Pd engine stand-in are printed ("pd: ..."); a patch made in a slot is one "pd: new" line.
 using System;
 using System.Collections.Generic;
@@ -23,9 +23,8 @@ public static partial class Scene
 	{
 		PdEngine.Log = pdLog;
 		AudioScene();
-		Add<SphereCollider>(listener.gameObject, c => { c.isTrigger = true; c.radius = 0.5f; });
-		chime = MakeSound("Chime", new Vector3(-10, 1, 6), "samples/chime.wav", 0.5f);
-		MakeDoor("WorldDoor", new Vector3(-10, 1, 12), SceneManager.Scene.SynthWorld);
+		chime = MakeSound("Chime", new Vector3(-3.5f, 1, 8), "samples/chime.wav", 0.5f);
+		MakeDoor("WorldDoor", new Vector3(3.5f, 1, 8), SceneManager.Scene.SynthWorld);
 	}
 
 	/// <summary>What each scene holds for its sound; the slot manager wakes before the network makes its patch.</summary>

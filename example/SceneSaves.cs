@@ -12,13 +12,12 @@ public static partial class Scene
 	public static PlayerHome[] homes;
 	public static Intro intro;
 
-	static partial void BuildSavesInterim();
-	static partial void BuildSaves() { BuildSavesInterim(); MakeSaves(); }
+	static partial void BuildSaves() { MakeSaves(); }
 
 	public static void MakeSaves()
 	{
 		var saves = Node("Saves").transform;
-		homes = new[] { MakeHome("HomeA", saves, new Vector3(0, 0, 10)), MakeHome("HomeB", saves, new Vector3(20, 0, 10)) };
+		homes = new[] { MakeHome("HomeA", saves, new Vector3(-3.5f, 0, 2)), MakeHome("HomeB", saves, new Vector3(3.5f, 0, 2)) };
 		world = Add<SaveGroup>(Node("World", saves), g =>
 		{
 			foreach (var i in switches.Concat(new[] { door, lamp, dial, dialInRange, lever, leverSteps, leverMoving, goalDone, goalHighlight }))

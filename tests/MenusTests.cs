@@ -21,10 +21,10 @@ public class MenusTests : World, IDisposable
 	}
 
 	// MenuManager's stack is static and only its Awake empties it: left full, it holds still the player of a scene without one.
-	void IDisposable.Dispose()
+	public override void Dispose()
 	{
 		typeof(MenuManager).GetField("menuStack", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Dispose();
+		base.Dispose();
 	}
 
 	static void Press(string button) { Input.SetButton(button, true); Frames(1); Input.SetButton(button, false); Frames(1); }

@@ -117,7 +117,10 @@ public class PlayerTests : World
 	{
 		var zone = Scene.MakeTriggerZone(new Vector3(-3, 1.1f, 10), new Vector3(3, 2, 3), Scene.Value("Count", null));
 		zone.maxObjectCount = 2;
-		var crate = Scene.Solid<BoxCollider>("Crate", new Vector3(-3, 10, 10), Vector3.one).transform;
+		// What is not a body (a Rigidbody or a CharacterController) raises no trigger events: the crate falls, the keys are carried.
+		var crate = Scene.Solid<BoxCollider>("Crate", new Vector3(-3, 10, 30), Vector3.one).transform;
+		Scene.Add<Rigidbody>(crate.gameObject);
+		var carrier = Scene.Add<CharacterController>(Scene.Node("Carrier", null, new Vector3(-40, 0, 0))).transform;
 		var lockOpen = Scene.Value("LockOpen", null);
 		var power = Scene.Value("Power", null, i => i.initialValue = 1);
 		var door = Scene.Node("Lock", null, new Vector3(-20, 1, 0));
@@ -125,7 +128,7 @@ public class PlayerTests : World
 		Scene.Add<Subtrigger>(Scene.Solid<BoxCollider>("Keyhole", Vector3.zero, Vector3.one, true, door.transform).gameObject);
 		var keys = new Transform[2];
 		for (int i = 0; i < 2; i++)
-			keys[i] = Scene.Add<ContactTrigger>(Scene.Solid<SphereCollider>("Key" + i, new Vector3(-20, 10 + i * 5, 0), Vector3.zero, true).gameObject, c => c.triggerName = "Key").transform;
+			keys[i] = Scene.Add<ContactTrigger>(Scene.Solid<SphereCollider>("Key" + i, new Vector3(-20, 10 + i * 5, 0), Vector3.zero, true, carrier).gameObject, c => c.triggerName = "Key").transform;
 		Scene.Activate();
 		Run(1);
 

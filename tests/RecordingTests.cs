@@ -27,15 +27,18 @@ public class RecordingTests : World, IDisposable
 		Static(typeof(GameState), "progressSaveStatePath", dir);
 		Static(typeof(YoutubeUploadController), "uploaderPath", null);
 		typeof(YoutubeUploadController).GetProperty("UserName").SetValue(null, null);
-		foreach (var f in new[] { "initialized", "statsInitialized", "shutdown", "usingSteam" }) Static(typeof(SteamManager), f, false);
+		SteamOff();
 		Static(typeof(DebugMode), "on", false);
 		Queued.Clear();
 		PdEngine.Reset();
 	}
 
-	public new void Dispose()
+	static void SteamOff() { foreach (var f in new[] { "initialized", "statsInitialized", "shutdown", "usingSteam" }) Static(typeof(SteamManager), f, false); }
+
+	public override void Dispose()
 	{
 		base.Dispose();
+		SteamOff();
 		try { Directory.Delete(dir, true); } catch (IOException) { }
 	}
 

@@ -18,7 +18,7 @@ public class SavesTests : World, IDisposable
 
 	public SavesTests() { ResetSaves(); }
 
-	public new void Dispose()
+	public override void Dispose()
 	{
 		ResetSaves();
 		InputManager.InputActive = true;

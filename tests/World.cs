@@ -15,7 +15,7 @@ public abstract class World : IDisposable
 		Engine.FrameStep = 1f / 60f;
 	}
 
-	public void Dispose() { Engine.Reset(); }
+	public virtual void Dispose() { Engine.Reset(); }
 
 	protected static void Run(float seconds)
 	{

@@ -588,10 +588,15 @@ namespace UnityEngine
 
 		static bool Live(MonoBehaviour b) { return !b.destroyed && b.awakened && b.enabled && b.gameObject.activeInHierarchy; }
 
+		// Components added by a Start get theirs in the same pass.
 		static void RunStarts()
 		{
-			foreach (var b in behaviours.ToArray())
-				if (!b.started && Live(b)) { b.started = true; Call(b, "Start"); }
+			for (bool more = true; more; )
+			{
+				more = false;
+				foreach (var b in behaviours.ToArray())
+					if (!b.started && Live(b)) { b.started = true; more = true; Call(b, "Start"); }
+			}
 		}
 
 		static void ForEach(string message)

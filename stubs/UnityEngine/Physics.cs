@@ -244,7 +244,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider x = all[i], y = all[j];
-					if ((x.isTrigger || y.isTrigger) && x.gameObject != y.gameObject && Interact(x, y, true) && Overlap(shapes[i], shapes[j]))
+					if ((x.isTrigger || y.isTrigger) && x.gameObject != y.gameObject && (Moves(x) || Moves(y)) && Interact(x, y, true) && Overlap(shapes[i], shapes[j]))
 						now.Add(new[] { x, y });
 				}
 			foreach (var p in touching)
@@ -252,6 +252,14 @@ namespace UnityEngine
 			foreach (var p in now)
 				if (!touching.Exists(q => Same(q, p[0], p[1]))) Send("OnTriggerEnter", p);
 			touching = now;
+		}
+
+		// As in Unity, two colliders of which neither moves as a body (a Rigidbody or a CharacterController, on it or above it) raise no trigger events.
+		static bool Moves(Collider c)
+		{
+			for (var t = c.transform; t != null; t = t.parent)
+				if (t.GetComponent<Rigidbody>() != null || t.GetComponent<CharacterController>() != null) return true;
+			return false;
 		}
 
 		static void Send(string message, Collider[] p)
