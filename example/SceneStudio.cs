@@ -20,21 +20,9 @@ public static partial class Scene
 
 	static partial void BuildStudio()
 	{
-		StudioNeeds();
 		MakeStudio();
 		int[,] on = { { 0, 0 }, { 4, 1 }, { 8, 2 }, { 10, 0 }, { 12, 1 } };
 		for (int i = 0; i < on.GetLength(0); i++) padPattern.SetState(on[i, 0], on[i, 1], 1);
-	}
-
-	// Until the Audio part is on main: the scene manager, Pd slots, samples and synth network the studio needs.
-	static void StudioNeeds()
-	{
-		if (roots.Exists(g => g.GetComponent<SceneManager>() != null)) return;
-		var audio = Node("StudioAudio");
-		Add<SceneManager>(audio, m => m.fadeInterpolator = Value("Fade", audio.transform));
-		Add<GamePdSlotManager>(audio);
-		Add<SampleManager>(audio);
-		Add<SynthPuzzleNetwork>(audio);
 	}
 
 	/// <summary>The studio's objects; it needs the Audio part's objects and Settings.</summary>

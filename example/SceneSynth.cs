@@ -15,20 +15,8 @@ public static partial class Scene
 
 	static partial void BuildSynth()
 	{
-		SynthNeeds();
 		MakeSynth();
-		foreach (var g in roots) if (g.GetComponent<SynthPuzzleNetwork>() != null) g.GetComponent<SynthPuzzleNetwork>().connectionPrefab = synthBeam;
-	}
-
-	// Until the Audio part is on main: the scene manager, Pd slots, samples and the synth network.
-	static void SynthNeeds()
-	{
-		if (roots.Exists(g => g.GetComponent<SceneManager>() != null)) return;
-		var audio = Node("SynthAudio");
-		Add<SceneManager>(audio, m => m.fadeInterpolator = Value("Fade", audio.transform));
-		Add<GamePdSlotManager>(audio);
-		Add<SampleManager>(audio);
-		Add<SynthPuzzleNetwork>(audio);
+		network.connectionPrefab = synthBeam;
 	}
 
 	/// <summary>The nodes, the obstacle, the source's muter (synthMute) and the beam prefab (kept inactive; the network

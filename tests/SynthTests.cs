@@ -18,7 +18,7 @@ public class SynthTests : World
 
 	static SynthNode[] Nodes { get { return new[] { Scene.synthSource, Scene.synthSplitter, Scene.synthNodeA, Scene.synthNodeB }; } }
 
-	// The Audio part's objects (built here until that part is on main), the synth part, and the network last, after the muter.
+	// The Audio part's objects, the synth part and its network.
 	static SynthPuzzleNetwork Build(System.Action before = null)
 	{
 		Scene.BuildLogic();

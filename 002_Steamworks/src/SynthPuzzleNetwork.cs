@@ -28,9 +28,16 @@ public class SynthPuzzleNetwork : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Every SynthNode in the scene is numbered, hears OnNetworkStart, gets a connection per output, then hears OnNetworkConnected.
+	/// Once every object has started (so that what listens for InstrumentSourceCreated is subscribed), every SynthNode in
+	/// the scene is numbered, hears OnNetworkStart, gets a connection per output, then hears OnNetworkConnected.
 	/// </summary>
-	void Start() {
+	void Update() {
+		if (nodes == null) {
+			Connect();
+		}
+	}
+
+	void Connect() {
 		nodes = new List<SynthNode>((SynthNode[])FindObjectsOfType(typeof(SynthNode)));
 		foreach (SynthNode n in nodes) {
 			n.network = this;
