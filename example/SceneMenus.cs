@@ -170,7 +170,7 @@ public static partial class Scene
 		Vector2 c = Cursor.SmoothedCursorPosition;
 		RaycastHit hit;
 		if (Hud.IsActive && Physics.Raycast(hud.hudCamera.ScreenPointToRay(c), out hit, 600, 1 << LayerMask.NameToLayer("Hologram")))
-			over = hit.collider.GetComponent<TextMesh>().text;
+			over = hit.collider.GetComponent<TextMesh>() != null ? hit.collider.GetComponent<TextMesh>().text : hit.collider.name;
 		parts.Add(string.Format(CultureInfo.InvariantCulture, "HUD {0}, menu {1}, cursor {2:0},{3:0} on {4}, VSync {5}, sensitivity {6:0.00}, screen {7}x{8}{9}, note '{10}'",
 			Hud.IsActive ? "on" : "off", open == "" ? "-" : open, c.x, c.y, over, QualitySettings.vSyncCount, Settings.Get("MouseSensitivity").Value,
 			Screen.width, Screen.height, Screen.fullScreen ? " full" : "", notifications.textMesh.text));

@@ -29,7 +29,8 @@ public static partial class Scene
 		MakeMissing();
 		Add<SteamManager>(Node("SteamManager"));
 
-		var studio = Node("Recorder").transform;
+		// Its buttons are laid out around the eye of the camera (MakeMissing woke the scene built so far).
+		var studio = Node("Recorder", null, Camera.main != null ? Camera.main.transform.position : Vector3.zero).transform;
 		recordButton = Value("RecordButton", studio);
 		recordingPrimed = Value("RecordingPrimed", studio);
 		recording = Value("Recording", studio);
