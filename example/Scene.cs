@@ -33,6 +33,18 @@ public static partial class Scene
 		return Add(Node(name, parent), set);
 	}
 
+	/// <summary>The component of that type that some part has built, or null.</summary>
+	public static T Built<T>() where T : Component
+	{
+		return roots.Select(g => Inactive<T>(g.transform)).FirstOrDefault(c => c != null)
+			?? (T)UnityEngine.Object.FindObjectsOfType(typeof(T)).FirstOrDefault();
+	}
+
+	static T Inactive<T>(Transform t) where T : Component
+	{
+		return t.GetComponent<T>() ?? t.Cast<Transform>().Select(Inactive<T>).FirstOrDefault(c => c != null);
+	}
+
 	/// <summary>Wakes every root made since the last call, as a scene's objects wake once it is loaded.</summary>
 	public static void Activate()
 	{

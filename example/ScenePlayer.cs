@@ -42,26 +42,17 @@ public static partial class Scene
 		var settings = roots.Find(g => g.GetComponent<Settings>() != null).transform;
 		foreach (var name in new[] { "Autorun", "MouseInvertY" })
 			if (settings.Find(name) == null) Value(name, settings);
-		if (!AnyBuilt<SceneManager>()) Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform));
-		if (!AnyBuilt<Hud>())
+		if (Built<SceneManager>() == null) Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform));
+		if (Built<Hud>() == null)
 		{
 			var hud = Node("Hud");
 			Add<Hud>(hud, h => { h.hudCamera = Add<Camera>(Node("HudCamera", hud.transform)); h.hudActiveInterpolator = Value("HudActive", hud.transform); });
 		}
-		if (!AnyBuilt<NotificationDisplay>())
+		if (Built<NotificationDisplay>() == null)
 		{
 			var n = Node("Notification");
 			Add<NotificationDisplay>(n, d => d.textMesh = Add<TextMesh>(n));
 		}
-	}
-
-	static bool AnyBuilt<T>() where T : Component { return roots.Exists(g => AnyBuilt<T>(g.transform)); }
-
-	static bool AnyBuilt<T>(Transform t) where T : Component
-	{
-		if (t.GetComponent<T>() != null) return true;
-		foreach (Transform c in t) if (AnyBuilt<T>(c)) return true;
-		return false;
 	}
 
 	/// <summary>The player: a character controller walked by input, its camera (the main one), the cursor that

@@ -38,18 +38,6 @@ public static partial class Scene
 		return Node(name, prefabs.transform);
 	}
 
-	/// <summary>The component of that type that some part has built, or null.</summary>
-	public static T Built<T>() where T : Component
-	{
-		return roots.Select(g => Inactive<T>(g.transform)).FirstOrDefault(c => c != null)
-			?? (T)Object.FindObjectsOfType(typeof(T)).FirstOrDefault();
-	}
-
-	static T Inactive<T>(Transform t) where T : Component
-	{
-		return t.GetComponent<T>() ?? t.Cast<Transform>().Select(Inactive<T>).FirstOrDefault(c => c != null);
-	}
-
 	static bool WorldReady() { return Built<Player>() != null && Built<SceneManager>() != null && Built<Hud>() != null; }
 
 	/// <summary>A trigger two high and width wide; the callers keep it clear of the ground, so only what comes in counts.</summary>

@@ -64,36 +64,34 @@ public static partial class Scene
 		uploadProgress = Add<MenuYoutubeUploadProgress>(uploadMenu.gameObject, u => { u.thisMenu = uploadMenu; u.encodeProgressInterpolator = Value("Encoding", uploadMenu.transform);
 			u.uploadProgressInterpolator = Value("Uploading", uploadMenu.transform); u.recordingList = list; u.title = title; u.unlistedCheckbox = unlisted; });
 		Add<MenuButtonStartYoutubeUpload>(m.gameObject, b => { b.thisMenu = recordingsMenu; b.uploadProgressMenu = uploadProgress; b.widget = uploadButton; });
-		if (Lacks<MenuManager>()) Add<MenuManager>(Node("MenuManager"), x => x.defaultMenu = recordingsMenu);
+		if (Built<MenuManager>() == null) Add<MenuManager>(Node("MenuManager"), x => x.defaultMenu = recordingsMenu);
 	}
-
-	static bool Lacks<T>() { return Object.FindObjectsOfType(typeof(T)).Length == 0; }
 
 	// What the Audio, Menus and Player parts own, built only while the scene lacks it: the scene flow, the audio clock,
 	// the camera and a free cursor on an always open HUD, the error menu and the notifications.
 	static void MakeMissing()
 	{
 		Activate();
-		if (Lacks<SceneManager>()) Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform));
-		if (Lacks<GamePdSlotManager>()) Add<GamePdSlotManager>(Node("GamePdSlotManager"));
+		if (Built<SceneManager>() == null) Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform));
+		if (Built<GamePdSlotManager>() == null) Add<GamePdSlotManager>(Node("GamePdSlotManager"));
 		var cam = Camera.main ?? Add<Camera>(Node("Main Camera"), c => c.tag = "MainCamera");
-		if (Lacks<Cursor>())
+		if (Built<Cursor>() == null)
 			Add<Cursor>(Node("Cursor"), c => {
 				c.cursorDirection = Node("CursorDirection", c.transform).transform;
 				c.jumpInterpolator = Value("Jump", c.transform);
 				var look = new Cursor.AnimatedCursor { foreground = new List<Texture2D> { new Texture2D(32, 32) }, background = new List<Texture2D> { new Texture2D(32, 32) } };
 				c.exploreTextures = c.cursorTextures = c.hoverTextures = c.dragHorizontalTextures = c.dragVerticalTextures = look;
 			});
-		if (Lacks<Hud>())
+		if (Built<Hud>() == null)
 			Add<Hud>(Node("Hud"), h => { h.mainCamera = cam; h.hudCamera = Add<Camera>(Node("HudCamera", cam.transform), c => c.nearClipPlane = 0.01f); h.hudActiveInterpolator = Value("HudActive", h.transform, i => i.initialValue = 1); });
-		if (Lacks<ErrorMenu>())
+		if (Built<ErrorMenu>() == null)
 		{
 			var menu = MakeMenu("ErrorMenu");
 			var ok = Widget("OK", menu.transform, 0, -250);
 			Add<MenuButtonReturn>(menu.gameObject, r => { r.widget = ok; r.menuToClose = menu; });
 			Add<ErrorMenu>(menu.gameObject, e => { e.thisMenu = menu; e.okButton = ok; e.textMesh = errorText = menu.gameObject.AddComponent<TextMesh>(); e.openSaveFolderShowingInterpolator = Value("SaveFolderShowing", menu.transform); });
 		}
-		if (Lacks<NotificationDisplay>())
+		if (Built<NotificationDisplay>() == null)
 			Add<NotificationDisplay>(Node("Notification"), n => n.textMesh = notification = n.gameObject.AddComponent<TextMesh>());
 	}
 
