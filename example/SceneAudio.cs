@@ -30,13 +30,14 @@ public static partial class Scene
 	/// <summary>What each scene holds for its sound; the slot manager wakes before the network makes its patch.</summary>
 	public static void AudioScene()
 	{
-		var m = Node("SceneManager");
-		sceneManager = Add<SceneManager>(m, s => s.fadeInterpolator = Value("Fade", m.transform));
+		sceneManager = MakeSceneManager();
 		Add<GamePdSlotManager>(Node("GamePd"));
 		network = Add<SynthPuzzleNetwork>(Node("SynthPuzzleNetwork"));
 		sampleManager = Add<SampleManager>(Node("SampleManager"));
 		listener = Add<GamePdAudioListener>(Node("Listener", null, new Vector3(-10, 1, 0)));
 	}
+
+	static SceneManager MakeSceneManager() { return Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform)); }
 
 	/// <summary>A sampled sound on a WAV file of that length, written under StreamingAssets/Pd; its zone plays it.</summary>
 	public static SampledSound MakeSound(string name, Vector3 at, string file, float seconds)

@@ -42,8 +42,7 @@ public static partial class Scene
 		Add<Renderer>(display);
 		Add<HudDisplay>(display);
 		Add<FadeWithHud>(display);
-		var note = Node("Notification", cam.transform, new Vector3(0, -0.09f, 0.2f));
-		notifications = Add<NotificationDisplay>(note, n => n.textMesh = Add<TextMesh>(note));
+		notifications = MakeNotification(cam.transform, new Vector3(0, -0.09f, 0.2f));
 		Add<NotificationToast>(Node("Toast"), t => t.toast = new Texture2D(256, 64));
 
 		mainMenu = HoloMenu("MainMenu");
@@ -96,6 +95,12 @@ public static partial class Scene
 		var showFolder = Value("ShowFolder", errorMenu.transform);
 		Add<InterpolatorSetMenuWidgetClickable>(folder.gameObject, c => { c.widgets.Add(folder); c.interpolators.Add(showFolder); });
 		Add<ErrorMenu>(errorMenu.gameObject, e => { e.thisMenu = errorMenu; e.okButton = ok; e.textMesh = Label(errorMenu, 2); e.openSaveFolderShowingInterpolator = showFolder; });
+	}
+
+	static NotificationDisplay MakeNotification(Transform parent = null, Vector3 at = default(Vector3))
+	{
+		var g = Node("Notification", parent, at);
+		return Add<NotificationDisplay>(g, n => n.textMesh = Add<TextMesh>(g));
 	}
 
 	/// <summary>A menu widget: a label, its value and clickable interpolators, a collider and a Hologram; kind 0 is a

@@ -42,17 +42,13 @@ public static partial class Scene
 		var settings = roots.Find(g => g.GetComponent<Settings>() != null).transform;
 		foreach (var name in new[] { "Autorun", "MouseInvertY" })
 			if (settings.Find(name) == null) Value(name, settings);
-		if (Built<SceneManager>() == null) Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform));
+		if (Built<SceneManager>() == null) MakeSceneManager();
 		if (Built<Hud>() == null)
 		{
 			var hud = Node("Hud");
 			Add<Hud>(hud, h => { h.hudCamera = Add<Camera>(Node("HudCamera", hud.transform)); h.hudActiveInterpolator = Value("HudActive", hud.transform); });
 		}
-		if (Built<NotificationDisplay>() == null)
-		{
-			var n = Node("Notification");
-			Add<NotificationDisplay>(n, d => d.textMesh = Add<TextMesh>(n));
-		}
+		if (Built<NotificationDisplay>() == null) MakeNotification();
 	}
 
 	/// <summary>The player: a character controller walked by input, its camera (the main one), the cursor that
@@ -70,12 +66,7 @@ public static partial class Scene
 		var aim = Node("CursorDirection", p.transform, new Vector3(0, 0.7f, 0));
 		var inAir = Value("InAir", p.transform);
 		var grounded = Value("Grounded", p.transform);
-		var look = new Cursor.AnimatedCursor { foreground = new List<Texture2D> { new Texture2D(32, 32) }, background = new List<Texture2D> { new Texture2D(32, 32) } };
-		Add<Cursor>(p, c => {
-			c.cursorDirection = aim.transform;
-			c.jumpInterpolator = inAir;
-			c.exploreTextures = c.cursorTextures = c.hoverTextures = c.dragHorizontalTextures = c.dragVerticalTextures = look;
-		});
+		MakeCursor(p, aim.transform, inAir);
 		Add<ContactTrigger>(Solid<CapsuleCollider>("PlayerTrigger", Vector3.zero, Vector3.zero, true, p.transform).gameObject, t => t.triggerName = "Player");
 		Add<ContactTrigger>(Solid<CapsuleCollider>("PlayerGroundedTrigger", Vector3.zero, Vector3.zero, true, p.transform).gameObject, t => { t.triggerName = "PlayerGrounded"; t.conditionInterpolators.Add(grounded); });
 		var death = Value("Death", p.transform, i => i.time = 0.5f);
@@ -84,6 +75,17 @@ public static partial class Scene
 			x.jumpInterpolators = new List<Interpolator> { inAir };
 			x.groundedInterpolators = new List<Interpolator> { grounded };
 			x.characterController = body;
+		});
+	}
+
+	// The Cursor aiming along direction; each of its looks is one blank texture.
+	static Cursor MakeCursor(GameObject g, Transform direction, Interpolator jump)
+	{
+		var look = new Cursor.AnimatedCursor { foreground = new List<Texture2D> { new Texture2D(32, 32) }, background = new List<Texture2D> { new Texture2D(32, 32) } };
+		return Add<Cursor>(g, c => {
+			c.cursorDirection = direction;
+			c.jumpInterpolator = jump;
+			c.exploreTextures = c.cursorTextures = c.hoverTextures = c.dragHorizontalTextures = c.dragVerticalTextures = look;
 		});
 	}
 

@@ -72,16 +72,14 @@ public static partial class Scene
 	static void MakeMissing()
 	{
 		Activate();
-		if (Built<SceneManager>() == null) Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform));
+		if (Built<SceneManager>() == null) MakeSceneManager();
 		if (Built<GamePdSlotManager>() == null) Add<GamePdSlotManager>(Node("GamePdSlotManager"));
 		var cam = Camera.main ?? Add<Camera>(Node("Main Camera"), c => c.tag = "MainCamera");
 		if (Built<Cursor>() == null)
-			Add<Cursor>(Node("Cursor"), c => {
-				c.cursorDirection = Node("CursorDirection", c.transform).transform;
-				c.jumpInterpolator = Value("Jump", c.transform);
-				var look = new Cursor.AnimatedCursor { foreground = new List<Texture2D> { new Texture2D(32, 32) }, background = new List<Texture2D> { new Texture2D(32, 32) } };
-				c.exploreTextures = c.cursorTextures = c.hoverTextures = c.dragHorizontalTextures = c.dragVerticalTextures = look;
-			});
+		{
+			var c = Node("Cursor");
+			MakeCursor(c, Node("CursorDirection", c.transform).transform, Value("Jump", c.transform));
+		}
 		if (Built<Hud>() == null)
 			Add<Hud>(Node("Hud"), h => { h.mainCamera = cam; h.hudCamera = Add<Camera>(Node("HudCamera", cam.transform), c => c.nearClipPlane = 0.01f); h.hudActiveInterpolator = Value("HudActive", h.transform, i => i.initialValue = 1); });
 		if (Built<ErrorMenu>() == null)
@@ -91,8 +89,7 @@ public static partial class Scene
 			Add<MenuButtonReturn>(menu.gameObject, r => { r.widget = ok; r.menuToClose = menu; });
 			Add<ErrorMenu>(menu.gameObject, e => { e.thisMenu = menu; e.okButton = ok; e.textMesh = errorText = menu.gameObject.AddComponent<TextMesh>(); e.openSaveFolderShowingInterpolator = Value("SaveFolderShowing", menu.transform); });
 		}
-		if (Built<NotificationDisplay>() == null)
-			Add<NotificationDisplay>(Node("Notification"), n => n.textMesh = notification = n.gameObject.AddComponent<TextMesh>());
+		if (Built<NotificationDisplay>() == null) notification = MakeNotification().textMesh;
 	}
 
 	/// <summary>The offset of that many pixels on the screen, at that distance before the camera (menus sit at 0.2).</summary>
