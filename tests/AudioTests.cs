@@ -17,7 +17,7 @@ public class AudioTests : World
 		Scene.BuildLogic();
 		Scene.AudioScene();
 		var chime = Scene.MakeSound("Chime", new Vector3(0, 1, 5), "samples/chime.wav", 0.5f);
-		// Until the Menus and Player parts are on main: the HUD that closing a scene switches off, and the player the chime's proximity check asks for.
+		// The least of the Menus and Player parts: the HUD that closing a scene switches off, and the player the chime's proximity check asks for.
 		var hud = Scene.Node("Hud");
 		Scene.Add<Hud>(hud, h => h.hudActiveInterpolator = Scene.Value("HudActive", hud.transform));
 		var p = Scene.Node("Player");

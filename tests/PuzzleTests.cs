@@ -10,7 +10,7 @@ using Assert = Xunit.Assert;
 
 public class PuzzleTests : World
 {
-	// Until the Player, Audio and Menus parts are on main: the least of the player, SceneManager and HUD the puzzles use.
+	// The least of the player, SceneManager and HUD the puzzles use.
 	static Transform MinimalPlayer(Vector3 at)
 	{
 		Scene.BuildLogic();

@@ -17,12 +17,7 @@ public class StudioTests : World
 	{
 		PdEngine.Reset();
 		Scene.BuildLogic();
-		// Until the Audio part is on main: the scene manager, Pd slots, samples and the synth network.
-		var audio = Scene.Node("Audio");
-		Scene.Add<SceneManager>(audio, m => m.fadeInterpolator = Scene.Value("Fade", audio.transform));
-		Scene.Add<GamePdSlotManager>(audio);
-		Scene.Add<SampleManager>(audio);
-		Scene.Add<SynthPuzzleNetwork>(audio);
+		Scene.AudioScene();
 		Scene.MakeStudio();
 		Scene.Activate();
 		Frames(3);
