@@ -311,7 +311,6 @@ namespace UnityEngine
 			}
 		}
 		internal void SetParentLocal(Transform p) { parentTransform = p; if (p != null) p.children.Add(this); }
-		public int childCount { get { return children.Count; } }
 		public bool IsChildOf(Transform t) { for (var p = this; p != null; p = p.parentTransform) if (p == t) return true; return false; }
 
 		public Matrix4x4 localToWorldMatrix
@@ -326,7 +325,6 @@ namespace UnityEngine
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 worldPosition)
 		{

@@ -29,18 +29,14 @@ namespace UnityEngine {
 
 		public static bool GetKey(KeyCode key) { return !reset && keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return GetKey(key) && !prevKeys.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !reset && !keys.Contains(key) && prevKeys.Contains(key); }
 		public static bool GetKey(string name) { return GetKey(Key(name)); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(Key(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(Key(name)); }
 		public static bool GetButton(string name) { return !reset && buttons.Contains(name); }
 		public static bool GetButtonDown(string name) { return GetButton(name) && !prevButtons.Contains(name); }
 		public static bool GetButtonUp(string name) { return !reset && !buttons.Contains(name) && prevButtons.Contains(name); }
 		public static float GetAxisRaw(string name) { float v; return !reset && axes.TryGetValue(name, out v) ? v : 0; }
-		public static float GetAxis(string name) { return GetAxisRaw(name); }
 		public static bool GetMouseButton(int button) { return !reset && mb[button]; }
 		public static bool GetMouseButtonDown(int button) { return GetMouseButton(button) && !prevMb[button]; }
-		public static bool GetMouseButtonUp(int button) { return !reset && !mb[button] && prevMb[button]; }
 		public static Vector3 mousePosition { get { return mouse; } }
 		// Everything reads as released and zero until the next frame.
 		public static void ResetInputAxes() { reset = true; }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "", "", "", "Hologram", "Synth Obstacle", "Contact Trigger", "Ignore All" };
 
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 	}
 
 	public struct RaycastHit
@@ -102,8 +101,6 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public float radius = 0.5f, height = 2, stepOffset = 0.3f;
-		public bool isGrounded { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
 
 		internal override Physics.Shape World()
 		{
@@ -129,8 +126,6 @@ namespace UnityEngine
 				hits.Add(new ControllerColliderHit { collider = c, point = p, normal = n });
 			});
 			transform.position = pos;
-			collisionFlags = flags;
-			isGrounded = (flags & CollisionFlags.Below) != 0;
 			foreach (var h in hits)
 				gameObject.SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);
 			return flags;
