@@ -70,11 +70,8 @@ namespace UnityEngine {
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
 		public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-		public Vector4 GetVector(string name) { Vector4 v; vectors.TryGetValue(name, out v); return v; }
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
-		public Texture GetTexture(string name) { Texture v; textures.TryGetValue(name, out v); return v; }
 	}
 
 	public class Renderer : Component {
@@ -103,7 +100,6 @@ namespace UnityEngine {
 		Color[] pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-		public Color[] GetPixels() { return pixels; }
 		public void Apply() {}
 	}
 
@@ -168,8 +164,6 @@ namespace UnityEngine {
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		// Not Unity's: the clip last played ("" for the default clip), null before any.
 		public string lastPlayed;
-		public bool isPlaying { get { return lastPlayed != null; } }
-		public bool IsPlaying(string name) { return lastPlayed == name; }
 		public bool Play() { lastPlayed = ""; return true; }
 		public bool Play(string name) { lastPlayed = name; return true; }
 		public AnimationState this[string name] { get {
@@ -182,7 +176,6 @@ namespace UnityEngine {
 	public class AudioClip : Object {
 		public int samples { get; set; }
 		public int frequency { get; set; } = 44100;
-		public int channels { get; set; } = 1;
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0; } }
 	}
 
