@@ -2,12 +2,12 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
+	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
 	public enum RenderTextureFormat { ARGB32 = 0 }
-	public enum FogMode { Linear = 1, ExponentialSquared = 3 }
+	public enum FogMode { ExponentialSquared = 3 }
 	[System.Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
 	public enum TransparencySortMode { Default = 0, Orthographic = 2 }
-	public enum FilterMode { Point = 0, Bilinear = 1 }
+	public enum FilterMode { Point = 0 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Camera : Behaviour {
