@@ -752,7 +752,7 @@ namespace UnityEngine
 			for (var t = type; t != null && t != stop && t != typeof(Object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!all && (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !Serializable(f.FieldType))) continue;
+					if (!all && !Serialized(f)) continue;
 					f.SetValue(to, CloneValue(f.GetValue(from), map, all));
 				}
 			if (type.IsSubclassOf(typeof(Behaviour))) ((Behaviour)to).enabled = ((Behaviour)from).enabled;
@@ -765,13 +765,14 @@ namespace UnityEngine
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					var ft = f.FieldType;
-					if (f.GetValue(o) != null || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !Serializable(ft) || typeof(Object).IsAssignableFrom(ft)) continue;
+					if (f.GetValue(o) != null || !Serialized(f) || typeof(Object).IsAssignableFrom(ft)) continue;
 					if (ft == typeof(string)) f.SetValue(o, "");
 					else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
 					else if (ft.IsClass && ft.GetConstructor(Type.EmptyTypes) != null) { var v = Activator.CreateInstance(ft); if (!(v is IList)) InitSerialized(v, depth + 1); f.SetValue(o, v); }
 				}
 		}
 
+		static bool Serialized(FieldInfo f) { return !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType); }
 		static bool Serializable(Type t)
 		{
 			if (t.IsArray) return Serializable(t.GetElementType());

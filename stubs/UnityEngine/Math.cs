@@ -225,9 +225,9 @@ public static class Mathf {
 	public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360); return d > 180 ? d - 360 : d; }
 	public static float MoveTowards(float current, float target, float maxDelta) => Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 	public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2 * t * t * t + 3 * t * t; return to * t + from * (1 - t); }
-	public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) => SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
-	public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-	static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float dt) {
+	public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) => SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity);
+	public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) {
+		float dt = Time.deltaTime;
 		smoothTime = Max(0.0001f, smoothTime);
 		float omega = 2f / smoothTime, k = omega * dt, exp = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
 		float originalTo = target, maxChange = maxSpeed * smoothTime, change = Clamp(current - target, -maxChange, maxChange);
