@@ -17,7 +17,6 @@ namespace UnityEngine {
 		public RenderTexture targetTexture;
 		public DepthTextureMode depthTextureMode;
 		public TransparencySortMode transparencySortMode;
-		float setAspect;
 
 		public static Camera main { get {
 			foreach (Camera c in FindObjectsOfType(typeof(Camera)))
@@ -25,7 +24,7 @@ namespace UnityEngine {
 			return null;
 		} }
 		public static Camera current { get { return main; } }
-		public float aspect { get { return setAspect > 0 ? setAspect : (float)Screen.width / Screen.height; } set { setAspect = value; } }
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		// Unity's camera space looks down -z.
 		public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1, 1, -1)).inverse; } }
 		public void ResetWorldToCameraMatrix() {}
@@ -176,7 +175,6 @@ namespace UnityEngine {
 	public class AudioClip : Object {
 		public int samples { get; set; }
 		public int frequency { get; set; } = 44100;
-		public float length { get { return frequency > 0 ? (float)samples / frequency : 0; } }
 	}
 
 	public class AudioSource : Behaviour {
