@@ -2,12 +2,12 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
+	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
 	public enum RenderTextureFormat { ARGB32 = 0 }
-	public enum FogMode { Linear = 1, ExponentialSquared = 3 }
+	public enum FogMode { ExponentialSquared = 3 }
 	[System.Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
 	public enum TransparencySortMode { Default = 0, Orthographic = 2 }
-	public enum FilterMode { Point = 0, Bilinear = 1 }
+	public enum FilterMode { Point = 0 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Camera : Behaviour {
@@ -17,7 +17,6 @@ namespace UnityEngine {
 		public RenderTexture targetTexture;
 		public DepthTextureMode depthTextureMode;
 		public TransparencySortMode transparencySortMode;
-		float setAspect;
 
 		public static Camera main { get {
 			foreach (Camera c in FindObjectsOfType(typeof(Camera)))
@@ -25,7 +24,7 @@ namespace UnityEngine {
 			return null;
 		} }
 		public static Camera current { get { return main; } }
-		public float aspect { get { return setAspect > 0 ? setAspect : (float)Screen.width / Screen.height; } set { setAspect = value; } }
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		// Unity's camera space looks down -z.
 		public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1, 1, -1)).inverse; } }
 		public void ResetWorldToCameraMatrix() {}
@@ -70,11 +69,8 @@ namespace UnityEngine {
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
 		public void SetVector(string name, Vector4 value) { vectors[name] = value; }
-		public Vector4 GetVector(string name) { Vector4 v; vectors.TryGetValue(name, out v); return v; }
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
-		public Texture GetTexture(string name) { Texture v; textures.TryGetValue(name, out v); return v; }
 	}
 
 	public class Renderer : Component {
@@ -103,7 +99,6 @@ namespace UnityEngine {
 		Color[] pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-		public Color[] GetPixels() { return pixels; }
 		public void Apply() {}
 	}
 
@@ -168,8 +163,6 @@ namespace UnityEngine {
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		// Not Unity's: the clip last played ("" for the default clip), null before any.
 		public string lastPlayed;
-		public bool isPlaying { get { return lastPlayed != null; } }
-		public bool IsPlaying(string name) { return lastPlayed == name; }
 		public bool Play() { lastPlayed = ""; return true; }
 		public bool Play(string name) { lastPlayed = name; return true; }
 		public AnimationState this[string name] { get {
@@ -182,8 +175,6 @@ namespace UnityEngine {
 	public class AudioClip : Object {
 		public int samples { get; set; }
 		public int frequency { get; set; } = 44100;
-		public int channels { get; set; } = 1;
-		public float length { get { return frequency > 0 ? (float)samples / frequency : 0; } }
 	}
 
 	public class AudioSource : Behaviour {
