@@ -74,7 +74,14 @@ static class Program
 
 	static void Run(int frames)
 	{
-		for (int i = 0; i < frames && Engine.Running; i++) Engine.Frame();
+		// Frames keep pace with the real clock, as the game's own threads and the programs it starts do.
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 0; i < frames && Engine.Running; i++)
+		{
+			Engine.Frame();
+			int ahead = (int)((i + 1) * Engine.FrameStep * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+		}
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[frame {0}, {1:0.00} s] {2}", Time.frameCount, Time.time, Scene.Status()));
 	}
 

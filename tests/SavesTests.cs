@@ -95,7 +95,9 @@ public class SavesTests : World, IDisposable
 		Run(1f);
 		Scene.switches[0].MoveTo(1);
 		Scene.homes[1].interpolator.MoveTo(1);
-		Run(2f);
+		// A save is written on a worker thread in real time, which these frames outrun: each write ends before the
+		// next frame, as it would in the second of real time before the next save.
+		for (int i = 0; i < 120; i++) { Frames(1); GameState.WaitForPendingWrite(); }
 		Application.Quit();
 		Assert.True(File.Exists(SaveFile("1")));
 		Assert.Empty(Directory.GetFiles(GameState.GetPath("Temp")));
