@@ -133,11 +133,12 @@ public static partial class Scene
 		return m;
 	}
 
-	static Vector3 RowAt(float row) { return new Vector3(0, 0.075f - 0.025f * row, 0); }
+	// Rows stand in a column at the centre; column 1 is a second one to its right.
+	static Vector3 RowAt(float row, int column = 0) { return new Vector3(0.14f * column, 0.075f - 0.025f * row, 0); }
 
-	static MenuWidgetSpawner Row(Menu menu, float row, string text, MenuWidget prefab = null)
+	static MenuWidgetSpawner Row(Menu menu, float row, string text, MenuWidget prefab = null, int column = 0)
 	{
-		return Add<MenuWidgetSpawner>(Node(text, menu.transform, RowAt(row)), s => { s.widgetPrefab = prefab ?? buttonPrefab; s.text = text; });
+		return Add<MenuWidgetSpawner>(Node(text, menu.transform, RowAt(row, column)), s => { s.widgetPrefab = prefab ?? buttonPrefab; s.text = text; });
 	}
 
 	// A menu button's component on its spawner, wired to it through its "widget" field as the scene would be.
