@@ -83,6 +83,8 @@ static class Program
 			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
 		}
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[frame {0}, {1:0.00} s] {2}", Time.frameCount, Time.time, Scene.Status()));
+		// What OnGUI drew as text in the last frame (each text once).
+		if (GUI.Labels.Count > 0) Console.WriteLine("gui: " + string.Join(" | ", GUI.Labels.Select(l => l.text).Distinct()));
 	}
 
 	static void PrintTree()

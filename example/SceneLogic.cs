@@ -14,6 +14,8 @@ public static partial class Scene
 	{
 		var settings = Add<Settings>(Node("Settings"));
 		Value("VSync", settings.transform, i => i.initialValue = 1);
+		Value("Gamma", settings.transform, i => i.initialValue = 0.5f);
+		Value("Antialiasing", settings.transform, i => i.initialValue = 1);
 		Value("MouseSensitivity", settings.transform, i => i.initialValue = 0.5f);
 		Add<InputManager>(Node("InputManager"));
 		Add<EffectsManager>(Node("EffectsManager"), e => { e.fadeMaterial = new Material(Shader.Find("Fade")); e.whiteMaterial = new Material(Shader.Find("White")); });

@@ -4,7 +4,7 @@
 // a held Interact with Mouse X drags a slider; back in a window after fullscreen, "mouse x y" and "click" take the
 // cursor again. Rows are 78 px apart at x 640, from y 594 down (row 3 is the centre). Main (rows 2-6): Recordings
 // (the recording part's menu), Return, Options, New game, Exit. Options (0-6): VSync, Mouse sensitivity, Resolution,
-// Recordings folder, Help, Respawn, Back. Resolution: a pad of sizes (rows 0-1), Windowed (3), Apply (4), Back (5).
+// Recordings folder, Help, Respawn, Back; beside VSync, in a second column at x 1072, Antialiasing. Resolution: a pad of sizes (rows 0-1), Windowed (3), Apply (4), Back (5).
 // Error: OK (4), Open save folder (5). Scene.BuildOldMenus() builds the older OnGUI menus (GUIManager also opens on
 // Menu, so the scene leaves them out).
 using System.Collections.Generic;
@@ -69,6 +69,7 @@ public static partial class Scene
 		On<MenuButtonReturn>(Row(newGameMenu, 5, "Cancel"), b => b.menuToClose = newGameMenu);
 
 		On<MenuSetting>(Row(optionsMenu, 0, "VSync"), s => s.settingName = "VSync");
+		On<MenuSetting>(Row(optionsMenu, 0, "Antialiasing", null, 1), s => s.settingName = "Antialiasing");
 		On<MenuSetting>(Row(optionsMenu, 1, "Mouse sensitivity", sliderPrefab), s => s.settingName = "MouseSensitivity");
 		On<MenuButtonSubmenu>(Row(optionsMenu, 2, "Resolution"), b => b.submenu = resolutionMenu);
 		On<MenuButtonOpenFolder>(Row(optionsMenu, 3, "Recordings folder"), b => b.category = "Recordings");

@@ -3,11 +3,14 @@
 // success beam powers two pods (that beam at each other); drum maze (x 130, z 60): walk in at z 52, then onto the four
 // drums at z 66, and the walls go down; bass grid (x 100, z -30): from (101.5, 1, -34) press Interact on the second tile
 // to turn it and let the signal through; gondolas (z 100): stand on station B (x 40), then A (x 0), then board at z 95;
-// a fast-travel pad at x -8; the world (x -100): day and night, weather nodes, lights and an environment spawner (z 30).
+// a fast-travel pad at x -8; the world (x -100): day and night, weather nodes, lights and an environment spawner (z 30),
+// and a sign at z -6 that turns to the player while the player's camera sees it (from z -16, say). The main camera's
+// ScreenEffect draws the screen, its noise following the scene's fade.
 // What needs the player, the HUD and the SceneManager (built by their own parts) is only built when those are there.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Scene
@@ -21,6 +24,8 @@ public static partial class Scene
 	public static Interpolator[] regions;
 	public static EnvironmentSpawner spawner;
 	public static Interpolator nightLamp;
+	public static Transform facingSign;
+	public static ScreenEffect screenEffect;
 	static GameObject prefabs;
 
 	static partial void BuildPuzzles()
@@ -229,9 +234,6 @@ public static partial class Scene
 		Add<LightManager>(world.gameObject);
 		var settings = Built<Settings>();
 		if (settings != null && settings.transform.Find("DrawDistance") == null) Value("DrawDistance", settings.transform, i => i.initialValue = 0.5f);
-		if (settings != null && settings.transform.Find("Antialiasing") == null) Value("Antialiasing", settings.transform, i => i.initialValue = 1);
-		var screen = Node("ScreenEffect", world);
-		Add<ScreenEffect>(screen, s => s.antialiasingEffects.Add(Add<AntialiasingAsPostEffect>(screen)));
 		Add<TimeOfDayParticles>(Node("Fireflies", world), p => {
 			p.dayParticles = Add<ParticleSystem>(Node("Day", p.transform), s => s.emissionRate = 10);
 			p.nightParticles = Add<ParticleSystem>(Node("Night", p.transform), s => s.emissionRate = 20);
@@ -240,8 +242,18 @@ public static partial class Scene
 		Add<Light>(Node("Light", lamp.transform, new Vector3(0, 4, 0)), l => l.range = 15);
 		Add<PrefabProxy>(Node("LampProxy", world, new Vector3(8, 0, 4)), p => p.prefab = lamp);
 		Add<BeamTracer>(Node("Tracer", world), t => { t.startPoint = Node("From", t.transform).transform; t.endPoint = Node("To", t.transform, new Vector3(20, 5, 13)).transform; });
-		Add<RendererFacePlayerWhenVisible>(Node("Sign", world, new Vector3(0, 2, -6)));
+		facingSign = Node("Sign", world, new Vector3(0, 2, -6)).transform;
+		Add<Renderer>(facingSign.gameObject);
+		Add<RendererFacePlayerWhenVisible>(facingSign.gameObject);
 		if (!WorldReady()) return;
+
+		// The main camera's image effect, fed by the scene's fade, the player's, the HUD and the settings.
+		var eye = Inactive<Camera>(Built<Player>().transform).gameObject;
+		screenEffect = Add<ScreenEffect>(eye, s => {
+			s.crtShader = Shader.Find("CRT");
+			s.loadingTexture = new Texture2D(1280, 720);
+			s.antialiasingEffects.Add(Add<AntialiasingAsPostEffect>(eye));
+		});
 
 		var weather = Add<Weather>(Node("Weather", world), w => w.regionWeatherStates = new[] { Fog(0.6f, 0.5f, 0.8f, 800), Fog(3, 0.3f, 0.3f, 200) });
 		regions = new Interpolator[2];
@@ -287,6 +299,18 @@ public static partial class Scene
 		return new Weather.WeatherState { fogHue = flat(hue), fogSaturation = flat(saturation), fogValue = flat(value), fogDistance = flat(distance) };
 	}
 
+	/// <summary>Each gondola cable's graphics: L while its low one shows, H its high one (e.g. "-- LH -- LH --").</summary>
+	public static string Cables()
+	{
+		return string.Join(" ", Object.FindObjectsOfType(typeof(GondolaConnection)).Cast<GondolaConnection>().Select(c => (c.lowGraphic.activeSelf ? "L" : "-") + (c.highGraphic.activeSelf ? "H" : "-")));
+	}
+
+	/// <summary>The material that the ScreenEffect draws the screen with, made at its first render (null before).</summary>
+	public static Material ScreenMaterial()
+	{
+		return (Material)typeof(ScreenEffect).GetField("crtMaterial", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screenEffect);
+	}
+
 	static string BassRow(SequencerState s)
 	{
 		return string.Concat(Enumerable.Range(0, s.StepCount).Select(c => s.GetState(c, 0)));
@@ -303,9 +327,14 @@ public static partial class Scene
 		if (bassNotes != null)
 			parts.Add("bass: notes " + BassRow(bassNotes) + " samples " + BassRow(bassSamples));
 		if (gondolaStops != null && gondolaStops[0] != null)
-			parts.Add("gondola: active " + b(gondolaStops[0].IsActivated) + b(gondolaStops[4].IsActivated) + " lit " + string.Concat(gondolaStops.Select(n => n.poweredInterpolators[0].TargetValue)));
+			parts.Add("gondola: active " + b(gondolaStops[0].IsActivated) + b(gondolaStops[4].IsActivated) + " lit " + string.Concat(gondolaStops.Select(n => n.poweredInterpolators[0].TargetValue))
+				+ " cables " + Cables());
 		if (regions != null && regions[0] != null)
 			parts.Add(string.Format(f, "weather {0:0.00}/{1:0.00} clip {2:0}, spawned {3}, day {4:0.00}, lamp {5:0.00}",
 				regions[0].Value, regions[1].Value, Weather.ClipDistance, spawner.GetComponentsInChildren<SpawnedObject>().Length, DayNightCycle.CurrentTime, nightLamp.Value));
+		if (facingSign != null)
+			parts.Add(string.Format(f, "sign faces {0:0}", facingSign.eulerAngles.y));
+		if (screenEffect != null)
+			parts.Add(string.Format(f, "screen noise {0}, antialiasing {1}", ScreenMaterial() != null ? ScreenMaterial().GetFloat("noiseAmount").ToString("0.00", f) : "-", screenEffect.antialiasingEffects[0].enabled ? "on" : "off"));
 	}
 }

@@ -1,5 +1,6 @@
 // Jobs 6 and 20: walking, looking and touching things, and the debug tools, in the example's scene.
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -68,6 +69,10 @@ public class PlayerTests : World
 		Input.SetKey(KeyCode.Period, true); Input.SetKey(KeyCode.Alpha1, true);
 		Press(KeyCode.Backspace);
 		Assert.True(DebugMode.IsOn());
+		Assert.Equal(new[] { "DEBUG MODE ENABLED", "Frame time: 0.01666667 (60 fps)" }, GUI.Labels.Select(l => l.text));
+		DebugConsole.Print("saved\nok");
+		Click(10, Screen.height - 70); // the overlay's console toggle
+		Assert.Equal(new[] { "saved", "ok" }, GUI.Labels.Skip(GUI.Labels.Count - 2).Select(l => l.text)); // the log's last lines
 		Input.SetKey(KeyCode.R, true); Run(0.1f); Input.SetKey(KeyCode.R, false); Frames(1);
 		Assert.InRange(At.z, 9f, 11f);
 		Press(KeyCode.K);

@@ -107,6 +107,7 @@ public class PuzzleTests : World
 		player.position = new Vector3(0, 1, 100);
 		Run(2);
 		Assert.Equal(new[] { 1f, 1f, 0f, 0f, 1f }, Lit());
+		Assert.Equal("-- LH -- LH --", Scene.Cables()); // the route's cables (N1-B, A-N1) alone, as each clone's Awake left the rest
 		player.position = new Vector3(0, 1, 95);
 		bool overN1 = false;
 		for (int i = 0; i < 300; i++)
@@ -162,6 +163,24 @@ public class PuzzleTests : World
 		Settings.Get("Antialiasing").MoveTo(0);
 		Run(1);
 		Assert.False(((AntialiasingAsPostEffect)Object.FindObjectsOfType(typeof(AntialiasingAsPostEffect))[0]).enabled);
+	}
+
+	[Fact]
+	public void TheSignTurnsToThePlayerOnlyWhileSeenAndTheScreensNoiseFollowsTheFadeIn()
+	{
+		var player = MinimalPlayer(new Vector3(-100, 1, -16));
+		Scene.BuildWorld();
+		Scene.Activate();
+		Frames(2);
+		Assert.Equal(180f, Scene.facingSign.eulerAngles.y, 1);
+		Assert.InRange(Scene.ScreenMaterial().GetFloat("noiseAmount"), 0.9f, 1f);
+		player.position = new Vector3(-97, 1, -14);
+		Run(2);
+		Assert.Equal(159.4f, Scene.facingSign.eulerAngles.y, 1);
+		Assert.Equal(0f, Scene.ScreenMaterial().GetFloat("noiseAmount"), 2);
+		player.position = new Vector3(-103, 1, 4); // the sign behind the camera
+		Frames(1);
+		Assert.Equal(159.4f, Scene.facingSign.eulerAngles.y, 1);
 	}
 
 	[Fact]

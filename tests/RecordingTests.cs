@@ -102,6 +102,12 @@ public class RecordingTests : World, IDisposable
 		Assert.Equal(1f, Scene.recording.TargetValue);
 		Key("]");
 		Assert.Equal(0f, Scene.recording.TargetValue);
+		Key("[");
+		Run(0.5f);
+		Application.Quit(); // the scene destroyed: the recorder's OnDestroy ends the file
+		var b = File.ReadAllBytes(new DirectoryInfo(Recorder.RecordingPath).GetFiles().OrderBy(f => f.LastWriteTimeUtc).Last().FullName);
+		Assert.True(b.Length > 44);
+		Assert.Equal(b.Length - 44, BitConverter.ToInt32(b, 40));
 	}
 
 	[Fact]

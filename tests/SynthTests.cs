@@ -130,7 +130,7 @@ public class SynthTests : World
 		Frames(1);
 		Input.SetMouseButton(0, false);
 		Frames(1);
-		var labels = GUI.Labels.ToList();
+		var labels = GUI.Labels.Where(l => l.position.height == 128).ToList(); // the nodes' labels, not the overlay's lines
 		DebugKeys();
 
 		string splitter = Scene.synthSplitter.GetIndex() + "(0, Any, 1, 0)";

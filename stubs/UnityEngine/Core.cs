@@ -454,6 +454,7 @@ namespace UnityEngine
 		internal static System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		internal static float unscaledTime, fixedTime;
 		static double lastFrame;
+		static bool inFrame;
 		internal static string pendingScene;
 		internal static AsyncOperation pendingLoad;
 
@@ -497,11 +498,15 @@ namespace UnityEngine
 			Random.Reset();
 		}
 
+		// As in Unity, quitting also destroys the scene, so OnDestroy runs; inside a frame, at its end.
 		internal static void Quit()
 		{
 			foreach (var b in behaviours.ToArray()) Call(b, "OnApplicationQuit");
 			Running = false;
+			if (!inFrame) DestroyScene();
 		}
+
+		static void DestroyScene() { foreach (var g in objects.ToArray()) DestroyNow(g); }
 
 		/// <summary>Runs one frame: input, fixed steps with physics, Start, Update, coroutines, LateUpdate, OnGUI, then destruction and scene loads.</summary>
 		public static void Frame()
@@ -509,6 +514,7 @@ namespace UnityEngine
 			double now = clock.Elapsed.TotalSeconds;
 			float dt = FrameStep > 0f ? FrameStep : (float)Math.Min(now - lastFrame, 0.1);
 			lastFrame = now;
+			inFrame = true;
 			Time.frameCount++;
 			unscaledTime += dt;
 			Input.BeginFrame();
@@ -528,6 +534,7 @@ namespace UnityEngine
 			ForEach("Update");
 			ResumeCoroutines(false);
 			ForEach("LateUpdate");
+			Render();
 			GUI.Labels.Clear();
 			foreach (var e in Event.FrameEvents())
 			{
@@ -536,7 +543,34 @@ namespace UnityEngine
 			}
 			Event.current = null;
 			EndOfFrame();
+			inFrame = false;
 		}
+
+		// Each enabled camera renders: what has an enabled Renderer in its view (its position) gets OnWillRenderObject,
+		// then the components on the camera's object get OnRenderImage in turn, each one's destination the next one's source.
+		static void Render()
+		{
+			foreach (Camera cam in Object.FindObjectsOfType(typeof(Camera)))
+			{
+				if (!cam.enabled) continue;
+				Camera.rendering = cam;
+				foreach (Renderer r in Object.FindObjectsOfType(typeof(Renderer)))
+					if (r.enabled && cam.Sees(r.transform.position))
+						foreach (var b in r.gameObject.GetComponents<MonoBehaviour>())
+							if (b.started && Live(b)) Call(b, "OnWillRenderObject");
+				var effects = cam.GetComponents<MonoBehaviour>().Where(b => b.started && Live(b) && ImageEffect(b) != null).ToArray();
+				var source = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
+				for (int i = 0; i < effects.Length; i++)
+				{
+					var destination = i == effects.Length - 1 ? cam.targetTexture : new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
+					Invoke(effects[i], ImageEffect(effects[i]), new object[] { source, destination });
+					source = destination;
+				}
+			}
+			Camera.rendering = null;
+		}
+
+		static MethodInfo ImageEffect(MonoBehaviour b) { return b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); }
 
 		static void EndOfFrame()
 		{
@@ -546,6 +580,7 @@ namespace UnityEngine
 				destroyQueue.Clear();
 				foreach (var o in list) DestroyNow(o);
 			}
+			if (!Running) { DestroyScene(); return; }
 			if (pendingScene != null)
 			{
 				var name = pendingScene;
@@ -713,18 +748,16 @@ namespace UnityEngine
 			root.transform.position = position ?? go.transform.position;
 			root.transform.rotation = rotation ?? go.transform.rotation;
 			root.transform.localScale = go.transform.localScale;
-			foreach (var pair in map)
-			{
-				var g = pair.Value as GameObject;
-				if (g != null && ((GameObject)pair.Key).activeSelf) g.SetActive(true);
-			}
+			// The whole copy wakes at once, so each Awake sees the hierarchy as it stays.
+			if (go.activeSelf) root.SetActive(true);
 			return original is GameObject ? root : map[original];
 		}
 
 		static GameObject CreateTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
 		{
 			var g = new GameObject(source.name) { tag = source.tag, layer = source.layer, hideFlags = source.hideFlags };
-			g.SetActive(false);
+			// The root waits inactive until every copy is in place; a child keeps its own state.
+			if (parent == null || !source.activeSelf) g.SetActive(false);
 			map[source] = g;
 			map[source.transform] = g.transform;
 			if (parent != null)

@@ -271,8 +271,8 @@ namespace UnityEngine {
 		public static void EndVertical() { End(); }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { Begin(true, options); }
 		public static void EndHorizontal() { End(); }
-		public static void Label(string text, params GUILayoutOption[] options) { Next(options); }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Next(options); }
+		public static void Label(string text, params GUILayoutOption[] options) { GUI.Label(Next(options), text); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Label(Next(options), text); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Clicked(Next(options)); }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Clicked(Next(options)) ? !value : value; }
 	}

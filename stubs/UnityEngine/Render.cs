@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): cameras, the inert renderer side, animation and audio.
+// Stand-in for the Unity engine (UnityEngine): cameras, the inert renderer side (it holds what is set; image effects, render textures and shaders count as supported), animation and audio.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -23,7 +23,9 @@ namespace UnityEngine {
 				if (c.enabled && c.gameObject.tag == "MainCamera") return c;
 			return null;
 		} }
-		public static Camera current { get { return main; } }
+		// The camera rendering now, else the main one.
+		internal static Camera rendering;
+		public static Camera current { get { return rendering ?? main; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		// Unity's camera space looks down -z.
 		public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1, 1, -1)).inverse; } }
@@ -36,6 +38,12 @@ namespace UnityEngine {
 			Vector3 v = Quaternion.Inverse(transform.rotation) * (p - transform.position);
 			float h = v.z * TanHalfFov;
 			return new Vector3((v.x / (h * aspect) + 1) * 0.5f * Screen.width, (v.y / h + 1) * 0.5f * Screen.height, v.z);
+		}
+
+		// A point in view: in front, between the clip planes, and on the screen.
+		internal bool Sees(Vector3 p) {
+			Vector3 s = WorldToScreenPoint(p);
+			return s.z >= nearClipPlane && s.z <= farClipPlane && s.x >= 0 && s.x <= Screen.width && s.y >= 0 && s.y <= Screen.height;
 		}
 
 		public Ray ScreenPointToRay(Vector3 p) {
@@ -71,6 +79,7 @@ namespace UnityEngine {
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public void SetVector(string name, Vector4 value) { vectors[name] = value; }
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
+		public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
 	}
 
 	public class Renderer : Component {
@@ -132,8 +141,8 @@ namespace UnityEngine {
 	public static class QualitySettings { public static int vSyncCount { get; set; } }
 
 	public static class SystemInfo {
-		public static bool supportsImageEffects { get { return false; } }
-		public static bool supportsRenderTextures { get { return false; } }
+		public static bool supportsImageEffects { get { return true; } }
+		public static bool supportsRenderTextures { get { return true; } }
 	}
 
 	public static class Graphics { public static void Blit(Texture source, RenderTexture dest, Material mat) {} }
