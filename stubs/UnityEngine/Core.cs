@@ -508,7 +508,7 @@ namespace UnityEngine
 
 		static void DestroyScene() { foreach (var g in objects.ToArray()) DestroyNow(g); }
 
-		/// <summary>Runs one frame: input, fixed steps with physics, Start, Update, coroutines, LateUpdate, OnGUI, then destruction and scene loads.</summary>
+		/// <summary>Runs one frame: input, fixed steps with physics, Start, Update, coroutines, LateUpdate, rendering, OnGUI, then destruction and scene loads (after Quit, the scene destroyed).</summary>
 		public static void Frame()
 		{
 			double now = clock.Elapsed.TotalSeconds;
