@@ -1,5 +1,6 @@
 // The start: does the engine's part and no more. It builds the scene in code from the game's classes, registers it
-// under the scene names the game loads, and runs the frame loop on input read from standard input, one line each:
+// under the scene names the game loads, loads the one that its argument names ("Studio" by default), and runs the
+// frame loop on input read from standard input, one line each:
 //   wait <seconds> | frames <n> | sleep <seconds> | key <name> [down|up] | button <name> [down|up] | axis <name> <value>
 //   mouse <x> <y> | click | type <text> | move <object> <x> <y> <z> | tree | quit        (a key or button without down/up is pressed and released)
 using System;
@@ -17,7 +18,8 @@ static class Program
 		Environment.SetEnvironmentVariable("PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
 		Engine.RegisterScene("Studio", Scene.Build);
 		Engine.RegisterScene("world2", Scene.Build);
-		Engine.LoadScene("Studio");
+		Engine.RegisterScene("OldMenus", Scene.BuildOldMenusScene);
+		Engine.LoadScene(args.Length > 0 ? args[0] : "Studio");
 		PrintTree();
 		string line;
 		while (Engine.Running && (line = Console.ReadLine()) != null)

@@ -170,6 +170,7 @@ public static partial class Scene
 
 	static partial void MenusStatus(List<string> parts)
 	{
+		OldMenusStatus(parts);
 		if (hud == null) return;
 		string open = "", over = "-";
 		foreach (var m in menus) if (m.IsOpen) open += (open == "" ? "" : ">") + m.name;
