@@ -35,6 +35,9 @@ public static partial class Scene
 		goalHighlight = Value("GoalHighlight", puzzle);
 		var doorGoal = Add<Goal>(Node("DoorGoal", puzzle), g => { g.satisfied = door; });
 		Add<Goal>(Node("FinalGoal", puzzle), g => { g.dependencies.Add(doorGoal); g.satisfied = goalDone; g.highlight.Add(goalHighlight); });
+
+		// The puzzle's achievement, kept once the door's goal is satisfied.
+		Achieve(door, SteamManager.Achievement.EL1);
 	}
 
 	static void LogicStatus(List<string> parts)

@@ -53,6 +53,12 @@ public static partial class Scene
 		Add<BoxCollider>(Node("Ground", parent, center), b => b.size = size);
 	}
 
+	/// <summary>Steam keeps the achievement the first time the solved value stops above 0.</summary>
+	public static InterpolatorSteamAchievement Achieve(Interpolator solved, SteamManager.Achievement achievement)
+	{
+		return Add<InterpolatorSteamAchievement>(solved.gameObject, a => { a.interpolator = solved; a.achievement = achievement; });
+	}
+
 	public static void BuildPowerBars()
 	{
 		var area = Node("PowerBars", null, new Vector3(100, 0, 0)).transform;
@@ -70,6 +76,9 @@ public static partial class Scene
 		mirror.tag = "Reflective";
 		mirror.transform.localRotation = Quaternion.Euler(0, 45, 0);
 		Add<BoxCollider>(mirror, b => b.size = new Vector3(0.2f, 2, 3));
+		// The mirror is a body, so that the socket where it sends the beam onto the receiver counts it in: the puzzle's achievement.
+		Add<Rigidbody>(mirror);
+		Achieve(MakeTriggerZone(new Vector3(100, 1, 10), new Vector3(1, 2, 1), Value("MirrorPlaced", area)).interpolators[0], SteamManager.Achievement.PST);
 		var receiver = Node("BeamReceiver", area, new Vector3(10, 1, 10));
 		Add<BoxCollider>(receiver, b => b.size = new Vector3(1, 2, 1));
 		beamReceiver = Add<PowerNode>(receiver);
@@ -95,6 +104,16 @@ public static partial class Scene
 		Add<Subtrigger>(PuzzleZone("Entrance", drum.transform, new Vector3(130, 1.5f, 52), 2), s => { s.enterMessage = "BeginPuzzle"; s.exitMessage = ""; });
 		for (i = 0; i < 4; i++)
 			Add<Subtrigger>(PuzzleZone("Drum" + i, drum.transform, new Vector3(122 + 5 * i, 1.5f, 66), 2), s => { s.enterMessage = "ButtonFound"; s.exitMessage = ""; });
+		// Each drum keeps that it was found; the maze is solved, and its achievement kept, once all four are.
+		var solved = Value("DrumsFound", drum.transform);
+		var all = Add<CombinedInterpolation>(solved.gameObject, c => { c.combinationType = CombinedInterpolation.CombinationType.Min; c.outputs.Add(solved); });
+		for (i = 0; i < 4; i++)
+		{
+			var found = Value("Found", drum.transform.Find("Drum" + i), v => v.oneShot = true);
+			Add<TriggerInterpolation>(found.transform.parent.gameObject, t => t.interpolators.Add(found));
+			all.inputs.Add(found);
+		}
+		Achieve(solved, SteamManager.Achievement.EB1);
 	}
 
 	/// <summary>A power-bar pod: its beam (turned by turn degrees) connects it to the pod it points at.</summary>
@@ -167,6 +186,8 @@ public static partial class Scene
 		var n2 = GondolaStop("N2", area, new Vector3(0, 6, 30), connection, false, n3);
 		var a = GondolaStop("StationA", area, Vector3.up, connection, true, n1, n2);
 		gondolaStops = new[] { a, n1, n2, n3, b };
+		// Only the ride passes N1, high over the ground: a zone there keeps that the player rode, and the ride's achievement.
+		Achieve(MakeTriggerZone(n1.transform.position, new Vector3(2, 2, 2), Value("Rode", n1.transform, i => i.oneShot = true)).interpolators[0], SteamManager.Achievement.ER1);
 		GondolaBoard(a, "StationB");
 		GondolaBoard(b, "StationA");
 		Add<GondolaPathActivator>(Node("PathLights", area), p => { p.interpolator = b.stationActivationInterpolator; p.from = "StationA"; p.to = "StationB"; });
@@ -175,6 +196,9 @@ public static partial class Scene
 		var t2 = TravelNode("TravelB", area, new Vector3(60, 1, 0));
 		TravelPad(t1, t2, 2);
 		TravelPad(t2, t1, -2);
+		// Arriving fades the player in at the node travelled to: the fast travel's achievement.
+		Achieve(t1.fadeOutInterpolator, SteamManager.Achievement.FTP);
+		Achieve(t2.fadeOutInterpolator, SteamManager.Achievement.FTP);
 
 		var player = Built<Player>();
 		if (player != null) Add<PlayerGondolaMovement>(player.gameObject, m => m.characterController = player.characterController);

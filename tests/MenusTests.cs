@@ -224,3 +224,29 @@ public class OldMenusTests : World
 		Assert.True(Scene.notificationDialog.confirmed);
 	}
 }
+
+public class OldMenusSceneTests : World
+{
+	[Fact]
+	public void ZonesRaiseTheirDialogsAndResetRespawnsThePlayerAndClosesTheMenu()
+	{
+		Scene.BuildOldMenusScene();
+		Frames(2);
+		Scene.player.transform.position = new Vector3(3.5f, 1, 0);
+		Run(0.5f);
+		Assert.Equal(1, Scene.choiceDialog.alpha.Value);
+		Assert.Equal(0, Scene.notificationDialog.alpha.Value);
+		Scene.player.transform.position = new Vector3(0, 1, 6);
+		Run(0.5f);
+		Assert.Equal(0, Scene.choiceDialog.alpha.Value);
+
+		GUIManager.PushMenu(Scene.oldOptions);
+		Input.SetMousePosition(new Vector3(923, 284, 0));
+		Input.SetMouseButton(0, true);
+		Frames(1);
+		Input.SetMouseButton(0, false);
+		Run(1);
+		Assert.True(GUIManager.StackEmpty);
+		Assert.Equal(new Vector3(0, 1, 0), Scene.player.transform.position);
+	}
+}
