@@ -76,9 +76,12 @@ public static partial class Scene
 		mirror.tag = "Reflective";
 		mirror.transform.localRotation = Quaternion.Euler(0, 45, 0);
 		Add<BoxCollider>(mirror, b => b.size = new Vector3(0.2f, 2, 3));
-		// The mirror is a body, so that the socket where it sends the beam onto the receiver counts it in: the puzzle's achievement.
+		// The mirror is a body whose top the socket (above the beam, where the mirror sends it onto the receiver) knows by
+		// name, so that the player standing there does not count: the puzzle's achievement.
 		Add<Rigidbody>(mirror);
-		Achieve(MakeTriggerZone(new Vector3(100, 1, 10), new Vector3(1, 2, 1), Value("MirrorPlaced", area)).interpolators[0], SteamManager.Achievement.PST);
+		Add<ContactTrigger>(Solid<BoxCollider>("Top", new Vector3(0, 0.8f, 0), new Vector3(0.2f, 0.2f, 0.2f), true, mirror.transform).gameObject, t => t.triggerName = "Mirror");
+		var socket = Solid<BoxCollider>("MirrorSocket", new Vector3(0, 1.8f, 10), new Vector3(0.5f, 0.5f, 0.5f), true, area).gameObject;
+		Achieve(Add<ContactTrigger>(socket, t => { t.activatedBy = "Mirror"; t.interpolators.Add(Value("MirrorPlaced", socket.transform)); }).interpolators[0], SteamManager.Achievement.PST);
 		var receiver = Node("BeamReceiver", area, new Vector3(10, 1, 10));
 		Add<BoxCollider>(receiver, b => b.size = new Vector3(1, 2, 1));
 		beamReceiver = Add<PowerNode>(receiver);
