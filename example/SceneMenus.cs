@@ -4,17 +4,20 @@
 // a held Interact with Mouse X drags a slider; back in a window after fullscreen, "mouse x y" and "click" take the
 // cursor again. Rows are 78 px apart at x 640, from y 594 down (row 3 is the centre). Main (rows 2-6): Recordings
 // (the recording part's menu), Return, Options, New game, Exit. Options (0-6): VSync, Mouse sensitivity, Resolution,
-// Recordings folder, Help, Respawn, Back. Resolution: a pad of sizes (rows 0-1), Windowed (3), Apply (4), Back (5).
+// Recordings folder, Help, Respawn, Back; its second column, 436 px to the right: Unlock all (2), which asks first:
+// UNLOCK ALL (4), Cancel (5). Resolution: a pad of sizes (rows 0-1), Windowed (3), Apply (4), Back (5).
 // Error: OK (4), Open save folder (5). Scene.BuildOldMenus() builds the older OnGUI menus (GUIManager also opens on
 // Menu, so the scene leaves them out).
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scene
 {
 	public static Hud hud;
-	public static Menu mainMenu, optionsMenu, resolutionMenu, resolutionConfirm, newGameMenu, errorMenu;
+	public static Menu mainMenu, optionsMenu, resolutionMenu, resolutionConfirm, newGameMenu, errorMenu, unlockAllMenu;
+	public static MenuButtonUnlockAll unlockAll;
 	public static NotificationDisplay notifications;
 	public static MenuButtonSubmenu recordingsButton;
 	public static OptionsMenuOld oldOptions;
@@ -75,6 +78,12 @@ public static partial class Scene
 		On<MenuButtonOpenUrl>(Row(optionsMenu, 4, "Help"), b => b.url = "https://example.com/help");
 		On<MenuButtonRespawn>(Row(optionsMenu, 5, "Respawn"));
 		On<MenuButtonReturn>(Row(optionsMenu, 6, "Back"), b => b.menuToClose = optionsMenu);
+		unlockAllMenu = HoloMenu("UnlockAllMenu");
+		Label(unlockAllMenu, 3).text = "Unlock everything in the game?";
+		var unlock = On<MenuButtonConfirm>(Row(unlockAllMenu, 4, "UNLOCK ALL"));
+		On<MenuButtonReturn>(Row(unlockAllMenu, 5, "Cancel"), b => b.menuToClose = unlockAllMenu);
+		// The scene's unlockable values: the puzzles' goals here; the studio adds its advanced synths.
+		unlockAll = On<MenuButtonUnlockAll>(Row(optionsMenu, 2, "Unlock all", null, 1), b => { b.confirmationMenu = unlockAllMenu; b.confirmationOkButton = unlock; b.unlockInterpolators = new List<Interpolator> { door, goalDone }; });
 
 		var pad = Row(resolutionMenu, 0.5f, "Size", padPrefab);
 		var size = Label(resolutionMenu, 2);
@@ -180,5 +189,6 @@ public static partial class Scene
 		parts.Add(string.Format(CultureInfo.InvariantCulture, "HUD {0}, menu {1}, cursor {2:0},{3:0} on {4}, VSync {5}, sensitivity {6:0.00}, screen {7}x{8}{9}, note '{10}'",
 			Hud.IsActive ? "on" : "off", open == "" ? "-" : open, c.x, c.y, over, QualitySettings.vSyncCount, Settings.Get("MouseSensitivity").Value,
 			Screen.width, Screen.height, Screen.fullScreen ? " full" : "", notifications.textMesh.text));
+		parts.Add("unlock all " + Settings.Get("UnlockAll").TargetValue + ", unlocked " + string.Join(" ", unlockAll.unlockInterpolators.Select(i => i.name + " " + i.TargetValue).ToArray()));
 	}
 }

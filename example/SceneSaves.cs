@@ -57,13 +57,18 @@ public static partial class Scene
 		return Add<MenuWidgetSpawner>(Node(name, parent), s => { s.widgetPrefab = prefab; s.text = name; });
 	}
 
-	/// <summary>A file menu: a name typed or picked from its category's list, then OK; a saving one warns before overwriting.</summary>
+	/// <summary>A file menu: a name typed or picked from its category's list, then OK; a saving one warns before overwriting.
+	/// As the recordings menu, its list's ten rows (30 pixels each, from 285 px above the centre down) are picked through
+	/// an XY pad over them; the name shows 40 px below the centre and OK stands 100 px below it.</summary>
 	public static MenuFile MakeFileMenu(string name, bool saving, MenuWidget widgetPrefab)
 	{
 		var menu = MakeMenu(name);
 		var t = menu.transform;
-		var field = Add<MenuTextField>(Node("Name", t), f => { f.thisMenu = menu; f.textMesh = Add<TextMesh>(f.gameObject); });
-		var list = Add<MenuList>(Node("List", t), l =>
+		var field = Add<MenuTextField>(Node("Name", t, Px(0, -40)), f => { f.thisMenu = menu; f.textMesh = Add<TextMesh>(f.gameObject); });
+		var rows = Node("List", t, Px(0, 150));
+		rows.transform.localScale = Px(400, -300) + Vector3.forward;
+		Clickable(rows, new Vector3(1, 1, 0.01f));
+		var list = Add<MenuList>(rows, l =>
 		{
 			l.thisMenu = menu;
 			l.listMesh = Add<TextMesh>(l.gameObject);
@@ -74,13 +79,16 @@ public static partial class Scene
 			l.scrollShowingInterpolator = Value("ScrollShowing", l.transform);
 			l.scrollPad = Add<XYPadInterpolation>(Node("ScrollPad", l.transform), p => p.yInterpolators.Add(l.scrollInterpolator));
 		});
+		Add<XYPadInterpolation>(rows, p => { p.ySteps = 10; p.yInterpolators.Add(list.listYInterpolator); p.pressInterpolators.Add(list.listPressInterpolator); });
+		var ok = Widget("OK", t, widgetPrefab);
+		ok.transform.localPosition = Px(0, -100);
 		Menu warning = null;
 		if (saving)
 		{
 			warning = MakeMenu(name + "Overwrite");
 			Add<MenuButtonConfirm>(warning.gameObject, b => b.widget = Widget("OVERWRITE", warning.transform, widgetPrefab));
 		}
-		return Add<MenuFile>(menu.gameObject, f => { f.thisMenu = menu; f.fileList = list; f.okWidget = Widget("OK", t, widgetPrefab); f.overwriteWarningMenu = warning; });
+		return Add<MenuFile>(menu.gameObject, f => { f.thisMenu = menu; f.fileList = list; f.okWidget = ok; f.overwriteWarningMenu = warning; });
 	}
 
 	/// <summary>The studio's song saved or loaded in the "Songs" category: the trigger's interpolator at 1 opens the file menu.</summary>

@@ -1,6 +1,7 @@
 // The synth beam puzzle: a source's beam goes to a splitter and on to two receiving nodes (A triggers B on), and an
 // obstacle on the "Synth Obstacle" layer that blocks a beam and flashes white while hit: `move SynthObstacle 13.5 1 8.5`
-// puts it on the splitter's beam to B. The scene's SynthPuzzleNetwork copies synthBeam for each node output.
+// puts it on the splitter's beam to B. The scene's SynthPuzzleNetwork copies synthBeam for each node output. The
+// source's muter has a switch at the floor's edge (4, 1.7, 13), clicked with the crosshair from `move Player 4 1 11`.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -52,7 +53,11 @@ public static partial class Scene
 		Add<SynthTrigger>(synthNodeA.gameObject, t => { t.targetNodes.Add(synthNodeB); t.onStart = t.onActivate = SynthTrigger.ActionType.ActivateTargets; });
 		synthSource.outputs.Add(synthSplitter);
 		synthSplitter.outputs.AddRange(new[] { synthNodeA, synthNodeB });
+		// The muter's own switch, clicked with the crosshair from the floor's edge nearest the source (from x 4, z 11).
 		synthMute = Value("SynthMute", synth);
+		synthMute.transform.localPosition = new Vector3(4, 1.7f, 13);
+		Add<BoxCollider>(synthMute.gameObject, b => b.size = new Vector3(0.5f, 0.5f, 0.1f));
+		Add<ClickInterpolation>(synthMute.gameObject, c => c.interpolators.Add(synthMute));
 		Add<SynthMuter>(synthMute.gameObject, m => { m.interpolator = synthMute; m.targetNodes = new List<SynthNode> { synthSource }; });
 
 		synthObstacle = Node("SynthObstacle", null, new Vector3(13.5f, 1, 4));
@@ -71,8 +76,17 @@ public static partial class Scene
 		if (synthSource == null || synthSource.GetNetwork() == null) return;
 		var nodes = new[] { synthSource, synthSplitter, synthNodeA, synthNodeB };
 		var beams = nodes.SelectMany(n => n.GetComponentsInChildren<SynthConnection>()).Select(c => c.GetSource().name.Substring(5) + ">" + c.GetDestination().name.Substring(5) + " "
-			+ (!c.GetActive() ? "off" : c.GetHitPoint() == c.GetDestination().transform.position ? "on" : "hit at " + (c.GetHitPoint() - c.transform.position).magnitude.ToString("0.0", CultureInfo.InvariantCulture)));
+			+ (!c.GetActive() ? "off" : c.GetHitPoint() == c.GetDestination().transform.position ? "on" : "hit at " + (c.GetHitPoint() - c.transform.position).magnitude.ToString("0.0", CultureInfo.InvariantCulture))
+			+ " " + Drawn(c.GetComponentInChildren<FractBeam>()));
+		var gain = PdEngine.Sent(synthSource.GetInstrument().GetComponent().GetComponentName() + "-set-gain").LastOrDefault();
 		parts.Add("synth out " + string.Join(" ", nodes.Select(n => n.name.Substring(5) + " " + n.GetOutputSignal().amplitude.ToString("0.0", CultureInfo.InvariantCulture)).ToArray())
-			+ ", beams " + string.Join(", ", beams.ToArray()) + string.Format(CultureInfo.InvariantCulture, ", flash {0:0.00}", EffectsManager.Get().WhiteInterpolator.TargetValue));
+			+ ", beams " + string.Join(", ", beams.ToArray()) + string.Format(CultureInfo.InvariantCulture, ", flash {0:0.00}, mute {1:0} (source gain {2})", EffectsManager.Get().WhiteInterpolator.TargetValue,
+			synthMute.TargetValue, gain == null ? "-" : gain.Args[0]));
+	}
+
+	// A beam as drawn: its length (FractBeam's z scale, from its node to where its beam ends) and whether it shows.
+	static string Drawn(FractBeam b)
+	{
+		return "drawn " + b.transform.localScale.z.ToString("0.0", CultureInfo.InvariantCulture) + (b.renderer.enabled ? " shown" : " hidden");
 	}
 }

@@ -159,6 +159,22 @@ public class MenusTests : World, IDisposable
 	}
 
 	[Fact]
+	public void UnlockAllAsksFirstThenUnlocksEveryUnlockableValueAndIsGreyedOut()
+	{
+		Press("Menu");
+		Run(1.5f);
+		Click(Scene.mainMenu, "Options");
+		Click(Scene.optionsMenu, "Unlock all");
+		Assert.True(Scene.unlockAllMenu.IsOpen);
+		Assert.Equal(0f, Scene.goalDone.TargetValue);
+		Click(Scene.unlockAllMenu, "UNLOCK ALL");
+		Assert.True(Scene.optionsMenu.IsOpen);
+		Assert.Equal(1f, Settings.Get("UnlockAll").TargetValue);
+		Assert.All(Scene.unlockAll.unlockInterpolators, i => Assert.Equal(1f, i.TargetValue));
+		Assert.Equal(0f, Scene.unlockAll.widget.ClickableInterpolator.TargetValue);
+	}
+
+	[Fact]
 	public void NotificationsShowForAWhileUnlessSuppressed()
 	{
 		NotificationDisplay.ShowNotification("SCREENSHOT TAKEN", false);

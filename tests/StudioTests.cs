@@ -100,6 +100,29 @@ public class StudioTests : World
 	}
 
 	[Fact]
+	public void TheSwitchTurnsThePanelAdvancedOnceUnlockedAndAPanelShownAgainResendsItsSettings()
+	{
+		System.Func<string, float> last = s => (float)PdEngine.Sent(synth + "-set-" + s).Last().Args[0];
+		var press = Scene.padSwitcher.GetComponent<Interpolator>();
+		press.MoveTo(1);
+		Run(0.5f);
+		Assert.False(Scene.padSwitcher.UseAdvancedControls);
+		Assert.Empty(PdEngine.Sent(synth + "-set-attack"));
+
+		Scene.padAdvancedUnlocked.MoveTo(1);
+		Run(0.5f);
+		Assert.True(Scene.padSwitcher.UseAdvancedControls);
+		Assert.Equal(0.1f, last("attack"));
+		Scene.padCutoff.Value = 0.9f;
+		Run(0.5f);
+		Assert.Equal(0.5f, last("cutoff"));
+
+		press.MoveTo(0);
+		Run(0.5f);
+		Assert.Equal(0.9f, last("cutoff"));
+	}
+
+	[Fact]
 	public void APatternIsClearedAndRebuiltOnEachStateChange()
 	{
 		Scene.padPattern.SetState(3, 0, 1);
