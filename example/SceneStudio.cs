@@ -31,21 +31,6 @@ public static partial class Scene
 		MakeStudioSongs();
 	}
 
-	/// <summary>The panels' settings, the switch and the advanced synths' unlock in the world's save, the advanced synths
-	/// among what Unlock all unlocks, and the songs: the grid's pattern saved and loaded through two world buttons right
-	/// of the switch, SaveSong and LoadSong (x 0.95 and 1.25 at eye height, z 4). Needs the Saves and Menus parts.</summary>
-	static void MakeStudioSongs()
-	{
-		foreach (var c in new SavableComponent[] { padPanel, padPanelAdvanced, padSwitcher.GetComponent<Interpolator>(), padAdvancedUnlocked })
-			world.objectsToSave.Add(new SaveGroup.SaveObject { name = c.name, component = c });
-		if (unlockAll != null) unlockAll.unlockInterpolators.Add(padAdvancedUnlocked);
-		var studio = padPattern.transform.parent;
-		// The trigger reads the switchers of the studio's three instrument panels; this studio has the pad's alone.
-		var switchers = Enumerable.Repeat(padSwitcher, 3).ToList();
-		saveSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Save, Touch(Value("SaveSong", studio), new Vector3(0.95f, 1.7f, 4), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
-		loadSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Load, Touch(Value("LoadSong", studio), new Vector3(1.25f, 1.7f, 4), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
-	}
-
 	/// <summary>The studio's objects; it needs the Audio part's objects and Settings.</summary>
 	public static void MakeStudio()
 	{
@@ -142,6 +127,21 @@ public static partial class Scene
 		if (slide) Add<SlideInterpolation>(i.gameObject, c => { c.interpolators.Add(i); c.steps = 1; });
 		else Add<ClickInterpolation>(i.gameObject, c => c.interpolators.Add(i));
 		return i;
+	}
+
+	/// <summary>The panels' settings, the switch and the advanced synths' unlock in the world's save, the advanced synths
+	/// among what Unlock all unlocks, and the songs: the grid's pattern saved and loaded through two world buttons right
+	/// of the switch, SaveSong and LoadSong (x 0.95 and 1.25 at eye height, z 4). Needs the Saves and Menus parts.</summary>
+	static void MakeStudioSongs()
+	{
+		foreach (var c in new SavableComponent[] { padPanel, padPanelAdvanced, padSwitcher.GetComponent<Interpolator>(), padAdvancedUnlocked })
+			world.objectsToSave.Add(new SaveGroup.SaveObject { name = c.name, component = c });
+		if (unlockAll != null) unlockAll.unlockInterpolators.Add(padAdvancedUnlocked);
+		var studio = padPattern.transform.parent;
+		// The trigger reads the switchers of the studio's three instrument panels; this studio has the pad's alone.
+		var switchers = Enumerable.Repeat(padSwitcher, 3).ToList();
+		saveSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Save, Touch(Value("SaveSong", studio), new Vector3(0.95f, 1.7f, 4), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
+		loadSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Load, Touch(Value("LoadSong", studio), new Vector3(1.25f, 1.7f, 4), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
 	}
 
 	// A prefab: an object kept out of the scene, copied by Instantiate, with an Interpolator on each named child.
