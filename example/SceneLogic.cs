@@ -16,6 +16,7 @@ public static partial class Scene
 		Value("VSync", settings.transform, i => i.initialValue = 1);
 		Value("Gamma", settings.transform, i => i.initialValue = 0.5f);
 		Value("Antialiasing", settings.transform, i => i.initialValue = 1);
+		Value("UnlockAll", settings.transform);
 		Value("MouseSensitivity", settings.transform, i => i.initialValue = 0.5f);
 		Add<InputManager>(Node("InputManager"));
 		Add<EffectsManager>(Node("EffectsManager"), e => { e.fadeMaterial = new Material(Shader.Find("Fade")); e.whiteMaterial = new Material(Shader.Find("White")); });
