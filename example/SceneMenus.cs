@@ -124,11 +124,10 @@ public static partial class Scene
 		return w;
 	}
 
-	// A menu whose holograms show (and take clicks) only while it is open.
+	// A menu whose holograms show (and take clicks) only while it is open; the status names it while it is.
 	static Menu HoloMenu(string name)
 	{
 		var m = MakeMenu(name);
-		Add<HologramGroup>(m.gameObject, h => { h.holograms.Add(m.transform); h.showingInterpolators.Add(m.showingInterpolator); });
 		menus.Add(m);
 		return m;
 	}

@@ -50,6 +50,7 @@ public static partial class Scene
 		var rows = Node("List", m, Px(0, 150));
 		rows.transform.localScale = Px(400, -300) + Vector3.forward; // ten rows of 30 pixels, the first on top
 		Clickable(rows, new Vector3(1, 1, 0.01f));
+		Add<Hologram>(rows);
 		recordingFiles = Add<MenuList>(rows, l => { l.thisMenu = recordingsMenu; l.listMesh = rows.AddComponent<TextMesh>(); l.textField = field;
 			l.listYInterpolator = Value("ListY", m); l.listPressInterpolator = Value("ListPress", m); l.scrollInterpolator = scroll; l.scrollShowingInterpolator = Value("ScrollShowing", m);
 			l.scrollPad = Add<XYPadInterpolation>(Node("ScrollPad", m), p => p.yInterpolators.Add(scroll)); });
@@ -112,7 +113,8 @@ public static partial class Scene
 		Add<ClickInterpolation>(i.gameObject, c => { c.interpolators.Add(i); c.onCursor = true; });
 	}
 
-	/// <summary>A menu button spawned from a widget prefab, that many pixels from the menu's centre.</summary>
+	/// <summary>A menu button spawned from a widget prefab, that many pixels from the menu's centre; its Hologram takes
+	/// clicks only while the button is clickable and its menu shows.</summary>
 	public static MenuWidgetSpawner Widget(string text, Transform menu, float x, float y)
 	{
 		if (widgetPrefab == null)
@@ -121,6 +123,7 @@ public static partial class Scene
 			prefabs.SetActive(false);
 			widgetPrefab = Add<MenuButton>(Node("MenuButton", prefabs.transform), b => { b.textMesh = b.gameObject.AddComponent<TextMesh>(); b.interpolator = Value("Value", b.transform); b.clickableInterpolator = Value("Clickable", b.transform); });
 			Button(widgetPrefab.interpolator, Vector3.zero, Px(120, 30) + new Vector3(0, 0, 0.01f));
+			Add<Hologram>(widgetPrefab.gameObject, h => h.clickableInterpolator = widgetPrefab.clickableInterpolator);
 		}
 		return Add<MenuWidgetSpawner>(Node(text, menu, Px(x, y)), s => { s.widgetPrefab = widgetPrefab; s.text = text; });
 	}

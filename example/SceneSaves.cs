@@ -44,11 +44,12 @@ public static partial class Scene
 		return Add<PlayerHome>(g, h => h.interpolator = zone);
 	}
 
-	// A menu takes clicks only while it is open: a Hologram turns its colliders off while it is not.
+	// A menu takes clicks only while it is open: a HologramGroup hands its showing value to the Hologram of each
+	// widget under it, which turns the widget's colliders off while the menu is closed or the widget is not clickable.
 	static Menu MakeMenu(string name)
 	{
 		var m = Add<Menu>(Node(name), x => x.showingInterpolator = Value("Showing", x.transform));
-		Add<Hologram>(m.gameObject, h => h.showingInterpolators.Add(m.showingInterpolator));
+		Add<HologramGroup>(m.gameObject, h => { h.holograms.Add(m.transform); h.showingInterpolators.Add(m.showingInterpolator); });
 		return m;
 	}
 
