@@ -75,6 +75,8 @@ public static partial class Scene
 			l.scrollShowingInterpolator = Value("ScrollShowing", l.transform);
 			l.scrollPad = Add<XYPadInterpolation>(Node("ScrollPad", l.transform), p => p.yInterpolators.Add(l.scrollInterpolator));
 		});
+		// What takes the cursor over the list does so only while the menu shows, through a Hologram of its own.
+		Add<Hologram>(list.gameObject);
 		Menu warning = null;
 		if (saving)
 		{

@@ -158,6 +158,27 @@ public class MenusTests : World, IDisposable
 		Assert.Equal(0.5f * Mathf.Pow(4, setting.Value), InputManager.GetCursorAxes(false).x, 4);
 	}
 
+	// Each widget's own Hologram takes the cursor only while the widget is clickable: MenuFile's OK with no name takes no click.
+	[Fact]
+	public void AWidgetThatIsNotClickableTakesNoClick_AFileMenuSavesNoEmptyName()
+	{
+		var prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		var file = Scene.MakeFileMenu("SaveSong", true, Scene.MakeWidget("Button", prefabs.transform, Vector3.zero, 0));
+		file.Category = "Songs";
+		var saved = new System.Collections.Generic.List<string>();
+		file.Confirmed += saved.Add;
+		Scene.Activate();
+		MenuManager.PushMenu(file.thisMenu);
+		Run(1.5f);
+		Click(file.thisMenu, "OK");
+		Assert.Empty(saved);
+		Input.Type("Song");
+		Run(1);
+		Click(file.thisMenu, "OK");
+		Assert.Equal(new[] { "Song" }, saved);
+	}
+
 	[Fact]
 	public void NotificationsShowForAWhileUnlessSuppressed()
 	{
