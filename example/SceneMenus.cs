@@ -124,7 +124,7 @@ public static partial class Scene
 		return w;
 	}
 
-	// A menu whose holograms show (and take clicks) only while it is open; the status names it while it is.
+	// A menu whose holograms show (and take clicks) only while it is open.
 	static Menu HoloMenu(string name)
 	{
 		var m = MakeMenu(name);
