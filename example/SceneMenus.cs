@@ -138,7 +138,6 @@ public static partial class Scene
 	static Menu HoloMenu(string name)
 	{
 		var m = MakeMenu(name);
-		Add<HologramGroup>(m.gameObject, h => { h.holograms.Add(m.transform); h.showingInterpolators.Add(m.showingInterpolator); });
 		menus.Add(m);
 		return m;
 	}
