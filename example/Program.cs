@@ -16,7 +16,7 @@ static class Program
 		// The system's file browser (`open`) is a stand-in in the program's bin folder.
 		Environment.SetEnvironmentVariable("PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
 		Engine.RegisterScene("Studio", Scene.Build);
-		Engine.RegisterScene("world2", Scene.Build);
+		Engine.RegisterScene("world2", Scene.BuildWorld2);
 		Engine.LoadScene("Studio");
 		PrintTree();
 		string line;

@@ -67,6 +67,14 @@ public static partial class Scene
 		Activate();
 	}
 
+	/// <summary>world2: the same scene, and the intro that the player plays there on a first start.</summary>
+	public static void BuildWorld2()
+	{
+		Build();
+		MakeIntro();
+		Activate();
+	}
+
 	public static string Status()
 	{
 		var parts = new List<string>();

@@ -17,6 +17,8 @@ public static partial class Scene
 	public static SynthPuzzleNetwork network;
 	public static GamePdAudioListener listener;
 	public static SampledSound chime;
+	public static SampledSoundLooper looper;
+	public static Interpolator inWorld, endOfGame;
 	static PdLog pdLog = new PdLog();
 
 	static partial void BuildAudio()
@@ -25,6 +27,20 @@ public static partial class Scene
 		AudioScene();
 		chime = MakeSound("Chime", new Vector3(-3.5f, 1, 8), "samples/chime.wav", 0.5f);
 		MakeDoor("WorldDoor", new Vector3(3.5f, 1, 8), SceneManager.Scene.SynthWorld);
+		looper = Add<SampledSoundLooper>(Node("Looper", null, new Vector3(0, 1, -4)), l => l.sample = MakeSample("samples/loop.wav", 2, false));
+		looper.sample.outputParams.rolloff.maxDistance = 2;
+		inWorld = Value("InSynthWorld", null);
+		Add<InSceneInterpolator>(inWorld.gameObject, c => { c.scene = SceneManager.Scene.SynthWorld; c.inSceneInterpolators.Add(inWorld); });
+		MakeDoor("ExitDoor", new Vector3(-3.5f, 1, 12), SceneManager.Scene.Exit);
+		endOfGame = Value("EndOfGame", null);
+		MakeTriggerZone(new Vector3(3.5f, 1, 12), new Vector3(2, 2, 2), endOfGame);
+		Add<EndOfGameMenu>(Node("EndOfGameMenu"), e => {
+			e.triggerInterpolator = endOfGame;
+			e.mouseCursor = new Texture2D(32, 32);
+			e.background = new Texture2D(800, 600);
+			e.continueStyle = Style();
+			e.exitStyle = Style();
+		});
 	}
 
 	/// <summary>What each scene holds for its sound; the slot manager wakes before the network makes its patch.</summary>
@@ -42,15 +58,23 @@ public static partial class Scene
 	/// <summary>A sampled sound on a WAV file of that length, written under StreamingAssets/Pd; its zone plays it.</summary>
 	public static SampledSound MakeSound(string name, Vector3 at, string file, float seconds)
 	{
-		WriteWav(Path.Combine(Path.Combine(Application.streamingAssetsPath, "Pd"), file), seconds);
-		var sample = ScriptableObject.CreateInstance<Sample>();
-		sample.filename = file;
+		var sample = MakeSample(file, seconds);
 		var sound = Add<SampledSound>(Node(name, null, at), s => s.sample = sample);
 		var zone = Node(name + "Zone", sound.transform);
 		zone.layer = LayerMask.NameToLayer("Ignore Raycast");
 		Add<BoxCollider>(zone, c => { c.isTrigger = true; c.size = new Vector3(2, 2, 2); });
 		Add<Subtrigger>(zone, t => t.enterMessage = "Play");
 		return sound;
+	}
+
+	/// <summary>A sample of a WAV file of that length, written under StreamingAssets/Pd.</summary>
+	static Sample MakeSample(string file, float seconds, bool mono = true)
+	{
+		WriteWav(Path.Combine(Path.Combine(Application.streamingAssetsPath, "Pd"), file), seconds, mono ? 1 : 2);
+		var sample = ScriptableObject.CreateInstance<Sample>();
+		sample.filename = file;
+		sample.mono = mono;
+		return sample;
 	}
 
 	/// <summary>A menu button to a scene whose widget (a prefab, kept under an inactive holder) is pressed by what steps into it.</summary>
@@ -67,16 +91,16 @@ public static partial class Scene
 		return Add<MenuButtonToScene>(door, b => { b.widget = spawner; b.target = target; });
 	}
 
-	static void WriteWav(string path, float seconds)
+	static void WriteWav(string path, float seconds, int channels)
 	{
-		int bytes = (int)(seconds * 44100) * 2;
+		int bytes = (int)(seconds * 44100) * 2 * channels;
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
 		using (var w = new BinaryWriter(File.Create(path)))
 		{
 			w.Write(Encoding.ASCII.GetBytes("RIFF"));
 			w.Write(36 + bytes);
 			w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-			w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(44100); w.Write(88200); w.Write((short)2); w.Write((short)16);
+			w.Write(16); w.Write((short)1); w.Write((short)channels); w.Write(44100); w.Write(88200 * channels); w.Write((short)(2 * channels)); w.Write((short)16);
 			w.Write(Encoding.ASCII.GetBytes("data"));
 			w.Write(bytes);
 			w.Write(new byte[bytes]);
@@ -91,6 +115,8 @@ public static partial class Scene
 		bool loaded = sampleManager.SampleList().Contains(chime.sample.filename) && PdEngine.Loaded.ContainsKey(sampleManager.GetSampleComponent(chime.sample).GetComponentName());
 		parts.Add(string.Format(CultureInfo.InvariantCulture, "{4}: fade {0:0.00}, {1} mono voices free, chime {2}loaded, {3} audio fade-outs",
 			sceneManager.fadeInterpolator.Value, pool != null ? pool.Count : 0, loaded ? "" : "not ", PdEngine.FadeOuts, sceneManager.CurrentScene));
+		var loopers = sampleManager.StereoLooperPool;
+		parts.Add(string.Format(CultureInfo.InvariantCulture, "in world {0:0}, {1} stereo looper voices free, end menu {2}", inWorld.Value, loopers != null ? loopers.Count : 0, EndOfGameMenu.endOfGameMenuOn ? "on" : "off"));
 	}
 
 	// Prints the engine's messages; the canvas edits that make a patch in a slot become one line, a run of alike ones counted.

@@ -14,6 +14,7 @@ public static partial class Scene
 	{
 		var settings = Add<Settings>(Node("Settings"));
 		Value("VSync", settings.transform, i => i.initialValue = 1);
+		Value("HighLatency", settings.transform);
 		Value("MouseSensitivity", settings.transform, i => i.initialValue = 0.5f);
 		Add<InputManager>(Node("InputManager"));
 		Add<EffectsManager>(Node("EffectsManager"), e => { e.fadeMaterial = new Material(Shader.Find("Fade")); e.whiteMaterial = new Material(Shader.Find("White")); });

@@ -14,7 +14,7 @@ using UnityEngine;
 public static partial class Scene
 {
 	public static Hud hud;
-	public static Menu mainMenu, optionsMenu, resolutionMenu, resolutionConfirm, newGameMenu, errorMenu;
+	public static Menu mainMenu, optionsMenu, resolutionMenu, resolutionConfirm, newGameMenu, errorMenu, highLatencyMenu;
 	public static NotificationDisplay notifications;
 	public static MenuButtonSubmenu recordingsButton;
 	public static OptionsMenuOld oldOptions;
@@ -51,6 +51,7 @@ public static partial class Scene
 		resolutionConfirm = HoloMenu("ResolutionConfirm");
 		newGameMenu = HoloMenu("NewGameMenu");
 		errorMenu = HoloMenu("ErrorMenu");
+		highLatencyMenu = HoloMenu("HighLatencyMenu");
 		Add<MenuManager>(Node("MenuManager"), m => m.defaultMenu = mainMenu);
 		var icon = MakeWidget("MenuIcon", cam.transform, new Vector3(0.1f, 0.1f, 0.2f), 0);
 		icon.SetText("MENU");
@@ -75,6 +76,10 @@ public static partial class Scene
 		On<MenuButtonOpenUrl>(Row(optionsMenu, 4, "Help"), b => b.url = "https://example.com/help");
 		On<MenuButtonRespawn>(Row(optionsMenu, 5, "Respawn"));
 		On<MenuButtonReturn>(Row(optionsMenu, 6, "Back"), b => b.menuToClose = optionsMenu);
+		Label(highLatencyMenu, 3).text = "High latency: steadier sound, later to answer. Switch it on?";
+		var latencyOk = On<MenuButtonConfirm>(Row(highLatencyMenu, 4, "OK"));
+		On<MenuButtonReturn>(Row(highLatencyMenu, 5, "Cancel"), b => b.menuToClose = highLatencyMenu);
+		On<MenuButtonHighLatency>(Row(optionsMenu, 1, "High latency", null, 1), b => { b.confirmationMenu = highLatencyMenu; b.confirmationOkButton = latencyOk; });
 
 		var pad = Row(resolutionMenu, 0.5f, "Size", padPrefab);
 		var size = Label(resolutionMenu, 2);
@@ -180,5 +185,6 @@ public static partial class Scene
 		parts.Add(string.Format(CultureInfo.InvariantCulture, "HUD {0}, menu {1}, cursor {2:0},{3:0} on {4}, VSync {5}, sensitivity {6:0.00}, screen {7}x{8}{9}, note '{10}'",
 			Hud.IsActive ? "on" : "off", open == "" ? "-" : open, c.x, c.y, over, QualitySettings.vSyncCount, Settings.Get("MouseSensitivity").Value,
 			Screen.width, Screen.height, Screen.fullScreen ? " full" : "", notifications.textMesh.text));
+		parts.Add("high latency " + Settings.Get("HighLatency").Value.ToString("0.0", CultureInfo.InvariantCulture));
 	}
 }

@@ -43,6 +43,7 @@ public static partial class Scene
 		foreach (var name in new[] { "Autorun", "MouseInvertY" })
 			if (settings.Find(name) == null) Value(name, settings);
 		if (Built<SceneManager>() == null) MakeSceneManager();
+		if (Built<GamePdSlotManager>() == null) Add<GamePdSlotManager>(Node("GamePd"));
 		if (Built<Hud>() == null)
 		{
 			var hud = Node("Hud");
@@ -51,13 +52,15 @@ public static partial class Scene
 		if (Built<NotificationDisplay>() == null) MakeNotification();
 	}
 
-	/// <summary>The player: a character controller walked by input, its camera (the main one), the cursor that
-	/// aims and clicks, and the "Player" and "PlayerGrounded" contact triggers that zones answer to.</summary>
+	/// <summary>The player: a character controller walked by input, the world's synth track that follows its walking,
+	/// its camera (the main one), the cursor that aims and clicks, and the "Player" and "PlayerGrounded" contact
+	/// triggers that zones answer to.</summary>
 	public static Player MakePlayer(Vector3 at)
 	{
 		var p = Node("Player", null, at);
 		Add<CharacterController>(p, c => c.radius = 0.4f);
 		var body = Add<FractCharacterController>(p);
+		Add<SynthWorld>(p);
 		Add<PlayerInputController>(p);
 		var cam = Node("Camera", p.transform, new Vector3(0, 0.7f, 0));
 		cam.tag = "MainCamera";

@@ -2,6 +2,7 @@
 // is a zone, and the last one entered is home. Makers of the intro (the player plays it) and of the song save and
 // load menus, for the parts whose player and studio hold them.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -27,12 +28,13 @@ public static partial class Scene
 		gameSaver = Add<GameSaver>(saves.gameObject, s => s.savableComponent = world);
 	}
 
-	/// <summary>The intro of a first start: the player is held at its start, looking at the first home, while it plays.
-	/// It turns input off until played, so only a scene whose player plays it (Player, on InitializationDone) has it.</summary>
+	/// <summary>The intro of a first start: the player is held at its start on the floor, looking at the first home, for
+	/// the three seconds it plays, and left there. It turns input off until played, so only a scene whose player plays it
+	/// (Player, on InitializationDone) has it: world2's.</summary>
 	public static Intro MakeIntro()
 	{
-		var start = Node("Intro", null, new Vector3(0, 1, -10)).transform;
-		return intro = Add<Intro>(start.gameObject, i => { i.followInterpolator = Value("Follow", start, f => f.time = 3f); i.followTransform = start; i.followLookTransform = homes[0].transform; });
+		var start = Node("Intro", null, new Vector3(0, 1, -3)).transform;
+		return intro = Add<Intro>(start.gameObject, i => { i.followInterpolator = Value("Follow", start, f => { f.time = 3f; f.linear = true; }); i.followTransform = start; i.followLookTransform = homes[0].transform; });
 	}
 
 	public static PlayerHome MakeHome(string name, Transform parent, Vector3 position)
@@ -102,5 +104,6 @@ public static partial class Scene
 	static partial void SavesStatus(List<string> parts)
 	{
 		parts.Add("home " + (PlayerHome.ActiveHome != null ? PlayerHome.ActiveHome.name : "none"));
+		if (intro != null) parts.Add(intro.Animating ? string.Format(CultureInfo.InvariantCulture, "intro {0:0.00}, input off", intro.followInterpolator.Value) : "intro " + (Intro.AlreadyShown ? "shown" : "not shown"));
 	}
 }
