@@ -1,7 +1,10 @@
 // The scene's sound: the scene manager and its fade, the Pd slots (whose LateUpdate runs the audio clock), the sample
 // pools and the synth network they name, the listener, a chime played by what steps into its zone, and a door (a menu
 // button to world2, pressed by stepping into it) that fades the scene out: the chime's zone is at (-3.5, 1, 8), the door
-// at (3.5, 1, 8), beside the player's way.
+// at (3.5, 1, 8), beside the player's way. The scene's flow: a value that is 1 in world2 (InSceneInterpolator), a door
+// to Exit at (-3.5, 1, 12) that fades out and quits, and the end-of-game zone at (3.5, 1, 12) whose OnGUI menu has its
+// continue and exit buttons at GUI (460, 514) and (820, 514) from the top left. A stereo looper behind the player's
+// start (0, 1, -4) plays while the player is within 7 of it and gives its voice back beyond 8.
 // Messages reaching the Pd engine stand-in are printed ("pd: ..."); a patch made in a slot is one "pd: new" line.
 using System;
 using System.Collections.Generic;
@@ -27,8 +30,7 @@ public static partial class Scene
 		AudioScene();
 		chime = MakeSound("Chime", new Vector3(-3.5f, 1, 8), "samples/chime.wav", 0.5f);
 		MakeDoor("WorldDoor", new Vector3(3.5f, 1, 8), SceneManager.Scene.SynthWorld);
-		looper = Add<SampledSoundLooper>(Node("Looper", null, new Vector3(0, 1, -4)), l => l.sample = MakeSample("samples/loop.wav", 2, false));
-		looper.sample.outputParams.rolloff.maxDistance = 2;
+		looper = MakeLooper(new Vector3(0, 1, -4), "samples/loop.wav", 2, 2);
 		inWorld = Value("InSynthWorld", null);
 		Add<InSceneInterpolator>(inWorld.gameObject, c => { c.scene = SceneManager.Scene.SynthWorld; c.inSceneInterpolators.Add(inWorld); });
 		MakeDoor("ExitDoor", new Vector3(-3.5f, 1, 12), SceneManager.Scene.Exit);
@@ -65,6 +67,15 @@ public static partial class Scene
 		Add<BoxCollider>(zone, c => { c.isTrigger = true; c.size = new Vector3(2, 2, 2); });
 		Add<Subtrigger>(zone, t => t.enterMessage = "Play");
 		return sound;
+	}
+
+	/// <summary>A looper of a stereo sample of that length, heard within reach: it plays while the player is within
+	/// reach + 5 and lets its voice go beyond reach + 6.</summary>
+	public static SampledSoundLooper MakeLooper(Vector3 at, string file, float seconds, float reach)
+	{
+		var sample = MakeSample(file, seconds, false);
+		sample.outputParams.rolloff.maxDistance = reach;
+		return Add<SampledSoundLooper>(Node("Looper", null, at), l => l.sample = sample);
 	}
 
 	/// <summary>A sample of a WAV file of that length, written under StreamingAssets/Pd.</summary>

@@ -4,7 +4,8 @@
 // a held Interact with Mouse X drags a slider; back in a window after fullscreen, "mouse x y" and "click" take the
 // cursor again. Rows are 78 px apart at x 640, from y 594 down (row 3 is the centre). Main (rows 2-6): Recordings
 // (the recording part's menu), Return, Options, New game, Exit. Options (0-6): VSync, Mouse sensitivity, Resolution,
-// Recordings folder, Help, Respawn, Back. Resolution: a pad of sizes (rows 0-1), Windowed (3), Apply (4), Back (5).
+// Recordings folder, Help, Respawn, Back; in its second column, at x 1077: High latency (1), whose confirmation has
+// OK (4) and Cancel (5). Resolution: a pad of sizes (rows 0-1), Windowed (3), Apply (4), Back (5).
 // Error: OK (4), Open save folder (5). Scene.BuildOldMenus() builds the older OnGUI menus (GUIManager also opens on
 // Menu, so the scene leaves them out).
 using System.Collections.Generic;

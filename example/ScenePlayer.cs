@@ -1,6 +1,7 @@
 // The player and what it touches: the player with its camera, cursor and character controller on a floor that ends
 // over a pit, a trigger zone that lights up while the player stands in it, a button ahead over the pit (a click
 // steps it and plays its animation), a respawn zone that sets the checkpoint, the pit that kills, and the debug tools.
+// The world's synth track (SynthWorld) goes with the player: its pad rises while the player walks.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;

@@ -147,6 +147,32 @@ public class AudioTests : World
 	}
 
 	[Fact]
+	public void AStereoLooperNearThePlayerTakesAVoiceAndFadesInAndGivesItBackWhenThePlayerLeaves()
+	{
+		BuildScene();
+		Scene.MakeLooper(new Vector3(0, 1, -4), "samples/loop.wav", 2, 2);
+		Scene.Activate();
+		Run(0.5f);
+		var pool = Scene.sampleManager.StereoLooperPool;
+		Assert.Equal(10, pool.Count);
+		var stereo = PdEngine.Messages.Single(m => m.Receiver.EndsWith("-set-stereo"));
+		Assert.Equal(1f, stereo.Args[0]);
+		string voice = stereo.Receiver.Replace("set-stereo", "");
+		string Fades() => string.Join(" ", PdEngine.Messages.Where(m => m.Receiver == voice + "set-fade" || m.Receiver == voice + "play").Select(m => m.ToString().Replace(voice, "")));
+		Assert.Equal("set-fade list 0 0 play bang set-fade list 1 10", Fades());
+
+		Player.Get().transform.position = new Vector3(0, 0, 20);
+		Player.RefreshAfterMovement();
+		Run(0.5f);
+		Assert.Equal(11, pool.Count);
+		Assert.EndsWith("set-fade list 1 10 set-fade list 0 0", Fades());
+		Player.Get().transform.position = Vector3.zero;
+		Player.RefreshAfterMovement();
+		Run(0.5f);
+		Assert.Equal(10, pool.Count);
+	}
+
+	[Fact]
 	public void AReleasedSlotIsClearedAndReusedOnlyAfterItsDelay()
 	{
 		Scene.Add<GamePdSlotManager>(Scene.Node("GamePd"));

@@ -66,6 +66,25 @@ public class MenusTests : World, IDisposable
 	}
 
 	[Fact]
+	public void HighLatencyAsksBeforeSwitchingOnAndNotBeforeSwitchingOff()
+	{
+		Press("Menu");
+		Run(1.5f);
+		Click(Scene.mainMenu, "Options");
+		Click(Scene.optionsMenu, "High latency");
+		Assert.True(Scene.highLatencyMenu.IsOpen);
+		Assert.Equal(0f, Settings.Get("HighLatency").Value);
+		Click(Scene.highLatencyMenu, "OK");
+		Assert.True(Scene.optionsMenu.IsOpen);
+		Assert.Equal(1f, Settings.Get("HighLatency").Value);
+		Assert.True(GamePd.GetUsingHighLatency());
+		Click(Scene.optionsMenu, "High latency");
+		Assert.True(Scene.optionsMenu.IsOpen);
+		Assert.Equal(0f, Settings.Get("HighLatency").Value);
+		Assert.False(GamePd.GetUsingHighLatency());
+	}
+
+	[Fact]
 	public void ALockedMenuCannotBePoppedUntilItUnlocks()
 	{
 		bool exited = false;

@@ -1,5 +1,6 @@
 // Jobs 6 and 20: walking, looking and touching things, and the debug tools, in the example's scene.
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -31,6 +32,18 @@ public class PlayerTests : World
 	{
 		Input.SetMousePosition(new Vector3(x, y, 0));
 		Input.SetMouseButton(0, true); Frames(1); Input.SetMouseButton(0, false); Frames(1);
+	}
+
+	[Fact]
+	public void TheWorldsSynthTrackRaisesItsPadWhileThePlayerWalksAndLowersItWhenItStops()
+	{
+		PdEngine.Reset();
+		Scene.Activate();
+		Run(1);
+		string track = PdEngine.Instances.Single(i => i.Abstraction == "ambient-track~").Name;
+		Assert.Single(PdEngine.Sent(track + "-play"));
+		Walk(0.5f);
+		Assert.Equal(new[] { 7040f, 110f }, PdEngine.Sent(track + "-set-pad-frequency").Select(m => (float)m.Args[0]));
 	}
 
 	[Fact]
