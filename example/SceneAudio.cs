@@ -102,7 +102,7 @@ public static partial class Scene
 		return Add<MenuButtonToScene>(door, b => { b.widget = spawner; b.target = target; });
 	}
 
-	static void WriteWav(string path, float seconds, int channels)
+	static void WriteWav(string path, float seconds, int channels = 1)
 	{
 		int bytes = (int)(seconds * 44100) * 2 * channels;
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -127,7 +127,7 @@ public static partial class Scene
 		parts.Add(string.Format(CultureInfo.InvariantCulture, "{4}: fade {0:0.00}, {1} mono voices free, chime {2}loaded, {3} audio fade-outs",
 			sceneManager.fadeInterpolator.Value, pool != null ? pool.Count : 0, loaded ? "" : "not ", PdEngine.FadeOuts, sceneManager.CurrentScene));
 		var loopers = sampleManager.StereoLooperPool;
-		parts.Add(string.Format(CultureInfo.InvariantCulture, "in world {0:0}, {1} stereo looper voices free, end menu {2}", inWorld.Value, loopers != null ? loopers.Count : 0, EndOfGameMenu.endOfGameMenuOn ? "on" : "off"));
+		parts.Add(string.Format(CultureInfo.InvariantCulture, "in-scene SynthWorld {0:0}, {1} stereo looper voices free, end menu {2}", inWorld.Value, loopers != null ? loopers.Count : 0, EndOfGameMenu.endOfGameMenuOn ? "on" : "off"));
 	}
 
 	// Prints the engine's messages; the canvas edits that make a patch in a slot become one line, a run of alike ones counted.
