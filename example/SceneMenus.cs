@@ -4,8 +4,9 @@
 // a held Interact with Mouse X drags a slider; back in a window after fullscreen, "mouse x y" and "click" take the
 // cursor again. Rows are 78 px apart at x 640, from y 594 down (row 3 is the centre). Main (rows 2-6): Recordings
 // (the recording part's menu), Return, Options, New game, Exit. Options (0-6): VSync, Mouse sensitivity, Resolution,
-// Recordings folder, Help, Respawn, Back; its second column, 436 px to the right (x 1076): Antialiasing (0), Unlock
-// all (2), which asks first: UNLOCK ALL (4), Cancel (5). Resolution: a pad of sizes (rows 0-1), Windowed (3), Apply (4), Back (5).
+// Recordings folder, Help, Respawn, Back; its second column, 436 px to the right (x 1076): Antialiasing (0), High
+// latency (1) and Unlock all (2), which ask first: OK or UNLOCK ALL (4), Cancel (5). Resolution: a pad of sizes (rows
+// 0-1), Windowed (3), Apply (4), Back (5).
 // Error: OK (4), Open save folder (5). Scene.BuildOldMenus() builds the older OnGUI menus (GUIManager also opens on
 // Menu, so the scene leaves them out).
 using System.Collections.Generic;
@@ -16,7 +17,7 @@ using UnityEngine;
 public static partial class Scene
 {
 	public static Hud hud;
-	public static Menu mainMenu, optionsMenu, resolutionMenu, resolutionConfirm, newGameMenu, errorMenu, unlockAllMenu;
+	public static Menu mainMenu, optionsMenu, resolutionMenu, resolutionConfirm, newGameMenu, errorMenu, unlockAllMenu, highLatencyMenu;
 	public static MenuButtonUnlockAll unlockAll;
 	public static NotificationDisplay notifications;
 	public static MenuButtonSubmenu recordingsButton;
@@ -54,6 +55,7 @@ public static partial class Scene
 		resolutionConfirm = HoloMenu("ResolutionConfirm");
 		newGameMenu = HoloMenu("NewGameMenu");
 		errorMenu = HoloMenu("ErrorMenu");
+		highLatencyMenu = HoloMenu("HighLatencyMenu");
 		Add<MenuManager>(Node("MenuManager"), m => m.defaultMenu = mainMenu);
 		var icon = MakeWidget("MenuIcon", cam.transform, new Vector3(0.1f, 0.1f, 0.2f), 0);
 		icon.SetText("MENU");
@@ -85,6 +87,10 @@ public static partial class Scene
 		On<MenuButtonReturn>(Row(unlockAllMenu, 5, "Cancel"), b => b.menuToClose = unlockAllMenu);
 		// The scene's unlockable values: the puzzles' goals here; the studio adds its advanced synths.
 		unlockAll = On<MenuButtonUnlockAll>(Row(optionsMenu, 2, "Unlock all", null, 1), b => { b.confirmationMenu = unlockAllMenu; b.confirmationOkButton = unlock; b.unlockInterpolators = new List<Interpolator> { door, goalDone }; });
+		Label(highLatencyMenu, 3).text = "High latency: steadier sound, later to answer. Switch it on?";
+		var latencyOk = On<MenuButtonConfirm>(Row(highLatencyMenu, 4, "OK"));
+		On<MenuButtonReturn>(Row(highLatencyMenu, 5, "Cancel"), b => b.menuToClose = highLatencyMenu);
+		On<MenuButtonHighLatency>(Row(optionsMenu, 1, "High latency", null, 1), b => { b.confirmationMenu = highLatencyMenu; b.confirmationOkButton = latencyOk; });
 
 		var pad = Row(resolutionMenu, 0.5f, "Size", padPrefab);
 		var size = Label(resolutionMenu, 2);
@@ -191,5 +197,6 @@ public static partial class Scene
 			Hud.IsActive ? "on" : "off", open == "" ? "-" : open, c.x, c.y, over, QualitySettings.vSyncCount, Settings.Get("MouseSensitivity").Value,
 			Screen.width, Screen.height, Screen.fullScreen ? " full" : "", notifications.textMesh.text));
 		parts.Add("unlock all " + Settings.Get("UnlockAll").TargetValue + ", unlocked " + string.Join(" ", unlockAll.unlockInterpolators.Select(i => i.name + " " + i.TargetValue).ToArray()));
+		parts.Add("high latency " + Settings.Get("HighLatency").Value.ToString("0.0", CultureInfo.InvariantCulture));
 	}
 }

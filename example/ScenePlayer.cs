@@ -1,6 +1,7 @@
 // The player and what it touches: the player with its camera, cursor and character controller on a floor that ends
 // over a pit, a trigger zone that lights up while the player stands in it, a button ahead over the pit (a click
 // steps it and plays its animation), a respawn zone that sets the checkpoint, the pit that kills, and the debug tools.
+// The world's synth track (SynthWorld) goes with the player: its pad rises while the player walks.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -43,6 +44,7 @@ public static partial class Scene
 		foreach (var name in new[] { "Autorun", "MouseInvertY" })
 			if (settings.Find(name) == null) Value(name, settings);
 		if (Built<SceneManager>() == null) MakeSceneManager();
+		if (Built<GamePdSlotManager>() == null) Add<GamePdSlotManager>(Node("GamePd"));
 		if (Built<Hud>() == null)
 		{
 			var hud = Node("Hud");
@@ -51,13 +53,15 @@ public static partial class Scene
 		if (Built<NotificationDisplay>() == null) MakeNotification();
 	}
 
-	/// <summary>The player: a character controller walked by input, its camera (the main one), the cursor that
-	/// aims and clicks, and the "Player" and "PlayerGrounded" contact triggers that zones answer to.</summary>
+	/// <summary>The player: a character controller walked by input, the world's synth track that follows its walking,
+	/// its camera (the main one), the cursor that aims and clicks, and the "Player" and "PlayerGrounded" contact
+	/// triggers that zones answer to.</summary>
 	public static Player MakePlayer(Vector3 at)
 	{
 		var p = Node("Player", null, at);
 		Add<CharacterController>(p, c => c.radius = 0.4f);
 		var body = Add<FractCharacterController>(p);
+		Add<SynthWorld>(p);
 		Add<PlayerInputController>(p);
 		var cam = Node("Camera", p.transform, new Vector3(0, 0.7f, 0));
 		cam.tag = "MainCamera";

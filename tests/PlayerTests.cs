@@ -35,6 +35,18 @@ public class PlayerTests : World
 	}
 
 	[Fact]
+	public void TheWorldsSynthTrackRaisesItsPadWhileThePlayerWalksAndLowersItWhenItStops()
+	{
+		PdEngine.Reset();
+		Scene.Activate();
+		Run(1);
+		string track = PdEngine.Instances.Single(i => i.Abstraction == "ambient-track~").Name;
+		Assert.Single(PdEngine.Sent(track + "-play"));
+		Walk(0.5f);
+		Assert.Equal(new[] { 7040f, 110f }, PdEngine.Sent(track + "-set-pad-frequency").Select(m => (float)m.Args[0]));
+	}
+
+	[Fact]
 	public void WalkOntoTheZoneClickTheButtonFallIntoThePitAndComeBack()
 	{
 		Scene.Activate();
