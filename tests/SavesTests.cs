@@ -281,7 +281,7 @@ public class SavesTests : World, IDisposable
 	{
 		Application.streamingAssetsPath = Path.GetFullPath("TestAssets");
 		Directory.CreateDirectory("TestAssets/Presets/Songs");
-		File.WriteAllText("TestAssets/Presets/Songs/Demo song.fract", "{\"Content\":{\"value\":0.3}}");
+		File.WriteAllText("TestAssets/Presets/Songs/FRACT Demo.fract", "{\"Content\":{\"value\":0.3}}");
 		Songs();
 		var name = "ab" + new string('c', 38);
 		SaveSong("a/b" + new string('c', 45));
@@ -291,7 +291,7 @@ public class SavesTests : World, IDisposable
 		openSave.MoveTo(1);
 		Run(2f);
 		var file = FileMenu(saveSong);
-		Pick(file.fileList, "Demo song");
+		Pick(file.fileList, "FRACT Demo");
 		Click(file.okWidget);
 		Assert.True(saveSong.saveLoadMenu.IsOpen);
 		Pick(file.fileList, name);
@@ -300,7 +300,7 @@ public class SavesTests : World, IDisposable
 		Click(file.overwriteWarningMenu.GetComponent<MenuButtonConfirm>().widget);
 		GameState.WaitForPendingWrite();
 		Assert.Equal(0.7, ((Dictionary<string, object>)GameState.LoadSaveState("Songs", name)["Content"])["value"]);
-		Assert.Equal(0.3, ((Dictionary<string, object>)GameState.LoadSaveState("Songs", "Demo song")["Content"])["value"]);
+		Assert.Equal(0.3, ((Dictionary<string, object>)GameState.LoadSaveState("Songs", "FRACT Demo")["Content"])["value"]);
 	}
 
 	[Fact]
