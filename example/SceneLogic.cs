@@ -1,6 +1,9 @@
 // The scene's settings, input, effects and a small puzzle of interpolator logic: three switches that must be
 // turned on in order (CheckedOrderInterpolation) to open a door, a lamp lit by any switch (CombinedInterpolation),
 // a dial's range (RangeInterpolation), a snapped lever (SnappedInterpolation) and a goal that waits on the door.
+// The player touches it on a wall left of its way (the player part's floor): the switches at (-4..-2, 1.7, 12) are
+// clicked with the crosshair, GoalDone above the middle one (-3, 2.7, 12) too, and the lever below it (-3, 0.7, 12) is
+// dragged sideways with the Interact button held (Mouse X).
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -35,11 +38,28 @@ public static partial class Scene
 		goalHighlight = Value("GoalHighlight", puzzle);
 		var doorGoal = Add<Goal>(Node("DoorGoal", puzzle), g => { g.satisfied = door; });
 		Add<Goal>(Node("FinalGoal", puzzle), g => { g.dependencies.Add(doorGoal); g.satisfied = goalDone; g.highlight.Add(goalHighlight); });
+		for (int s = 0; s < 3; s++) Clicked(switches[s], new Vector3(s - 4, 1.7f, 12));
+		Clicked(goalDone, new Vector3(-3, 2.7f, 12));
+		Add<SlideInterpolation>(Panel(lever, new Vector3(-3, 0.7f, 12)), c => { c.interpolators.Add(lever); c.isSlidingInterpolators.Add(leverMoving); c.steps = 1; });
+	}
+
+	/// <summary>Puts a puzzle value's object at that place with a collider the crosshair can touch.</summary>
+	static GameObject Panel(Interpolator i, Vector3 at)
+	{
+		i.transform.localPosition = at;
+		Add<BoxCollider>(i.gameObject, b => b.size = new Vector3(0.8f, 0.8f, 0.2f));
+		return i.gameObject;
+	}
+
+	/// <summary>Each click steps the value between 0 and 1.</summary>
+	static void Clicked(Interpolator i, Vector3 at)
+	{
+		Add<ClickInterpolation>(Panel(i, at), c => c.interpolators.Add(i));
 	}
 
 	static void LogicStatus(List<string> parts)
 	{
-		parts.Add(string.Format(CultureInfo.InvariantCulture, "switches {0:0.0} {1:0.0} {2:0.0}, lamp {3:0.00}, door {4:0.00}, dial {5:0.00} in range {6:0.0}, goal highlight {7:0.0}",
-			switches[0].Value, switches[1].Value, switches[2].Value, lamp.Value, door.Value, dial.Value, dialInRange.Value, goalHighlight.Value));
+		parts.Add(string.Format(CultureInfo.InvariantCulture, "switches {0:0.0} {1:0.0} {2:0.0}, lamp {3:0.00}, door {4:0.00}, dial {5:0.00} in range {6:0.0}, goal highlight {7:0.0}, lever {8:0.00} step {9:0}",
+			switches[0].Value, switches[1].Value, switches[2].Value, lamp.Value, door.Value, dial.Value, dialInRange.Value, goalHighlight.Value, lever.Value, leverSteps.Value));
 	}
 }

@@ -1,6 +1,11 @@
 // The player and what it touches: the player with its camera, cursor and character controller on a floor that ends
 // over a pit, a trigger zone that lights up while the player stands in it, a button ahead over the pit (a click
 // steps it and plays its animation), a respawn zone that sets the checkpoint, the pit that kills, and the debug tools.
+// Beside the way at z 12, right of it: a sign lit while the crosshair is on it (2, 1.7), a button for the HUD's free
+// cursor (3, 1.7; open the HUD with the Hud button while looking at it, then click) and a watcher facing the player
+// (4, 1.7) that the lantern the player carries on its camera turns to when the player looks near it. A guide light
+// on the floor's left edge follows the player along it and in height; a pad behind the start (0, -3.5) teleports the
+// player who stands a second on it onto the world's platform (ScenePuzzles, x -108).
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -11,6 +16,9 @@ public static partial class Scene
 	public static Interpolator zoneLit, buttonState, buttonHover, debugOn;
 	public static GameObject button;
 	public static Transform checkpoint;
+	public static Interpolator signLit, teleportCharge;
+	public static CursorButton cursorButton;
+	public static Transform lantern, watcher, guide, guideLight;
 
 	static partial void BuildPlayer() { PlayerScene(); }
 
@@ -34,6 +42,29 @@ public static partial class Scene
 		Add<DebugMode>(debug, d => d.onDebugMode = debugOn);
 		Add<DebugConsole>(debug);
 		Add<PlaytestKeys>(debug);
+		MakeTouchables();
+	}
+
+	// Job 6's other things to look at, click, carry and meet.
+	static void MakeTouchables()
+	{
+		var panel = new Vector3(0.8f, 0.8f, 0.2f);
+		signLit = Value("SignLit", null);
+		Add<RolloverInterpolation>(Solid<BoxCollider>("Sign", new Vector3(2, 1.7f, 12), panel).gameObject, r => { r.interpolators.Add(signLit); r.onCrosshair = true; });
+		var b = Solid<BoxCollider>("CursorButton", new Vector3(3, 1.7f, 12), panel).gameObject;
+		Add<Animation>(b);
+		cursorButton = Add<CursorButton>(b, c => c.type = CursorButton.Type.Toggle);
+		watcher = Solid<SphereCollider>("Watcher", new Vector3(4, 1.7f, 12), Vector3.zero).transform;
+		watcher.tag = "Landmark";
+		Add<FacePlayer>(watcher.gameObject);
+		lantern = Add<AttachTo>(Node("Lantern"), a => a.parent = player.transform.Find("Camera")).transform;
+		Add<HorizontalRotationSnap>(lantern.gameObject, h => { h.snapTag = "Landmark"; h.speed = 90; h.skip = 0.5f; });
+		var rail = Node("GuideRail", null, new Vector3(-4.8f, 0, 0)).transform;
+		guide = Add<FollowPlayerAlongLine>(Node("Guide", rail), f => { f.pointA = Node("A", rail, new Vector3(0, 0, -4)).transform; f.pointB = Node("B", rail, new Vector3(0, 0, 13)).transform; }).transform;
+		guideLight = Add<FollowPlayerVertically>(Node("Light", guide), f => { f.minY = 0.5f; f.maxY = 8; }).transform;
+		teleportCharge = Value("TeleportCharge", null, i => i.time = 1);
+		MakeTriggerZone(new Vector3(0, 1.1f, -3.5f), new Vector3(2, 2, 2), teleportCharge).name = "TeleportPad";
+		Add<PlayerTeleport>(Node("TeleportTarget", null, new Vector3(-108, 5, 0)), t => t.interpolator = teleportCharge);
 	}
 
 	// What the player needs from the audio, menus and logic parts, built here only when those parts have not.
@@ -134,5 +165,14 @@ public static partial class Scene
 			Cursor.GetCursorMode() == Cursor.CursorMode.Fixed ? "crosshair" : Cursor.GetCursorMode().ToString().ToLower() + " cursor", c.x, c.y,
 			zoneLit.Value, buttonState.Value, buttonHover.Value, anim != null ? " anim " + anim : "", DebugMode.IsOn() ? "on" : "off",
 			!string.IsNullOrEmpty(note) ? ", note '" + note + "'" : ""));
+		TouchStatus(parts);
+	}
+
+	static void TouchStatus(List<string> parts)
+	{
+		if (lantern == null) return;
+		parts.Add(string.Format(CultureInfo.InvariantCulture, "sign {0:0.0}, cursor button {1} ({2}), lantern on {3} facing {4:0} (view {5:0}), watcher facing {6:0}, guide z {7:0.0} height {8:0.0}, pad {9:0.00}",
+			signLit.Value, cursorButton.GetToggleState() ? "on" : "off", cursorButton.GetComponent<Animation>().lastPlayed ?? "-", lantern.parent.name, lantern.eulerAngles.y,
+			lantern.parent.eulerAngles.y, watcher.eulerAngles.y, guide.position.z, guideLight.position.y, teleportCharge.Value));
 	}
 }

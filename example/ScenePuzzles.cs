@@ -3,7 +3,8 @@
 // success beam powers two pods (that beam at each other); drum maze (x 130, z 60): walk in at z 52, then onto the four
 // drums at z 66, and the walls go down; bass grid (x 100, z -30): from (101.5, 1, -34) press Interact on the second tile
 // to turn it and let the signal through; gondolas (z 100): stand on station B (x 40), then A (x 0), then board at z 95;
-// a fast-travel pad at x -8; the world (x -100): day and night, weather nodes, lights and an environment spawner (z 30).
+// a fast-travel pad at x -8; the world (x -100): day and night, weather nodes, lights and an environment spawner (z 30),
+// a beacon lit within 40 of x -100, a value following the time of day, and a hovering platform at (-108, 3, 0) to stand on.
 // What needs the player, the HUD and the SceneManager (built by their own parts) is only built when those are there.
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,7 +21,8 @@ public static partial class Scene
 	public static GondolaNode[] gondolaStops;
 	public static Interpolator[] regions;
 	public static EnvironmentSpawner spawner;
-	public static Interpolator nightLamp;
+	public static Interpolator nightLamp, beaconOn, timeOfDay;
+	public static Transform platform;
 	static GameObject prefabs;
 
 	static partial void BuildPuzzles()
@@ -272,8 +274,11 @@ public static partial class Scene
 		Add<Renderer>(Node("Face", sign.transform));
 		Add<Hologram>(sign, h => h.hologramMaterial = new Material(Shader.Find("Hologram")));
 		Add<HologramGroup>(Node("Holograms", world), h => { h.holograms.Add(sign.transform); h.clickableInterpolator = Value("Clickable", h.transform, i => i.initialValue = 1); });
-		Add<HoverMotion>(Node("Platform", world, new Vector3(-8, 3, 0)));
-		Add<CameraInRangeInterpolator>(Node("Beacon", world), c => { c.distance = 40; c.interpolators.Add(Value("BeaconOn", c.transform)); });
+		platform = Add<HoverMotion>(Node("Platform", world, new Vector3(-8, 3, 0))).transform;
+		Add<BoxCollider>(platform.gameObject, b => b.size = new Vector3(4, 0.5f, 4));
+		Add<CameraInRangeInterpolator>(Node("Beacon", world), c => { c.distance = 40; c.interpolators.Add(beaconOn = Value("BeaconOn", c.transform)); });
+		timeOfDay = Value("TimeOfDay", world);
+		Add<TimeOfDayInterpolator>(timeOfDay.gameObject, t => t.interpolators.Add(timeOfDay));
 		nightLamp = Value("NightLamp", world);
 		Add<CameraApproachAtTimeInterpolator>(Node("NightLampLogic", world), c => { c.interpolators.Add(nightLamp); c.time = 0.9f; c.fadeTime = 0.2f; });
 		var glow = Node("GlowPlane", world, new Vector3(-4, 0.1f, 4));
@@ -307,5 +312,7 @@ public static partial class Scene
 		if (regions != null && regions[0] != null)
 			parts.Add(string.Format(f, "weather {0:0.00}/{1:0.00} clip {2:0}, spawned {3}, day {4:0.00}, lamp {5:0.00}",
 				regions[0].Value, regions[1].Value, Weather.ClipDistance, spawner.GetComponentsInChildren<SpawnedObject>().Length, DayNightCycle.CurrentTime, nightLamp.Value));
+		if (beaconOn != null)
+			parts.Add(string.Format(f, "beacon {0:0.00}, time of day {1:0.000}, platform ({2:0.0}, {3:0.0}, {4:0.0})", beaconOn.Value, timeOfDay.Value, platform.position.x, platform.position.y, platform.position.z));
 	}
 }
