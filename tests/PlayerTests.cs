@@ -58,6 +58,88 @@ public class PlayerTests : World
 		Assert.Equal(0f, Scene.player.deathInterpolator.TargetValue);
 	}
 
+	// The crosshair put on a point, as the look turned there would put it.
+	static void Aim(Vector3 at)
+	{
+		var target = new GameObject("Aim").transform;
+		target.position = at;
+		Cursor.LookAtInstantly(target);
+		Frames(2);
+		Cursor.FreeLook();
+		Frames(1);
+	}
+
+	static float Yaw(Vector3 direction) { return Quaternion.LookRotation(new Vector3(direction.x, 0, direction.z)).eulerAngles.y; }
+
+	[Fact]
+	public void TheLeverDraggedFollowsTheCursorAndLetGoSnapsToItsStep()
+	{
+		Scene.Activate();
+		Run(1);
+		Scene.player.transform.position = new Vector3(0, 1, 7);
+		Aim(Scene.lever.transform.position);
+		Input.SetButton("Interact", true);
+		Input.SetAxis("Mouse X", 5);
+		Frames(24);
+		Input.SetAxis("Mouse X", 0);
+		Run(0.5f);
+		Assert.Equal(1f, Scene.leverMoving.Value);
+		Assert.Equal(2f, Scene.leverSteps.TargetValue);
+		Assert.NotEqual(0.5f, Scene.lever.TargetValue);
+		Input.SetButton("Interact", false);
+		Run(1);
+		Assert.Equal(0.5f, Scene.lever.Value, 3);
+	}
+
+	[Fact]
+	public void TheThingsAroundThePlayerAnswerItsLookClickAndWalk()
+	{
+		Scene.Activate();
+		Run(1);
+		Scene.player.transform.position = new Vector3(0, 1, 7);
+		Run(0.5f);
+		var eye = Camera.main.transform;
+		Assert.Same(eye, Scene.lantern.parent);
+		Assert.Equal(7f, Scene.guide.position.z, 1);
+		Assert.Equal(eye.position.y, Scene.guideLight.position.y, 2);
+		Assert.Equal(Yaw(eye.position - Scene.watcher.position), Scene.watcher.eulerAngles.y, 0);
+
+		Aim(GameObject.Find("Sign").transform.position);
+		Assert.Equal(1f, Scene.signLit.TargetValue);
+
+		Aim(Scene.cursorButton.transform.position);
+		Hud.IsActive = true;
+		Frames(1);
+		Interact();
+		Assert.True(Scene.cursorButton.GetToggleState());
+		Assert.Equal("ButtonUp", Scene.cursorButton.GetComponent<Animation>().lastPlayed);
+		Hud.IsActive = false;
+		Assert.Equal(0f, Scene.signLit.TargetValue);
+
+		Aim(Scene.watcher.position + new Vector3(-0.3f, 0, 0));
+		Run(1);
+		Assert.Equal(Yaw(Scene.watcher.position - eye.position), Scene.lantern.eulerAngles.y, 0);
+		Assert.True(System.Math.Abs(Mathf.DeltaAngle(eye.eulerAngles.y, Scene.lantern.eulerAngles.y)) > 2);
+	}
+
+	[Fact]
+	public void ThePadTeleportsThePlayerOntoTheWorldsPlatformWhichCarriesIt()
+	{
+		Scene.BuildWorld();
+		Scene.Activate();
+		Run(1);
+		Assert.Equal(0f, Scene.beaconOn.TargetValue);
+		Scene.player.transform.position = new Vector3(0, 1, -3.5f);
+		Run(4);
+		Assert.True(Scene.player.characterController.Grounded);
+		Vector3 from = Scene.platform.position, onIt = At - from;
+		Run(3);
+		Assert.True((Scene.platform.position - from).magnitude > 0.5f);
+		Assert.True((At - Scene.platform.position - onIt).magnitude < 0.2f);
+		Assert.Equal(1f, Scene.beaconOn.TargetValue);
+		Assert.Equal(DayNightCycle.CurrentTime, Scene.timeOfDay.TargetValue, 3);
+	}
+
 	[Fact]
 	public void DebugModeScreenshotRespawnKeyAndFlying()
 	{
