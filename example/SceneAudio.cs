@@ -2,7 +2,7 @@
 // pools and the synth network they name, the listener, a chime played by what steps into its zone, and a door (a menu
 // button to world2, pressed by stepping into it) that fades the scene out: the chime's zone is at (-3.5, 1, 8), the door
 // at (3.5, 1, 8), beside the player's way. The scene's flow: a value that is 1 in world2 (InSceneInterpolator), a door
-// to Exit at (-3.5, 1, 12) that fades out and quits, and the end-of-game zone at (3.5, 1, 12) whose OnGUI menu has its
+// to Exit at (-3.5, 1, -3) that fades out and quits, and the end-of-game zone at (3.5, 1, -3) whose OnGUI menu has its
 // continue and exit buttons at GUI (460, 514) and (820, 514) from the top left. A stereo looper behind the player's
 // start (0, 1, -4) plays while the player is within 7 of it and gives its voice back beyond 8.
 // Messages reaching the Pd engine stand-in are printed ("pd: ..."); a patch made in a slot is one "pd: new" line.
@@ -33,9 +33,9 @@ public static partial class Scene
 		looper = MakeLooper(new Vector3(0, 1, -4), "samples/loop.wav", 2, 2);
 		inWorld = Value("InSynthWorld", null);
 		Add<InSceneInterpolator>(inWorld.gameObject, c => { c.scene = SceneManager.Scene.SynthWorld; c.inSceneInterpolators.Add(inWorld); });
-		MakeDoor("ExitDoor", new Vector3(-3.5f, 1, 12), SceneManager.Scene.Exit);
+		MakeDoor("ExitDoor", new Vector3(-3.5f, 1, -3), SceneManager.Scene.Exit);
 		endOfGame = Value("EndOfGame", null);
-		MakeTriggerZone(new Vector3(3.5f, 1, 12), new Vector3(2, 2, 2), endOfGame);
+		MakeTriggerZone(new Vector3(3.5f, 1, -3), new Vector3(2, 2, 2), endOfGame);
 		Add<EndOfGameMenu>(Node("EndOfGameMenu"), e => {
 			e.triggerInterpolator = endOfGame;
 			e.mouseCursor = new Texture2D(32, 32);

@@ -33,7 +33,7 @@ public static partial class Scene
 	/// (Player, on InitializationDone) has it: world2's.</summary>
 	public static Intro MakeIntro()
 	{
-		var start = Node("Intro", null, new Vector3(0, 1, -3)).transform;
+		var start = Node("Intro", null, new Vector3(0, 1, -1)).transform;
 		return intro = Add<Intro>(start.gameObject, i => { i.followInterpolator = Value("Follow", start, f => { f.time = 3f; f.linear = true; }); i.followTransform = start; i.followLookTransform = homes[0].transform; });
 	}
 
