@@ -42,15 +42,22 @@ public static partial class Scene
 	/// <summary>A sampled sound on a WAV file of that length, written under StreamingAssets/Pd; its zone plays it.</summary>
 	public static SampledSound MakeSound(string name, Vector3 at, string file, float seconds)
 	{
-		WriteWav(Path.Combine(Path.Combine(Application.streamingAssetsPath, "Pd"), file), seconds);
-		var sample = ScriptableObject.CreateInstance<Sample>();
-		sample.filename = file;
+		var sample = MakeSample(file, seconds);
 		var sound = Add<SampledSound>(Node(name, null, at), s => s.sample = sample);
 		var zone = Node(name + "Zone", sound.transform);
 		zone.layer = LayerMask.NameToLayer("Ignore Raycast");
 		Add<BoxCollider>(zone, c => { c.isTrigger = true; c.size = new Vector3(2, 2, 2); });
 		Add<Subtrigger>(zone, t => t.enterMessage = "Play");
 		return sound;
+	}
+
+	/// <summary>A mono sample on a WAV file of that length, written under StreamingAssets/Pd.</summary>
+	public static Sample MakeSample(string file, float seconds)
+	{
+		WriteWav(Path.Combine(Path.Combine(Application.streamingAssetsPath, "Pd"), file), seconds);
+		var sample = ScriptableObject.CreateInstance<Sample>();
+		sample.filename = file;
+		return sample;
 	}
 
 	/// <summary>A menu button to a scene whose widget (a prefab, kept under an inactive holder) is pressed by what steps into it.</summary>

@@ -35,9 +35,11 @@ public static partial class Scene
 		return intro = Add<Intro>(start.gameObject, i => { i.followInterpolator = Value("Follow", start, f => f.time = 3f); i.followTransform = start; i.followLookTransform = homes[0].transform; });
 	}
 
+	/// <summary>A home: a zone (on "Ignore Raycast", so clicks pass through it) that makes itself home when the player enters.</summary>
 	public static PlayerHome MakeHome(string name, Transform parent, Vector3 position)
 	{
 		var g = Node(name, parent, position);
+		g.layer = LayerMask.NameToLayer("Ignore Raycast");
 		var zone = Value("Zone", g.transform);
 		Add<BoxCollider>(g, c => { c.isTrigger = true; c.size = new Vector3(4, 4, 4); });
 		Add<TriggerInterpolation>(g, t => t.interpolators.Add(zone));

@@ -1,5 +1,12 @@
 // The studio: a pad synth played by a step grid (a SequencerState shown on a SequencerButtonGrid) through
 // SequencedModulation, a speed control, a playback bar over the grid's steps, and the synth's control panel.
+// It stands left of the player's way, facing it at z 3: the grid's 8 steps (x -6.8 to -1.2, one a 0.8) in rows at
+// y 1.3, 1.6 and 1.9, each clicked on and off; the playback bar below (y 0.95: a click seeks to the step, a drag
+// sideways sets a loop from it); the scroll bar under it (y 0.6, dragged sideways, 8 steps); at x -7.8 the grid's
+// switch (y 1.75: pad notes, routes, drums) and the speed (y 0.65). Right of the way, the melody: its grid (x 1.2 to
+// 6.8, 13 rows of a scale from y 0.5 to 2.9), the instrument switch above it (4, 3.3) and the paint pad higher up
+// (4, 3.9; with the HUD open, held and dragged with the cursor). A zone behind the start (-3.5, 1, -3) plays the
+// old sample sequencer while the player stands in it. The pad's pattern is kept in the world's save.
 using System.Collections.Generic;
 using System.Linq;
 using TelmeDor.TransitionControls;
@@ -14,15 +21,173 @@ public static partial class Scene
 	public static SynthInstrumentControlPanel padPanel;
 	public static Interpolator padScroll, padSpeed, padRestore;
 	public static ModControl padCutoff, padResonance;
+	public static SequencerState routePattern, drumPattern;
+	public static SequencerState[] melodies;
+	public static SequencerButtonGrid melodyButtons;
+	public static SequencedSamples drums;
+	public static Sequencer sampleSequencer;
+	public static Interpolator gridSelect, instrument, pattern;
+	public static SynthNode padRouter;
+	static SequencerStateTextureRenderer[] melodyTextures;
 	static GameObject studioPrefabs;
-	static int studioStep = -1, studioMark;
+	static int studioStep = -1, studioMark, sampleSequencerStep = -1;
 	static string studioSent = "";
+	static Dictionary<SequencerState, char[]> stepsSent = new Dictionary<SequencerState, char[]>();
 
 	static partial void BuildStudio()
 	{
 		MakeStudio();
 		int[,] on = { { 0, 0 }, { 4, 1 }, { 8, 2 }, { 10, 0 }, { 12, 1 } };
 		for (int i = 0; i < on.GetLength(0); i++) padPattern.SetState(on[i, 0], on[i, 1], 1);
+		world.objectsToSave.Add(new SaveGroup.SaveObject { name = padPattern.name, component = padPattern });
+		MakeSequencers();
+	}
+
+	/// <summary>The studio's other sequencers, beside the pad's (MakeStudio first; needs the player and the synth network):
+	/// routes and drums on the pad's grid, the melody's instruments and the old sample sequencer.</summary>
+	public static void MakeSequencers()
+	{
+		var studio = padPattern.transform.parent;
+		// The verifier's message of each step: 1 where the pattern matches its tune there.
+		WatchSteps(padPattern, sent => sent.Where(x => x.Receiver == padSequence.verifier.receiver).Select(x => System.Convert.ToSingle(x.Args[1]) == 1 ? '1' : '0').DefaultIfEmpty('.').First());
+		// Routes: the pad's signal goes on to a router, whose pattern turns each of its three outputs on or off per step.
+		routePattern = Add<SequencerState>(Node("RoutePattern", studio), s => s.RowCount = 3);
+		padRouter = Add<SynthNode>(Node("PadRouter", studio, new Vector3(-4, 1, 6)));
+		for (int i = 0; i < 3; i++) padRouter.outputs.Add(Add<SynthNode>(Node("Route" + i, studio, new Vector3(-6 + 2 * i, 1, 8))));
+		padSequence.GetComponent<SynthNode>().outputs.Add(padRouter);
+		Add<SequencedRedirection>(padRouter.gameObject, r => { r.buttonStateGrid = routePattern; r.outputs = new List<SynthNode>(padRouter.outputs); r.playOnStart = true; });
+
+		// Drums: a sample played by each row that is on; the playback bar seeks and loops them with the pad.
+		drumPattern = Add<SequencerState>(Node("DrumPattern", studio), s => s.RowCount = 3);
+		var drumNode = Node("Drums", studio, new Vector3(-6, 0.5f, 5));
+		Add<SynthNode>(drumNode);
+		drums = Add<SequencedSamples>(drumNode, d => { d.buttonStateGrid = drumPattern; d.samples.Add(MakeSample("samples/drum.wav", 0.1f)); });
+		playbackBar.loopSequencers.Add(drums);
+		WatchSteps(drumPattern, SamplePlayed(drums.samples));
+
+		// The grid's switch shows (and the clicks edit) the pad's notes, the routes or the drums.
+		gridSelect = Value("GridSelect", studio);
+		MakeButton("GridSwitch", new Vector3(-7.8f, 1.75f, 3), gridSelect, Value("GridSwitchHover", studio)).steps = 3;
+		Add<SequencerButtonGridSwitcher>(Node("GridSwitcher", studio), w => {
+			w.buttonGrid = padButtons;
+			w.patternInterpolators = new List<Interpolator> { gridSelect };
+			w.instrumentPatternSets = new List<SequencerButtonGridSwitcher.InstrumentPatternSet> {
+				new SequencerButtonGridSwitcher.InstrumentPatternSet { patterns = new List<SequencerState> { padPattern, routePattern, drumPattern } } };
+		});
+		MakeMelody(studio);
+
+		// The old sample sequencer: its zone plays it while the player stands in it (Play and Stop, as the chime's zone plays the chime).
+		var old = Node("SampleSequencer", null, new Vector3(-3.5f, 1.1f, -3));
+		var tick = new AudioClip { samples = 4410 };
+		sampleSequencer = Add<Sequencer>(old, q => {
+			q.audioSourcePrefab = Add<AudioSource>(StudioPrefab("SequencerVoice"));
+			q.oneSecondClip = new AudioClip { samples = 44100 };
+			q.polyphony = 4;
+			q.notes = Enumerable.Range(0, 16).Select(i => new List<Sequencer.Note>()).ToArray();
+			for (int i = 0; i < 16; i += 4) { int step = i; q.notes[i].Add(new Sequencer.Note(tick, Vector3.zero, () => sampleSequencerStep = step)); }
+		});
+		var zone = Solid<BoxCollider>("Zone", Vector3.zero, new Vector3(2, 2, 2), true, old.transform).gameObject;
+		zone.layer = LayerMask.NameToLayer("Ignore Raycast");
+		Add<Subtrigger>(zone, t => { t.enterMessage = "Play"; t.exitMessage = "Stop"; });
+	}
+
+	/// <summary>The melody: three instruments, each with two patterns of 128 rows (a row a MIDI note), shown on one grid in
+	/// the instrument's scale (13 rows), each drawn into a texture; a pad paints the shown pattern; the first instrument's first
+	/// pattern is played by pad-poly voices.</summary>
+	static void MakeMelody(Transform studio)
+	{
+		instrument = Value("Instrument", studio);
+		MakeButton("InstrumentSwitch", new Vector3(7.8f, 1.7f, 3), instrument, Value("InstrumentSwitchHover", studio)).steps = 3;
+		pattern = Value("Pattern", studio);
+		MakeButton("PatternSwitch", new Vector3(7.8f, 0.6f, 3), pattern, Value("PatternSwitchHover", studio));
+		melodies = new SequencerState[6];
+		melodyTextures = new SequencerStateTextureRenderer[6];
+		for (int i = 0; i < 6; i++)
+		{
+			var m = melodies[i] = Add<SequencerState>(Node("Melody" + i / 2 + "ab"[i % 2], studio), s => s.RowCount = 128);
+			var display = Node(m.name + "Display", studio, new Vector3(1.5f + i, 4.6f, 3));
+			Add<Renderer>(display);
+			melodyTextures[i] = Add<SequencerStateTextureRenderer>(display, t => { t.grid = m; t.applyToSelf = true; });
+		}
+		melodyButtons = Add<SequencerButtonGrid>(Node("MelodyButtons", studio, new Vector3(4, 1.7f, 3)), g => {
+			g.buttonPrefab = StepButton("NoteButton", new Vector3(0.7f, 0.15f, 0.1f));
+			g.rowDelta = new Vector3(0, 0.2f, 0);
+			g.buttonStateGrid = melodies[0];
+			g.displayedSteps = 8;
+			g.displayedRows = 13;
+			g.stepScrollInterpolator = padScroll;
+			g.hiddenRows = new List<bool>();
+			g.stepsLeftInterpolators = new List<Interpolator>();
+		});
+		Add<SequencerDisplayScaleSwitcher>(melodyButtons.gameObject, d => {
+			d.instrumentInterpolator = instrument;
+			d.buttonGrids = new List<SequencerButtonGrid> { melodyButtons };
+			d.instrumentTextureRenderers = Enumerable.Range(0, 3).Select(i => new SequencerDisplayScaleSwitcher.InstrumentTextureRenderers {
+				textureRenderers = new List<SequencerStateTextureRenderer> { melodyTextures[2 * i], melodyTextures[2 * i + 1] } }).ToList();
+		});
+
+		// The pad faces the player (turned about, as its x runs from its right edge); the cursor (HUD open) paints while held on it.
+		var paint = Node("PaintPad", studio, new Vector3(4, 3.7f, 3));
+		paint.transform.localRotation = Quaternion.Euler(0, 180, 0);
+		paint.transform.localScale = new Vector3(3.2f, 1.2f, 1);
+		Add<BoxCollider>(paint, b => b.size = new Vector3(1, 1, 0.01f));
+		var pad = Add<XYPadInterpolation>(paint, p => { p.pressInterpolators.Add(Value("Press", paint.transform)); p.xInterpolators.Add(Value("X", paint.transform)); p.yInterpolators.Add(Value("Y", paint.transform)); });
+		var input = Add<SequencerStateInput>(paint, n => { n.xYPad = pad; n.sequencerState = melodies[0]; n.gridForHiddenRows = melodyButtons; });
+		Add<SequencerButtonGridSwitcher>(Node("MelodySwitcher", studio), w => {
+			w.buttonGrid = melodyButtons;
+			w.sequencerStateInput = input;
+			w.instrumentInterpolator = instrument;
+			w.patternInterpolators = new List<Interpolator> { pattern, pattern, pattern };
+			w.instrumentPatternSets = Enumerable.Range(0, 3).Select(i => new SequencerButtonGridSwitcher.InstrumentPatternSet { patterns = new List<SequencerState> { melodies[2 * i], melodies[2 * i + 1] } }).ToList();
+		});
+
+		var pads = Node("Pads", studio, new Vector3(4, 1, 6));
+		Add<SynthNode>(pads);
+		var voices = Add<SequencedPadVoices>(pads, v => v.voiceNodes = Enumerable.Range(1, 2).Select(i => Instrument(Node("PadVoice" + i, studio, new Vector3(2 + 2 * i, 1, 8)))).ToList());
+		Add<SequencedPads>(pads, p => { p.buttonStateGrid = melodies[0]; p.voices = voices; p.notes = Enumerable.Range(0, 128).ToList(); p.playOnStart = true; p.playOnBeam = false; });
+		WatchSteps(melodies[0], sent => {
+			int n = sent.Count(x => x.Receiver == voices.GetGamePdComponent().GetComponentName() + "-play");
+			return n == 0 ? '.' : (char)('0' + n);
+		});
+	}
+
+	/// <summary>A synth node with its instrument, sounding on its own (a source).</summary>
+	public static SynthNode Instrument(GameObject g)
+	{
+		var node = Add<SynthNode>(g);
+		var instrument = Add<SynthInstrument>(g);
+		Add<SynthSource>(g, s => s.instrument = instrument);
+		return node;
+	}
+
+	/// <summary>Keeps, for each step of the pattern, a character for what its last playing sent to the engine (the messages
+	/// of the step's block, summed up by sent).</summary>
+	public static void WatchSteps(SequencerState pattern, System.Func<IEnumerable<PdMessage>, char> sent)
+	{
+		int mark = PdEngine.Messages.Count;
+		pattern.StepChanged += (s, step) => {
+			var m = PdEngine.Messages;
+			char[] row;
+			if (!stepsSent.TryGetValue(s, out row) || row.Length != s.StepCount) row = stepsSent[s] = Enumerable.Repeat('.', s.StepCount).ToArray();
+			row[step] = sent(m.Skip(mark).Where(x => x.Block == m[m.Count - 1].Block).ToList());
+			mark = m.Count;
+		};
+	}
+
+	public static string StepsSent(SequencerState pattern)
+	{
+		char[] row;
+		return stepsSent.TryGetValue(pattern, out row) ? new string(row) : "-";
+	}
+
+	/// <summary>Which of the samples the messages set a voice to (its number from 1), or '.'.</summary>
+	public static System.Func<IEnumerable<PdMessage>, char> SamplePlayed(List<Sample> samples)
+	{
+		return sent => {
+			var names = samples.Select(x => SampleManager.Get().GetSampleComponent(x).GetComponentName()).ToList();
+			int i = sent.Where(x => x.Receiver.EndsWith("-set-sample")).Select(x => names.IndexOf(x.Args[0].ToString())).DefaultIfEmpty(-1).Max();
+			return i < 0 ? '.' : (char)('1' + i);
+		};
 	}
 
 	/// <summary>The studio's objects; it needs the Audio part's objects and Settings.</summary>
@@ -31,31 +196,40 @@ public static partial class Scene
 		var studio = Node("Studio").transform;
 		padPattern = Add<SequencerState>(Node("PadPattern", studio), s => s.RowCount = 3);
 		var pad = Node("PadSynth", studio, new Vector3(0, 1, 4));
-		Add<SynthNode>(pad);
-		var instrument = Add<SynthInstrument>(pad);
-		Add<SynthSource>(pad, s => s.instrument = instrument);
+		Instrument(pad);
 		padSequence = Add<SequencedModulation>(pad, m => {
 			m.buttonStateGrid = padPattern;
 			m.playOnStart = true;
 			foreach (int note in new[] { 60, 64, 67 }) m.notes.Add(new SynthParams(note, SynthParams.WaveShape.Any, 0, 0));
+			// The tune the pattern is checked against: a row for each step, or -1 for a rest.
+			m.verifier = Add<SequenceVerifier>(pad, v => v.targetRows = new List<int> { 0, -1, -1, -1, 1, -1, -1, -1, 2, -1, -1, -1, 1, -1, -1, -1 });
 		});
 		padSpeed = Value("PadSpeed", studio);
+		MakeButton("SpeedButton", new Vector3(-7.8f, 0.65f, 3), padSpeed, Value("SpeedHover", studio));
 		Add<SequencerSpeedControl>(pad, c => { c.interpolator = padSpeed; c.sequencer = padSequence; c.tempoDivisors = new List<int> { 1, 2 }; });
 
 		padScroll = Value("PadScroll", studio);
-		var button = StudioPrefab("StepButton", "EdgePulse");
-		Add<Interpolator>(button);
-		padButtons = Add<SequencerButtonGrid>(Node("PadButtons", studio, new Vector3(0, 1, 3)), g => {
-			g.buttonPrefab = button;
+		padScroll.transform.localPosition = new Vector3(-4, 0.6f, 3);
+		MakeSlider(padScroll.gameObject, new Vector3(6.4f, 0.2f, 0.1f), padScroll);
+		padButtons = Add<SequencerButtonGrid>(Node("PadButtons", studio, new Vector3(-4, 1.6f, 3)), g => {
+			g.buttonPrefab = StepButton("StepButton", new Vector3(0.7f, 0.25f, 0.1f));
+			g.rowDelta = new Vector3(0, 0.3f, 0);
 			g.buttonStateGrid = padPattern;
 			g.displayedSteps = 8;
 			g.stepScrollInterpolator = padScroll;
 			g.hiddenRows = new List<bool>();
 			g.stepsLeftInterpolators = new List<Interpolator>();
 		});
-		playbackBar = Add<SequencerPlaybackBar>(Node("PlaybackBar", studio, new Vector3(0, 1, 2.5f)), b => {
-			b.buttonPrefab = StudioPrefab("BarButton", "PlayInterpolator", "SeekInterpolator", "LoopLengthInterpolator",
-				"LoopLengthIsSlidingInterpolator", "LoopStartIndicator", "LoopMiddleIndicator", "LoopEndIndicator");
+		var bar = StudioPrefab("BarButton", "PlayInterpolator", "SeekInterpolator", "LoopLengthInterpolator",
+			"LoopLengthIsSlidingInterpolator", "LoopStartIndicator", "LoopMiddleIndicator", "LoopEndIndicator");
+		// A click (released before the drag's threshold) seeks; a drag sideways sets the loop's length, taken when released.
+		MakeSlider(bar, new Vector3(0.7f, 0.2f, 0.1f), BarChild(bar, "LoopLengthInterpolator"), 8, s => {
+			s.slideThreshold = 10;
+			s.isSlidingInterpolators.Add(BarChild(bar, "LoopLengthIsSlidingInterpolator"));
+			s.releaseEarlyInterpolators.Add(BarChild(bar, "SeekInterpolator"));
+		});
+		playbackBar = Add<SequencerPlaybackBar>(Node("PlaybackBar", studio, new Vector3(-4, 0.95f, 3)), b => {
+			b.buttonPrefab = bar;
 			b.sequencers = new List<SequencedModulation> { padSequence };
 			b.loopSequencers = new List<SequencedSamples>();
 			b.stepScrollInterpolator = padScroll;
@@ -90,6 +264,32 @@ public static partial class Scene
 		return Add<ModControl>(i.gameObject, c => { c.interpolator = i; c.defaultValue = value; });
 	}
 
+	static Interpolator BarChild(GameObject bar, string name) { return bar.transform.Find(name).GetComponent<Interpolator>(); }
+
+	/// <summary>A grid's button prefab: a box clicked through the states of its interpolator (the grid sets how many).</summary>
+	static GameObject StepButton(string name, Vector3 size)
+	{
+		var button = StudioPrefab(name, "EdgePulse");
+		var state = Add<Interpolator>(button);
+		Add<BoxCollider>(button, b => b.size = size);
+		Add<ClickInterpolation>(button, c => { c.interpolators = new List<Interpolator> { state }; c.hoverInterpolators = new List<Interpolator>(); c.steps = 0; });
+		return button;
+	}
+
+	/// <summary>A box dragged sideways with the crosshair: value follows the drag in whole steps (0: as many as its length gives).</summary>
+	public static SlideInterpolation MakeSlider(GameObject g, Vector3 size, Interpolator value, int steps = 0, System.Action<SlideInterpolation> set = null)
+	{
+		Add<BoxCollider>(g, b => b.size = size);
+		return Add<SlideInterpolation>(g, s => {
+			s.interpolators = new List<Interpolator> { value };
+			s.hoverInterpolators = new List<Interpolator>();
+			s.isSlidingInterpolators = new List<Interpolator>();
+			s.releaseEarlyInterpolators = new List<Interpolator>();
+			s.steps = steps;
+			if (set != null) set(s);
+		});
+	}
+
 	// A prefab: an object kept out of the scene, copied by Instantiate, with an Interpolator on each named child.
 	static GameObject StudioPrefab(string name, params string[] children)
 	{
@@ -106,9 +306,26 @@ public static partial class Scene
 	static partial void StudioStatus(List<string> parts)
 	{
 		if (padPattern == null) return;
-		var rows = Enumerable.Range(0, padPattern.RowCount).Select(r => new string(Enumerable.Range(0, padPattern.StepCount).Select(s => padPattern.GetState(s, r) != 0 ? 'x' : '.').ToArray()));
 		var bar = playbackBar.transform.Cast<Transform>().Select(b => BarTarget(b, "PlayInterpolator") ? 'P' : BarTarget(b, "LoopMiddleIndicator") ? '=' : '-');
-		parts.Add("studio step " + studioStep + " of " + string.Join("/", rows.ToArray()) + ", bar " + new string(bar.ToArray()) + ", sent " + studioSent);
+		parts.Add("studio step " + studioStep + " of " + Rows(padPattern) + ", bar " + new string(bar.ToArray()) + ", sent " + studioSent);
+		if (routePattern == null) return;
+		// The shown grid's rows, what each step sent (verifier's match, drum sample, pad notes), the routes now on,
+		// the melody shown (its visible rows, cells on, the texture's columns: lit texels each) and the old sequencer.
+		var shown = melodyButtons.buttonStateGrid;
+		var visible = Enumerable.Range(0, melodyButtons.hiddenRows.Count).Where(r => !melodyButtons.hiddenRows[r]).DefaultIfEmpty(-1).ToArray();
+		var texture = (Texture2D)melodyTextures[System.Array.IndexOf(melodies, shown)].DisplayMaterial.mainTexture;
+		var columns = Enumerable.Range(0, 16).Select(x => Enumerable.Range(0, 16).Count(y => texture.GetPixel(x, y).a > 0)).Select(n => n == 0 ? '.' : (char)('0' + n % 10));
+		var sources = sampleSequencer.transform.Cast<Transform>().Count(t => t.name.Contains(".pool[") && t.audio.isPlaying);
+		parts.Add("sequencers: grid " + padButtons.buttonStateGrid.name + (padButtons.buttonStateGrid != padPattern ? " " + Rows(padButtons.buttonStateGrid) : "")
+			+ ", scroll " + padScroll.TargetValue + ", speed " + padSpeed.TargetValue + ", verify " + StepsSent(padPattern) + ", route " + string.Concat(padRouter.GetComponentsInChildren<SynthConnection>().Select(c => c.GetActive() ? 1 : 0))
+			+ ", drums " + StepsSent(drumPattern) + "; melody " + shown.name + " rows " + visible.First() + "-" + visible.Last()
+			+ " cells " + string.Join(" ", shown.ActiveButtonIndexes.Select(v => v.x + ":" + v.y).ToArray()) + " texture " + new string(columns.ToArray())
+			+ ", pads " + StepsSent(melodies[0]) + ", sequencer " + (sampleSequencerStep < 0 ? "-" : "step " + sampleSequencerStep) + " sources " + sources);
+	}
+
+	static string Rows(SequencerState p)
+	{
+		return string.Join("/", Enumerable.Range(0, p.RowCount).Select(r => new string(Enumerable.Range(0, p.StepCount).Select(s => p.GetState(s, r) != 0 ? 'x' : '.').ToArray())).ToArray());
 	}
 
 	static bool BarTarget(Transform b, string name) { return b.Find(name).GetComponent<Interpolator>().TargetValue == 1; }

@@ -99,6 +99,7 @@ namespace UnityEngine {
 		Color[] pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
+		public Color GetPixel(int x, int y) { return pixels[x + y * width]; }
 		public void Apply() {}
 	}
 
