@@ -142,11 +142,11 @@ public static partial class Scene
 		// What the grid writes is played: its notes by a synth (as the studio's pad is), its samples (1 to 5) by a sampler.
 		var synth = Instrument(Node("BassSynth", grid.transform, new Vector3(3, 3, 0)));
 		Add<SequencedModulation>(synth.gameObject, m => { m.buttonStateGrid = bassNotes; m.playOnStart = true; m.notes.Add(new SynthParams(36, SynthParams.WaveShape.Any, 0, 0)); });
-		WatchSteps(bassNotes, sent => sent.Any(x => x.Receiver == synth.GetInstrument().GetComponent().GetComponentName() + "-trigger") ? 'x' : '.');
+		WatchSteps("bass notes", bassNotes, sent => sent.Any(x => x.Receiver == synth.GetInstrument().GetComponent().GetComponentName() + "-trigger") ? 'x' : '.');
 		var sampler = Node("BassSampler", grid.transform, new Vector3(3, 3, 0));
 		Add<SynthNode>(sampler);
 		var samples = Add<SequencedSamples>(sampler, s => { s.buttonStateGrid = bassSamples; s.samples.AddRange(Enumerable.Range(1, 5).Select(i => MakeSample("samples/bass" + i + ".wav", 0.2f))); });
-		WatchSteps(bassSamples, SamplePlayed(samples.samples));
+		WatchSteps("bass samples", bassSamples, SamplePlayed(samples.samples));
 	}
 
 	/// <summary>A tile in column x; outlets are bits (1 +x, 2 +z, 4 -x, 8 -z); a click turns it a quarter.</summary>
@@ -311,7 +311,7 @@ public static partial class Scene
 		if (drumWall != null)
 			parts.Add(string.Format(f, "drum wall {0:0.0}", drumWall.position.y));
 		if (bassNotes != null)
-			parts.Add("bass: notes " + BassRow(bassNotes) + " samples " + BassRow(bassSamples) + ", sent " + StepsSent(bassNotes) + " " + StepsSent(bassSamples));
+			parts.Add("bass: notes " + BassRow(bassNotes) + " samples " + BassRow(bassSamples) + ", sent " + StepsSent("bass notes") + " " + StepsSent("bass samples"));
 		if (gondolaStops != null && gondolaStops[0] != null)
 			parts.Add("gondola: active " + b(gondolaStops[0].IsActivated) + b(gondolaStops[4].IsActivated) + " lit " + string.Concat(gondolaStops.Select(n => n.poweredInterpolators[0].TargetValue)));
 		if (regions != null && regions[0] != null)

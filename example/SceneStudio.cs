@@ -32,7 +32,7 @@ public static partial class Scene
 	static GameObject studioPrefabs;
 	static int studioStep = -1, studioMark, sampleSequencerStep = -1;
 	static string studioSent = "";
-	static Dictionary<SequencerState, char[]> stepsSent = new Dictionary<SequencerState, char[]>();
+	static Dictionary<string, char[]> stepsSent = new Dictionary<string, char[]>();
 
 	static partial void BuildStudio()
 	{
@@ -48,8 +48,12 @@ public static partial class Scene
 	public static void MakeSequencers()
 	{
 		var studio = padPattern.transform.parent;
-		// The verifier's message of each step: 1 where the pattern matches its tune there.
-		WatchSteps(padPattern, sent => sent.Where(x => x.Receiver == padSequence.verifier.receiver).Select(x => System.Convert.ToSingle(x.Args[1]) == 1 ? '1' : '0').DefaultIfEmpty('.').First());
+		// The row of the note that each step triggered on the pad (the note the pad's signal then carries), and the
+		// verifier's message of each step: 1 where the pattern matches its tune there.
+		var node = padSequence.GetComponent<SynthNode>();
+		WatchSteps("heard", padPattern, sent => !sent.Any(x => x.Receiver == node.GetInstrument().GetComponent().GetComponentName() + "-trigger") ? '.'
+			: (char)('0' + padSequence.notes.FindIndex(n => n.midiNote == node.GetOutputSignal().midiNote)));
+		WatchSteps("verify", padPattern, sent => sent.Where(x => x.Receiver == padSequence.verifier.receiver).Select(x => System.Convert.ToSingle(x.Args[1]) == 1 ? '1' : '0').DefaultIfEmpty('.').First());
 		// Routes: the pad's signal goes on to a router, whose pattern turns each of its three outputs on or off per step.
 		routePattern = Add<SequencerState>(Node("RoutePattern", studio), s => s.RowCount = 3);
 		padRouter = Add<SynthNode>(Node("PadRouter", studio, new Vector3(-4, 1, 6)));
@@ -63,7 +67,7 @@ public static partial class Scene
 		Add<SynthNode>(drumNode);
 		drums = Add<SequencedSamples>(drumNode, d => { d.buttonStateGrid = drumPattern; d.samples.Add(MakeSample("samples/drum.wav", 0.1f)); });
 		playbackBar.loopSequencers.Add(drums);
-		WatchSteps(drumPattern, SamplePlayed(drums.samples));
+		WatchSteps("drums", drumPattern, SamplePlayed(drums.samples));
 
 		// The grid's switch shows (and the clicks edit) the pad's notes, the routes or the drums.
 		gridSelect = Value("GridSelect", studio);
@@ -145,7 +149,7 @@ public static partial class Scene
 		Add<SynthNode>(pads);
 		var voices = Add<SequencedPadVoices>(pads, v => v.voiceNodes = Enumerable.Range(1, 2).Select(i => Instrument(Node("PadVoice" + i, studio, new Vector3(2 + 2 * i, 1, 8)))).ToList());
 		Add<SequencedPads>(pads, p => { p.buttonStateGrid = melodies[0]; p.voices = voices; p.notes = Enumerable.Range(0, 128).ToList(); p.playOnStart = true; p.playOnBeam = false; });
-		WatchSteps(melodies[0], sent => {
+		WatchSteps("pads", melodies[0], sent => {
 			int n = sent.Count(x => x.Receiver == voices.GetGamePdComponent().GetComponentName() + "-play");
 			return n == 0 ? '.' : (char)('0' + n);
 		});
@@ -160,24 +164,24 @@ public static partial class Scene
 		return node;
 	}
 
-	/// <summary>Keeps, for each step of the pattern, a character for what its last playing sent to the engine (the messages
-	/// of the step's block, summed up by sent).</summary>
-	public static void WatchSteps(SequencerState pattern, System.Func<IEnumerable<PdMessage>, char> sent)
+	/// <summary>Keeps under that name, for each step of the pattern, a character for what its last playing sent to the engine
+	/// (the messages of the step's block, summed up by sent).</summary>
+	public static void WatchSteps(string name, SequencerState pattern, System.Func<IEnumerable<PdMessage>, char> sent)
 	{
 		int mark = PdEngine.Messages.Count;
 		pattern.StepChanged += (s, step) => {
 			var m = PdEngine.Messages;
 			char[] row;
-			if (!stepsSent.TryGetValue(s, out row) || row.Length != s.StepCount) row = stepsSent[s] = Enumerable.Repeat('.', s.StepCount).ToArray();
+			if (!stepsSent.TryGetValue(name, out row) || row.Length != s.StepCount) row = stepsSent[name] = Enumerable.Repeat('.', s.StepCount).ToArray();
 			row[step] = sent(m.Skip(mark).Where(x => x.Block == m[m.Count - 1].Block).ToList());
 			mark = m.Count;
 		};
 	}
 
-	public static string StepsSent(SequencerState pattern)
+	public static string StepsSent(string name)
 	{
 		char[] row;
-		return stepsSent.TryGetValue(pattern, out row) ? new string(row) : "-";
+		return stepsSent.TryGetValue(name, out row) ? new string(row) : "-";
 	}
 
 	/// <summary>Which of the samples the messages set a voice to (its number from 1), or '.'.</summary>
@@ -317,10 +321,10 @@ public static partial class Scene
 		var columns = Enumerable.Range(0, 16).Select(x => Enumerable.Range(0, 16).Count(y => texture.GetPixel(x, y).a > 0)).Select(n => n == 0 ? '.' : (char)('0' + n % 10));
 		var sources = sampleSequencer.transform.Cast<Transform>().Count(t => t.name.Contains(".pool[") && t.audio.isPlaying);
 		parts.Add("sequencers: grid " + padButtons.buttonStateGrid.name + (padButtons.buttonStateGrid != padPattern ? " " + Rows(padButtons.buttonStateGrid) : "")
-			+ ", scroll " + padScroll.TargetValue + ", speed " + padSpeed.TargetValue + ", verify " + StepsSent(padPattern) + ", route " + string.Concat(padRouter.GetComponentsInChildren<SynthConnection>().Select(c => c.GetActive() ? 1 : 0))
-			+ ", drums " + StepsSent(drumPattern) + "; melody " + shown.name + " rows " + visible.First() + "-" + visible.Last()
+			+ ", scroll " + padScroll.TargetValue + ", speed " + padSpeed.TargetValue + ", heard " + StepsSent("heard") + ", verify " + StepsSent("verify") + ", route " + string.Concat(padRouter.GetComponentsInChildren<SynthConnection>().Select(c => c.GetActive() ? 1 : 0))
+			+ ", drums " + StepsSent("drums") + "; melody " + shown.name + " rows " + visible.First() + "-" + visible.Last()
 			+ " cells " + string.Join(" ", shown.ActiveButtonIndexes.Select(v => v.x + ":" + v.y).ToArray()) + " texture " + new string(columns.ToArray())
-			+ ", pads " + StepsSent(melodies[0]) + ", sequencer " + (sampleSequencerStep < 0 ? "-" : "step " + sampleSequencerStep) + " sources " + sources);
+			+ ", pads " + StepsSent("pads") + ", sequencer " + (sampleSequencerStep < 0 ? "-" : "step " + sampleSequencerStep) + " sources " + sources);
 	}
 
 	static string Rows(SequencerState p)
