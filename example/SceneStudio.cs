@@ -226,7 +226,9 @@ public static partial class Scene
 		});
 		var bar = StudioPrefab("BarButton", "PlayInterpolator", "SeekInterpolator", "LoopLengthInterpolator",
 			"LoopLengthIsSlidingInterpolator", "LoopStartIndicator", "LoopMiddleIndicator", "LoopEndIndicator");
-		// A click (released before the drag's threshold) seeks; a drag sideways sets the loop's length, taken when released.
+		// A click (released before the drag's threshold) seeks once its quick press ends; a drag sideways sets the loop's
+		// length, taken when released.
+		BarChild(bar, "SeekInterpolator").time = 0.1f;
 		MakeSlider(bar, new Vector3(0.7f, 0.2f, 0.1f), BarChild(bar, "LoopLengthInterpolator"), 8, s => {
 			s.slideThreshold = 10;
 			s.isSlidingInterpolators.Add(BarChild(bar, "LoopLengthIsSlidingInterpolator"));
