@@ -60,6 +60,9 @@ public static partial class Scene
 		for (int i = 0; i < 3; i++) padRouter.outputs.Add(Add<SynthNode>(Node("Route" + i, studio, new Vector3(-6 + 2 * i, 1, 8))));
 		padSequence.GetComponent<SynthNode>().outputs.Add(padRouter);
 		Add<SequencedRedirection>(padRouter.gameObject, r => { r.buttonStateGrid = routePattern; r.outputs = new List<SynthNode>(padRouter.outputs); r.playOnStart = true; });
+		// The row of the output each step turned on (the first), or '.'.
+		WatchSteps("routes", routePattern, sent => sent.Where(x => x.Selector == "set-connection-active" && System.Convert.ToInt32(x.Args[0]) == padRouter.GetIndex() && System.Convert.ToSingle(x.Args[2]) == 1)
+			.Select(x => (char)('0' + padRouter.outputs.FindIndex(o => o.GetIndex() == System.Convert.ToInt32(x.Args[1])))).DefaultIfEmpty('.').First());
 
 		// Drums: a sample played by each row that is on; the playback bar seeks and loops them with the pad.
 		drumPattern = Add<SequencerState>(Node("DrumPattern", studio), s => s.RowCount = 3);
@@ -323,7 +326,7 @@ public static partial class Scene
 		var columns = Enumerable.Range(0, 16).Select(x => Enumerable.Range(0, 16).Count(y => texture.GetPixel(x, y).a > 0)).Select(n => n == 0 ? '.' : (char)('0' + n % 10));
 		var sources = sampleSequencer.transform.Cast<Transform>().Count(t => t.name.Contains(".pool[") && t.audio.isPlaying);
 		parts.Add("sequencers: grid " + padButtons.buttonStateGrid.name + (padButtons.buttonStateGrid != padPattern ? " " + Rows(padButtons.buttonStateGrid) : "")
-			+ ", scroll " + padScroll.TargetValue + ", speed " + padSpeed.TargetValue + ", heard " + StepsSent("heard") + ", verify " + StepsSent("verify") + ", route " + string.Concat(padRouter.GetComponentsInChildren<SynthConnection>().Select(c => c.GetActive() ? 1 : 0))
+			+ ", scroll " + padScroll.TargetValue + ", speed " + padSpeed.TargetValue + ", heard " + StepsSent("heard") + ", verify " + StepsSent("verify") + ", routes " + StepsSent("routes") + " now " + string.Concat(padRouter.GetComponentsInChildren<SynthConnection>().Select(c => c.GetActive() ? 1 : 0))
 			+ ", drums " + StepsSent("drums") + "; melody " + shown.name + " rows " + visible.First() + "-" + visible.Last()
 			+ " cells " + string.Join(" ", shown.ActiveButtonIndexes.Select(v => v.x + ":" + v.y).ToArray()) + " texture " + new string(columns.ToArray())
 			+ ", pads " + StepsSent("pads") + ", sequencer " + (sampleSequencerStep < 0 ? "-" : "step " + sampleSequencerStep) + " sources " + sources);
