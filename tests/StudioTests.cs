@@ -157,3 +157,60 @@ public class StudioTests : World
 		Assert.Equal(new[] { 1, 9 }, triggered);
 	}
 }
+
+// Job 11's other sequencers, as the studio joins them: the grid's switch, the router, the melody's scale and pad, the pads' voices.
+public class SequencersTests : World
+{
+	public SequencersTests()
+	{
+		PdEngine.Reset();
+		InputManager.InputActive = true;
+		Scene.BuildLogic();
+		Scene.AudioScene();
+		Scene.PlayerScene();
+		Scene.MakeStudio();
+		Scene.MakeSequencers();
+		Scene.Activate();
+		Frames(3);
+	}
+
+	[Fact]
+	public void TheGridSwitchedToTheRoutesTurnsTheRoutersOutputPerStep()
+	{
+		GameObject.Find("GridSwitch").SendMessage("OnCrosshairDown", null, SendMessageOptions.DontRequireReceiver);
+		Run(0.5f);
+		Scene.PadButton(3, 1).MoveTo(1);
+		Run(2.5f);
+		Assert.Equal(1, Scene.routePattern.GetState(3, 1));
+		Assert.Equal(0, Scene.padPattern.GetState(3, 1));
+		Assert.Equal('1', Scene.StepsSent("routes")[3]);
+	}
+
+	[Fact]
+	public void TheShownMelodyIsInItsInstrumentsScaleAndThePadPaintsItsRows()
+	{
+		Scene.instrument.MoveTo(1);
+		Run(0.5f);
+		Assert.Equal("Melody1a", Scene.melodyButtons.buttonStateGrid.name);
+		Assert.Equal(36, Scene.melodyButtons.hiddenRows.IndexOf(false));
+		var pad = Scene.melodyButtons.transform.parent.Find("PaintPad").GetComponent<XYPadInterpolation>();
+		pad.xInterpolators[0].MoveTo(2);
+		pad.yInterpolators[0].MoveTo(4);
+		pad.pressInterpolators[0].MoveTo(1);
+		Frames(2);
+		Assert.Equal(new[] { new Vector2(2, 46) }, Scene.melodies[2].ActiveButtonIndexes);
+	}
+
+	[Fact]
+	public void TheFirstMelodyIsPlayedThroughThePadPolyVoicesOneStepABlock()
+	{
+		Scene.melodies[0].SetState(1, 60, 1);
+		Scene.melodies[0].SetState(2, 67, 1);
+		Run(2.5f);
+		var voices = (SequencedPadVoices)Object.FindObjectsOfType(typeof(SequencedPadVoices))[0];
+		string poly = voices.GetGamePdComponent().GetComponentName();
+		var play = PdEngine.Sent(poly + "-play");
+		Assert.Equal(new[] { 60f, 67f }, play.Take(2).Select(m => System.Convert.ToSingle(m.Args[0])));
+		Assert.Contains(PdEngine.Sent(poly + "-flush"), m => m.Block == play[0].Block);
+	}
+}
