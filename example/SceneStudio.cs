@@ -4,9 +4,10 @@
 // y 1.3, 1.6 and 1.9, each clicked on and off; the playback bar below (y 0.95: a click seeks to the step, a drag
 // sideways sets a loop from it); the scroll bar under it (y 0.6, dragged sideways, 8 steps); at x -7.8 the grid's
 // switch (y 1.75: pad notes, routes, drums) and the speed (y 0.65). Right of the way, the melody: its grid (x 1.2 to
-// 6.8, 13 rows of a scale from y 0.5 to 2.9), the instrument switch above it (4, 3.3) and the paint pad higher up
-// (4, 3.9; with the HUD open, held and dragged with the cursor). A zone behind the start (-3.5, 1, -3) plays the
-// old sample sequencer while the player stands in it. The pad's pattern is kept in the world's save.
+// 6.8, 13 rows of a scale from y 0.5 to 2.9), at x 7.8 the instrument's switch (y 1.7) and the pattern's (y 0.6), and
+// the paint pad above the grid (y 3.1 to 4.3; with the HUD open, held and dragged with the cursor). A zone behind the
+// start (-3.5, 1, -3) plays the old sample sequencer while the player stands in it. The pad's pattern is kept in the
+// world's save. Nothing stands above the pad's grid, for the synth's panel.
 using System.Collections.Generic;
 using System.Linq;
 using TelmeDor.TransitionControls;
@@ -58,7 +59,7 @@ public static partial class Scene
 		routePattern = Add<SequencerState>(Node("RoutePattern", studio), s => s.RowCount = 3);
 		padRouter = Add<SynthNode>(Node("PadRouter", studio, new Vector3(-4, 1, 6)));
 		for (int i = 0; i < 3; i++) padRouter.outputs.Add(Add<SynthNode>(Node("Route" + i, studio, new Vector3(-6 + 2 * i, 1, 8))));
-		padSequence.GetComponent<SynthNode>().outputs.Add(padRouter);
+		node.outputs.Add(padRouter);
 		Add<SequencedRedirection>(padRouter.gameObject, r => { r.buttonStateGrid = routePattern; r.outputs = new List<SynthNode>(padRouter.outputs); r.playOnStart = true; });
 		// The row of the output each step turned on (the first), or '.'.
 		WatchSteps("routes", routePattern, sent => sent.Where(x => x.Selector == "set-connection-active" && System.Convert.ToInt32(x.Args[0]) == padRouter.GetIndex() && System.Convert.ToSingle(x.Args[2]) == 1)
@@ -257,6 +258,7 @@ public static partial class Scene
 		});
 
 		studioStep = -1;
+		stepsSent.Clear();
 		studioMark = PdEngine.Messages.Count;
 		padPattern.StepChanged += (s, step) => {
 			var m = PdEngine.Messages;
