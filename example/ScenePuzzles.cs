@@ -2,11 +2,12 @@
 // power bars (x 100): "move Mirror 100 1 10" turns the synth beam onto the receiver, which solves the beam puzzle, whose
 // success beam powers two pods (that beam at each other); drum maze (x 130, z 60): walk in at z 52, then onto the four
 // drums at z 66, and the walls go down; bass grid (x 100, z -30): from (101.5, 1, -34) press Interact on the second tile
-// to turn it and let the signal through; gondolas (z 100): stand on station B (x 40), then A (x 0), then board at z 95;
-// a fast-travel pad at x -8; the world (x -100): day and night, weather nodes, lights and an environment spawner (z 30),
-// a beacon lit within 40 of x -100, a value following the time of day, a hovering platform at (-108, 3, 0) to stand on,
-// and a sign at z -6 that turns to the player while the player's camera sees it (from z -16, say). The main camera's
-// ScreenEffect draws the screen, its noise following the scene's fade.
+// to turn it and let the signal through (a synth plays the notes it writes, a sampler its samples); gondolas (z 100):
+// stand on station B (x 40), then A (x 0), then board at z 95; a fast-travel pad at x -8; the world (x -100): day and
+// night, weather nodes, lights and an environment spawner (z 30), a beacon lit within 40 of x -100, a value following
+// the time of day, a hovering platform at (-108, 3, 0) to stand on, and a sign at z -6 that turns to the player while
+// the player's camera sees it (from z -16, say). The main camera's ScreenEffect draws the screen, its noise following
+// the scene's fade.
 // What needs the player, the HUD and the SceneManager (built by their own parts) is only built when those are there.
 using System.Collections.Generic;
 using System.Globalization;
@@ -165,6 +166,16 @@ public static partial class Scene
 		bassTiles[3].gateSignal = 2;
 		var beam = PuzzlePrefab("BassBeam");
 		Add<BassGeneratorGrid>(grid, g => { g.gridColumns = 5; g.gridRows = 1; g.noteSequencerState = bassNotes; g.sampleSequencerState = bassSamples; g.beamPrefab = beam; });
+		if (Built<SynthPuzzleNetwork>() == null || Built<Player>() == null) return;
+
+		// What the grid writes is played: its notes by a synth (as the studio's pad is), its samples (1 to 5) by a sampler.
+		var synth = Instrument(Node("BassSynth", grid.transform, new Vector3(3, 3, 0)));
+		Add<SequencedModulation>(synth.gameObject, m => { m.buttonStateGrid = bassNotes; m.playOnStart = true; m.notes.Add(new SynthParams(36, SynthParams.WaveShape.Any, 0, 0)); });
+		WatchSteps("bass notes", bassNotes, sent => sent.Any(x => x.Receiver == synth.GetInstrument().GetComponent().GetComponentName() + "-trigger") ? 'x' : '.');
+		var sampler = Node("BassSampler", grid.transform, new Vector3(3, 3, 0));
+		Add<SynthNode>(sampler);
+		var samples = Add<SequencedSamples>(sampler, s => { s.buttonStateGrid = bassSamples; s.samples.AddRange(Enumerable.Range(1, 5).Select(i => MakeSample("samples/bass" + i + ".wav", 0.2f))); });
+		WatchSteps("bass samples", bassSamples, SamplePlayed(samples.samples));
 	}
 
 	/// <summary>A tile in column x; outlets are bits (1 +x, 2 +z, 4 -x, 8 -z); a click turns it a quarter.</summary>
@@ -356,7 +367,7 @@ public static partial class Scene
 		if (drumWall != null)
 			parts.Add(string.Format(f, "drum wall {0:0.0}", drumWall.position.y));
 		if (bassNotes != null)
-			parts.Add("bass: notes " + BassRow(bassNotes) + " samples " + BassRow(bassSamples));
+			parts.Add("bass: notes " + BassRow(bassNotes) + " samples " + BassRow(bassSamples) + ", sent " + StepsSent("bass notes") + " " + StepsSent("bass samples"));
 		if (gondolaStops != null && gondolaStops[0] != null)
 			parts.Add("gondola: active " + b(gondolaStops[0].IsActivated) + b(gondolaStops[4].IsActivated) + " lit " + string.Concat(gondolaStops.Select(n => n.poweredInterpolators[0].TargetValue))
 				+ " cables " + Cables());
