@@ -7,10 +7,10 @@
 // 6.8, 13 rows of a scale from y 0.5 to 2.9), at x 7.8 the instrument's switch (y 1.7) and the pattern's (y 0.6), and
 // the paint pad above the grid (y 3.1 to 4.3; with the HUD open, held and dragged with the cursor). A zone behind the
 // start (-3.5, 1, -3) plays the old sample sequencer while the player stands in it. The pad's pattern is kept in the
-// world's save. The panel stands at eye height (z 4), touched with the crosshair from z 2 straight ahead: Cutoff
-// (x -1.25) and Resonance (-0.95) dragged sideways with Interact held and Mouse X, RestoreDefaults (-0.65) clicked; the
-// simple/advanced switch (0.65) and the songs' buttons SaveSong (0.95) and LoadSong (1.25), which open the save and
-// load menus.
+// world's save. The panel stands above the grid (y 2.4, z 3), touched with the crosshair from z -0.5 looking 11 degrees
+// up ("axis Mouse Y 4" for 11 frames): Cutoff (x -2.65) and Resonance (-2.35) dragged sideways with Interact held and
+// Mouse X, RestoreDefaults (-2.05) clicked; the simple/advanced switch (-1.75) and the songs' buttons SaveSong (-1.45)
+// and LoadSong (-1.15), which open the save and load menus.
 using System.Collections.Generic;
 using System.Linq;
 using TelmeDor.TransitionControls;
@@ -251,18 +251,18 @@ public static partial class Scene
 			b.stepScrollInterpolator = padScroll;
 		});
 
-		// The panel stands above the grid, left of the way ahead: Cutoff, Resonance and RestoreDefaults at x -1.25, -0.95 and
-		// -0.65 at eye height (z 4), the advanced panel's Attack and Release a row above them; to their right of the way, the
-		// simple/advanced switch at x 0.65, which turns the panel advanced only once the advanced synths are unlocked.
-		var panel = Node("PadPanel", studio, new Vector3(-0.95f, 1.7f, 4));
+		// The panel stands above the grid (y 2.4, z 3): Cutoff, Resonance and RestoreDefaults at x -2.65, -2.35 and -2.05,
+		// the advanced panel's Attack and Release a row above them; to their right the simple/advanced switch at x -1.75,
+		// which turns the panel advanced only once the advanced synths are unlocked.
+		var panel = Node("PadPanel", studio, new Vector3(-2.35f, 2.4f, 3));
 		padCutoff = Control("Cutoff", panel.transform, 0.5f, -0.3f);
 		padResonance = Control("Resonance", panel.transform, 0.2f, 0);
 		padRestore = Touch(Value("RestoreDefaults", panel.transform), new Vector3(0.3f, 0, 0), false);
-		var advanced = Node("PadPanelAdvanced", studio, new Vector3(-0.95f, 2.05f, 4));
+		var advanced = Node("PadPanelAdvanced", studio, new Vector3(-2.35f, 2.75f, 3));
 		padAttack = Control("Attack", advanced.transform, 0.1f, -0.3f);
 		padRelease = Control("Release", advanced.transform, 0.3f, 0);
 		padAdvancedUnlocked = Value("AdvancedSynthsUnlocked", studio);
-		var switchButton = Touch(Value("PadPanelSwitch", studio), new Vector3(0.65f, 1.7f, 4), false);
+		var switchButton = Touch(Value("PadPanelSwitch", studio), new Vector3(-1.75f, 2.4f, 3), false);
 		padSwitcher = Add<SynthInstrumentControlPanelSwitcher>(switchButton.gameObject, s => {
 			s.controlTypeInterpolator = Value("ControlType", s.transform);
 			s.simpleControlsInterpolator = Value("Simple", s.transform, i => i.initialValue = 1);
@@ -342,7 +342,7 @@ public static partial class Scene
 
 	/// <summary>The panels' settings, the switch and the advanced synths' unlock in the world's save, the advanced synths
 	/// among what Unlock all unlocks, and the songs: the grid's pattern saved and loaded through two world buttons right
-	/// of the switch, SaveSong and LoadSong (x 0.95 and 1.25 at eye height, z 4). Needs the Saves and Menus parts.</summary>
+	/// of the switch, SaveSong and LoadSong (x -1.45 and -1.15 above the grid). Needs the Saves and Menus parts.</summary>
 	static void MakeStudioSongs()
 	{
 		foreach (var c in new SavableComponent[] { padPanel, padPanelAdvanced, padSwitcher.GetComponent<Interpolator>(), padAdvancedUnlocked })
@@ -351,8 +351,8 @@ public static partial class Scene
 		var studio = padPattern.transform.parent;
 		// The trigger reads the switchers of the studio's three instrument panels; this studio has the pad's alone.
 		var switchers = Enumerable.Repeat(padSwitcher, 3).ToList();
-		saveSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Save, Touch(Value("SaveSong", studio), new Vector3(0.95f, 1.7f, 4), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
-		loadSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Load, Touch(Value("LoadSong", studio), new Vector3(1.25f, 1.7f, 4), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
+		saveSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Save, Touch(Value("SaveSong", studio), new Vector3(-1.45f, 2.4f, 3), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
+		loadSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Load, Touch(Value("LoadSong", studio), new Vector3(-1.15f, 2.4f, 3), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
 	}
 
 	// A prefab: an object kept out of the scene, copied by Instantiate, with an Interpolator on each named child.
