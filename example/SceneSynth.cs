@@ -1,7 +1,7 @@
 // The synth beam puzzle: a source's beam goes to a splitter and on to two receiving nodes (A triggers B on), and an
 // obstacle on the "Synth Obstacle" layer that blocks a beam and flashes white while hit: `move SynthObstacle 13.5 1 8.5`
 // puts it on the splitter's beam to B. The scene's SynthPuzzleNetwork copies synthBeam for each node output. The
-// source's muter has a switch at the floor's edge (4, 1.7, 13), clicked with the crosshair from `move Player 4 1 11`.
+// source's muter has a switch at the floor's edge (4.7, 1.7, 13), clicked with the crosshair from `move Player 4.7 1 11`.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -55,7 +55,7 @@ public static partial class Scene
 		synthSplitter.outputs.AddRange(new[] { synthNodeA, synthNodeB });
 		// The muter's own switch, clicked with the crosshair from the floor's edge nearest the source (from x 4, z 11).
 		synthMute = Value("SynthMute", synth);
-		synthMute.transform.localPosition = new Vector3(4, 1.7f, 13);
+		synthMute.transform.localPosition = new Vector3(4.7f, 1.7f, 13);
 		Add<BoxCollider>(synthMute.gameObject, b => b.size = new Vector3(0.5f, 0.5f, 0.1f));
 		Add<ClickInterpolation>(synthMute.gameObject, c => c.interpolators.Add(synthMute));
 		Add<SynthMuter>(synthMute.gameObject, m => { m.interpolator = synthMute; m.targetNodes = new List<SynthNode> { synthSource }; });
