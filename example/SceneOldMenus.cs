@@ -2,7 +2,7 @@
 // and the player's part. "button Menu" opens OptionsMenuOld; "mouse x y" and "click" press its buttons, at (from the
 // bottom left of the 1280x720 screen): Return 460,206, Exit 820,206, Reset 923,284, Studio 640,611, world2 640,109.
 // Three zones on the player's floor raise a dialog while the player stands in them: the choice dialog at x 3.5 (its
-// choices at 535,320 and 745,320), the load dialog at x -3.5 and the notification at z -3 (continue at 640,320).
+// choices at 535,320 and 745,320), the load dialog at x -3.5 and the notification at z 9 (continue at 640,320).
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,7 +19,7 @@ public static partial class Scene
 		var load = Built<LoadDialog>();
 		DialogZone(choiceDialog, new Vector3(3.5f, 1.1f, 0), () => choiceDialog.alpha);
 		DialogZone(load, new Vector3(-3.5f, 1.1f, 0), () => load.alpha);
-		DialogZone(notificationDialog, new Vector3(0, 1.1f, -3), () => notificationDialog.alpha);
+		DialogZone(notificationDialog, new Vector3(0, 1.1f, 9), () => notificationDialog.alpha);
 	}
 
 	// A dialog makes its alpha in its Start, so the zone that drives it is joined to it once the dialog has started.
