@@ -42,26 +42,13 @@ public static partial class Scene
 		goalHighlight = Value("GoalHighlight", puzzle);
 		var doorGoal = Add<Goal>(Node("DoorGoal", puzzle), g => { g.satisfied = door; });
 		Add<Goal>(Node("FinalGoal", puzzle), g => { g.dependencies.Add(doorGoal); g.satisfied = goalDone; g.highlight.Add(goalHighlight); });
-		for (int s = 0; s < 3; s++) Clicked(switches[s], new Vector3(s - 4, 1.7f, 12));
-		Clicked(goalDone, new Vector3(-3, 2.7f, 12));
-		Add<SlideInterpolation>(Panel(lever, new Vector3(-3, 0.7f, 12)), c => { c.interpolators.Add(lever); c.isSlidingInterpolators.Add(leverMoving); c.steps = 1; });
+		var panel = new Vector3(0.8f, 0.8f, 0.2f);
+		for (int s = 0; s < 3; s++) Touch(switches[s], new Vector3(s - 4, 1.7f, 12), false, panel);
+		Touch(goalDone, new Vector3(-3, 2.7f, 12), false, panel);
+		Touch(lever, new Vector3(-3, 0.7f, 12), true, panel).GetComponent<SlideInterpolation>().isSlidingInterpolators.Add(leverMoving);
 
 		// The puzzle's achievement, kept once the door's goal is satisfied.
 		Achieve(door, SteamManager.Achievement.EL1);
-	}
-
-	/// <summary>Puts a puzzle value's object at that place with a collider the crosshair can touch.</summary>
-	static GameObject Panel(Interpolator i, Vector3 at)
-	{
-		i.transform.localPosition = at;
-		Add<BoxCollider>(i.gameObject, b => b.size = new Vector3(0.8f, 0.8f, 0.2f));
-		return i.gameObject;
-	}
-
-	/// <summary>Each click steps the value between 0 and 1.</summary>
-	static void Clicked(Interpolator i, Vector3 at)
-	{
-		Add<ClickInterpolation>(Panel(i, at), c => c.interpolators.Add(i));
 	}
 
 	static void LogicStatus(List<string> parts)

@@ -143,6 +143,17 @@ public static partial class Scene
 		return Add<ClickInterpolation>(b, c => { c.interpolators = new List<Interpolator> { state }; c.hoverInterpolators = new List<Interpolator> { hover }; });
 	}
 
+	/// <summary>A value's own object made a control that the crosshair touches, a box (by default a small one) at that
+	/// place: slid sideways over its range (0 to 1), or clicked to step it.</summary>
+	public static Interpolator Touch(Interpolator i, Vector3 at, bool slide, Vector3? size = null)
+	{
+		i.transform.localPosition = at;
+		Add<BoxCollider>(i.gameObject, b => b.size = size ?? new Vector3(0.25f, 0.25f, 0.05f));
+		if (slide) Add<SlideInterpolation>(i.gameObject, c => { c.interpolators.Add(i); c.steps = 1; });
+		else Add<ClickInterpolation>(i.gameObject, c => c.interpolators.Add(i));
+		return i;
+	}
+
 	/// <summary>A zone counting what stands in it (on "Ignore Raycast", so clicks pass through it).</summary>
 	public static TriggerInterpolation MakeTriggerZone(Vector3 at, Vector3 size, Interpolator lit)
 	{

@@ -329,17 +329,6 @@ public static partial class Scene
 		});
 	}
 
-	/// <summary>A studio control that the crosshair touches, a small box at that place: slid sideways over its range
-	/// (0 to 1), or clicked to step it.</summary>
-	static Interpolator Touch(Interpolator i, Vector3 at, bool slide)
-	{
-		i.transform.localPosition = at;
-		Add<BoxCollider>(i.gameObject, b => b.size = new Vector3(0.25f, 0.25f, 0.05f));
-		if (slide) Add<SlideInterpolation>(i.gameObject, c => { c.interpolators.Add(i); c.steps = 1; });
-		else Add<ClickInterpolation>(i.gameObject, c => c.interpolators.Add(i));
-		return i;
-	}
-
 	/// <summary>The panels' settings, the switch and the advanced synths' unlock in the world's save, the advanced synths
 	/// among what Unlock all unlocks, and the songs: the grid's pattern saved and loaded through two world buttons right
 	/// of the switch, SaveSong and LoadSong (x -1.45 and -1.15 above the grid). Needs the Saves and Menus parts.</summary>

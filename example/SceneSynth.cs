@@ -53,11 +53,8 @@ public static partial class Scene
 		Add<SynthTrigger>(synthNodeA.gameObject, t => { t.targetNodes.Add(synthNodeB); t.onStart = t.onActivate = SynthTrigger.ActionType.ActivateTargets; });
 		synthSource.outputs.Add(synthSplitter);
 		synthSplitter.outputs.AddRange(new[] { synthNodeA, synthNodeB });
-		// The muter's own switch, clicked with the crosshair from the floor's edge nearest the source (from x 4, z 11).
-		synthMute = Value("SynthMute", synth);
-		synthMute.transform.localPosition = new Vector3(4.7f, 1.7f, 13);
-		Add<BoxCollider>(synthMute.gameObject, b => b.size = new Vector3(0.5f, 0.5f, 0.1f));
-		Add<ClickInterpolation>(synthMute.gameObject, c => c.interpolators.Add(synthMute));
+		// The muter's own switch, clicked with the crosshair from the floor's edge nearest the source (from x 4.7, z 11).
+		synthMute = Touch(Value("SynthMute", synth), new Vector3(4.7f, 1.7f, 13), false, new Vector3(0.5f, 0.5f, 0.1f));
 		Add<SynthMuter>(synthMute.gameObject, m => { m.interpolator = synthMute; m.targetNodes = new List<SynthNode> { synthSource }; });
 
 		synthObstacle = Node("SynthObstacle", null, new Vector3(13.5f, 1, 4));
