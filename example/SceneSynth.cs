@@ -1,6 +1,7 @@
-// The synth beam puzzle: a source's beam goes to a splitter and on to two receiving nodes (A triggers B on), and an
-// obstacle on the "Synth Obstacle" layer that blocks a beam and flashes white while hit: `move SynthObstacle 13.5 1 8.5`
-// puts it on the splitter's beam to B. The scene's SynthPuzzleNetwork copies synthBeam for each node output. The
+// The synth beam puzzle: a source's beam goes to a splitter and on to two receiving nodes (A's trigger turns B on when
+// a beam reaches A, and off when A's beam is blocked), and an obstacle on the "Synth Obstacle" layer that blocks a beam
+// and flashes white while hit: `move SynthObstacle 13.5 1 8.5` puts it on the splitter's beam to B, `move SynthObstacle
+// 13.5 1 11.5` on the one to A. The scene's SynthPuzzleNetwork copies synthBeam for each node output. The
 // source's muter has a switch at the floor's edge (4.7, 1.7, 13), clicked with the crosshair from `move Player 4.7 1 11`.
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,7 +51,7 @@ public static partial class Scene
 		synthNodeA = SynthNodeAt("SynthNodeA", synth, new Vector3(15, 1, 13));
 		Add<SynthSplitter>(synthNodeA.gameObject);
 		synthNodeB = SynthNodeAt("SynthNodeB", synth, new Vector3(15, 1, 7));
-		Add<SynthTrigger>(synthNodeA.gameObject, t => { t.targetNodes.Add(synthNodeB); t.onStart = t.onActivate = SynthTrigger.ActionType.ActivateTargets; });
+		Add<SynthTrigger>(synthNodeA.gameObject, t => { t.targetNodes.Add(synthNodeB); t.onStart = t.onActivate = SynthTrigger.ActionType.ActivateTargets; t.onDeactivate = SynthTrigger.ActionType.DeactivateTargets; });
 		synthSource.outputs.Add(synthSplitter);
 		synthSplitter.outputs.AddRange(new[] { synthNodeA, synthNodeB });
 		// The muter's own switch, clicked with the crosshair from the floor's edge nearest the source (from x 4.7, z 11).
@@ -77,7 +78,7 @@ public static partial class Scene
 			+ " " + Drawn(c.GetComponentInChildren<FractBeam>()));
 		var gain = PdEngine.Sent(synthSource.GetInstrument().GetComponent().GetComponentName() + "-set-gain").LastOrDefault();
 		parts.Add("synth out " + string.Join(" ", nodes.Select(n => n.name.Substring(5) + " " + n.GetOutputSignal().amplitude.ToString("0.0", CultureInfo.InvariantCulture)).ToArray())
-			+ ", beams " + string.Join(", ", beams.ToArray()) + string.Format(CultureInfo.InvariantCulture, ", flash {0:0.00}, mute {1:0} (source gain {2})", EffectsManager.Get().WhiteInterpolator.TargetValue,
+			+ ", trigger NodeA>NodeB " + (synthNodeB.IsActive() ? "on" : "off") + ", beams " + string.Join(", ", beams.ToArray()) + string.Format(CultureInfo.InvariantCulture, ", flash {0:0.00}, mute {1:0} (source gain {2})", EffectsManager.Get().WhiteInterpolator.TargetValue,
 			synthMute.TargetValue, gain == null ? "-" : gain.Args[0]));
 	}
 

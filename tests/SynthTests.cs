@@ -63,6 +63,30 @@ public class SynthTests : World
 		Assert.Equal(0f, EffectsManager.Get().WhiteInterpolator.TargetValue);
 	}
 
+	[Fact]
+	public void NodeAsTriggerTurnsNodeBOffWhenItsBeamIsBlockedAndOnWhenItReachesItAgain()
+	{
+		Build();
+		Scene.synthObstacle.transform.position = new Vector3(13.5f, 1, 11.5f);
+		Run(0.5f);
+		Assert.Equal(new[] { 1f, 1f, 0f, 0f }, Nodes.Select(Out));
+		Assert.False(Scene.synthNodeB.IsActive());
+
+		Scene.synthObstacle.transform.position = new Vector3(13.5f, 1, 4);
+		Run(0.5f);
+		Assert.True(Scene.synthNodeB.IsActive());
+		Assert.Equal(1f, Out(Scene.synthNodeB));
+	}
+
+	[Fact]
+	public void ATriggerNodeWithNoBeamLeavesItsTargetAsItWas()
+	{
+		Build(() => Scene.synthSource.GetComponent<SynthSource>().activate = false);
+		Scene.synthSplitter.SetActive(false);
+		Assert.Equal(new[] { 0f, 0f, 0f, 0f }, Nodes.Select(Out));
+		Assert.True(Scene.synthNodeB.IsActive());
+	}
+
 	class Probe : MonoBehaviour
 	{
 		public List<string> heard;

@@ -19,6 +19,7 @@ public class SynthPuzzleNetwork : MonoBehaviour {
 
 	internal List<SynthNode> nodes;
 	private List<Link> links = new List<Link>();
+	private HashSet<SynthNode> signalled = new HashSet<SynthNode>();
 	private GamePdComponent component;
 
 	void Awake() {
@@ -94,7 +95,9 @@ public class SynthPuzzleNetwork : MonoBehaviour {
 	/// <summary>
 	/// A source receives its instrument's signal while active; another node the loudest signal sent to it through an active,
 	/// unblocked connection by an active node that receives. An active node passes on what it receives, modulated; otherwise
-	/// nothing. Changed signals go to the patch, and each connection whose beam is live or blocked anew hears of it.
+	/// nothing. Changed signals go to the patch, and each connection whose beam is live or blocked anew hears of it. Last,
+	/// as the patch's synth-messenger did, a SynthTrigger's node whose signal comes on sets its targets by onActivate, and
+	/// one whose signal goes off by onDeactivate.
 	/// </summary>
 	internal void Refresh() {
 		List<SynthParams> before = nodes.ConvertAll(n => n.output);
@@ -132,6 +135,19 @@ public class SynthPuzzleNetwork : MonoBehaviour {
 				l.live = Live(l);
 				l.toldBlocked = l.blocked;
 				l.connection.OnConnectionChange(l.live, l.blocked);
+			}
+		}
+		foreach (SynthNode n in nodes) {
+			SynthTrigger t = n.GetComponent<SynthTrigger>();
+			bool on = n.output.amplitude > 0;
+			if (t != null && on != signalled.Contains(n)) {
+				if (on) signalled.Add(n); else signalled.Remove(n);
+				SynthTrigger.ActionType a = on ? t.onActivate : t.onDeactivate;
+				if (a != SynthTrigger.ActionType.DoNothing) {
+					foreach (SynthNode s in t.targetNodes) {
+						SetNodeActive(s, a == SynthTrigger.ActionType.ActivateTargets);
+					}
+				}
 			}
 		}
 	}
