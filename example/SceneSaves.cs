@@ -1,6 +1,6 @@
 // The saves: GameSaver keeps the world (the puzzle's interpolators and the player's homes) through a SaveGroup; a home
-// is a zone, and the last one entered is home. Makers of the intro (the player plays it) and of the song save and
-// load menus, for the parts whose player and studio hold them.
+// is a zone, and the last one entered is home. Makers of the intro (the player plays it) and of the song and synth
+// save and load menus, for the parts whose player and studio hold them.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -112,6 +112,14 @@ public static partial class Scene
 			t.isAdvancedSynthUnlocked = advancedUnlocked;
 			t.savableComponent = song;
 		});
+	}
+
+	/// <summary>A synth's settings saved or loaded in the "Synths" category: its file menu, opened when open stops at 1.</summary>
+	public static SongSaveLoadMenu MakeSynthMenu(SongSaveLoadMenu.DialogType type, Interpolator open, SavableComponent synth, MenuWidget widgetPrefab)
+	{
+		var file = MakeFileMenu("Synth" + type, type == SongSaveLoadMenu.DialogType.Save, widgetPrefab);
+		Add<OpenMenuOnInterpolator>(open.gameObject, o => { o.interpolator = open; o.menu = file.thisMenu; });
+		return Add<SongSaveLoadMenu>(file.gameObject, m => { m.dialogType = type; m.category = "Synths"; m.savableComponent = synth; m.fileMenu = file; });
 	}
 
 	static partial void SavesStatus(List<string> parts)

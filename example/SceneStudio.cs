@@ -9,8 +9,8 @@
 // start (-3.5, 1, -3) plays the old sample sequencer while the player stands in it. The pad's pattern is kept in the
 // world's save. The panel stands above the grid (y 2.4, z 3), touched with the crosshair from z -0.5 looking 11 degrees
 // up ("axis Mouse Y 4" for 11 frames): Cutoff (x -2.65) and Resonance (-2.35) dragged sideways with Interact held and
-// Mouse X, RestoreDefaults (-2.05) clicked; the simple/advanced switch (-1.75) and the songs' buttons SaveSong (-1.45)
-// and LoadSong (-1.15), which open the save and load menus.
+// Mouse X, RestoreDefaults (-2.05) clicked; the simple/advanced switch (-1.75), the songs' buttons SaveSong (-1.45)
+// and LoadSong (-1.15), and the synth's SaveSynth (-0.85) and LoadSynth (-0.55), which open the save and load menus.
 using System.Collections.Generic;
 using System.Linq;
 using TelmeDor.TransitionControls;
@@ -27,6 +27,7 @@ public static partial class Scene
 	public static Interpolator padScroll, padSpeed, padRestore, padAdvancedUnlocked;
 	public static ModControl padCutoff, padResonance, padAttack, padRelease;
 	public static SongSaveLoadTrigger saveSong, loadSong;
+	public static SongSaveLoadMenu saveSynth, loadSynth;
 	public static SequencerState routePattern, drumPattern;
 	public static SequencerState[] melodies;
 	public static SequencerButtonGrid melodyButtons;
@@ -331,7 +332,8 @@ public static partial class Scene
 
 	/// <summary>The panels' settings, the switch and the advanced synths' unlock in the world's save, the advanced synths
 	/// among what Unlock all unlocks, and the songs: the grid's pattern saved and loaded through two world buttons right
-	/// of the switch, SaveSong and LoadSong (x -1.45 and -1.15 above the grid). Needs the Saves and Menus parts.</summary>
+	/// of the switch, SaveSong and LoadSong (x -1.45 and -1.15 above the grid); beside them the panel's settings saved and
+	/// loaded as a synth through SaveSynth and LoadSynth (x -0.85 and -0.55). Needs the Saves and Menus parts.</summary>
 	static void MakeStudioSongs()
 	{
 		foreach (var c in new SavableComponent[] { padPanel, padPanelAdvanced, padSwitcher.GetComponent<Interpolator>(), padAdvancedUnlocked })
@@ -342,6 +344,8 @@ public static partial class Scene
 		var switchers = Enumerable.Repeat(padSwitcher, 3).ToList();
 		saveSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Save, Touch(Value("SaveSong", studio), new Vector3(-1.45f, 2.4f, 3), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
 		loadSong = MakeSongTrigger(SongSaveLoadTrigger.Type.Load, Touch(Value("LoadSong", studio), new Vector3(-1.15f, 2.4f, 3), false), padPattern, switchers, padAdvancedUnlocked, buttonPrefab);
+		saveSynth = MakeSynthMenu(SongSaveLoadMenu.DialogType.Save, Touch(Value("SaveSynth", studio), new Vector3(-0.85f, 2.4f, 3), false), padPanel, buttonPrefab);
+		loadSynth = MakeSynthMenu(SongSaveLoadMenu.DialogType.Load, Touch(Value("LoadSynth", studio), new Vector3(-0.55f, 2.4f, 3), false), padPanel, buttonPrefab);
 	}
 
 	// A prefab: an object kept out of the scene, copied by Instantiate, with an Interpolator on each named child.
@@ -384,7 +388,8 @@ public static partial class Scene
 	}
 
 	// The pad's node on or off, the panel up (and whether advanced is unlocked), each control's value and the last value
-	// sent to the pad's instrument, and the songs' menus: the one open, the name in it, OK clickable and the list.
+	// sent to the pad's instrument, and the songs' and synths' menus: the one open (after its category), the name in it,
+	// OK clickable and the list.
 	static void PanelStatus(List<string> parts)
 	{
 		var node = padSequence.GetComponent<SynthNode>();
@@ -396,10 +401,10 @@ public static partial class Scene
 		parts.Add("pad " + (node.IsActive() ? "on" : "off") + ", panel " + (padSwitcher.UseAdvancedControls ? "advanced" : "simple") + (padAdvancedUnlocked.TargetValue == 1 ? "" : " (advanced locked)")
 			+ ":" + string.Join(",", new[] { padCutoff, padResonance, padAttack, padRelease }.Select(control).ToArray()));
 		if (saveSong == null) return;
-		var open = new[] { saveSong, loadSong }.Select(t => t.saveLoadMenu.GetComponent<MenuFile>()).FirstOrDefault(m => m.thisMenu.IsOpen);
+		var open = new[] { saveSong, loadSong }.Select(t => t.saveLoadMenu.GetComponent<MenuFile>()).Concat(new[] { saveSynth, loadSynth }.Select(m => m.fileMenu)).FirstOrDefault(m => m.thisMenu.IsOpen);
 		if (open != null)
-			parts.Add(string.Format("songs: {0} open, name '{1}', OK {2}, list [{3}]", open.name, open.fileList.Filename, open.okWidget.ClickableInterpolator.TargetValue,
-				(open.fileList.listMesh.text ?? "").TrimEnd('\n').Replace("\n", ", ")));
+			parts.Add(string.Format("{4}: {0} open, name '{1}', OK {2}, list [{3}]", open.name, open.fileList.Filename, open.okWidget.ClickableInterpolator.TargetValue,
+				(open.fileList.listMesh.text ?? "").TrimEnd('\n').Replace("\n", ", "), open.Category.ToLower()));
 	}
 
 	static bool BarTarget(Transform b, string name) { return b.Find(name).GetComponent<Interpolator>().TargetValue == 1; }
