@@ -1,5 +1,5 @@
-// Jobs 2, 3 and 13: the world saved and restored, a new game, songs saved and loaded; what GameState does with a save
-// that can't be read.
+// Jobs 2, 3 and 13: the world saved and restored, a new game, songs and synths saved and loaded; what GameState does
+// with a save that can't be read.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -303,31 +303,34 @@ public class SavesTests : World, IDisposable
 		Assert.Equal(0.3, ((Dictionary<string, object>)GameState.LoadSaveState("Songs", "FRACT Demo")["Content"])["value"]);
 	}
 
+	// The pad's panel saved and loaded as a synth through its two world buttons, as the studio joins them.
 	[Fact]
-	public void ASynthIsSavedInItsMenusCategoryAndPickedFromItsListButAMissingOneIsAnError()
+	public void ThePanelIsSavedAsASynthUnderATypedNameAndLoadedBackButAMissingOneIsAnError()
 	{
+		PdEngine.Reset();
 		Rig();
-		var synth = Scene.Value("Synth", null);
-		var menus = new[] { Scene.MakeFileMenu("SaveSynth", true, prefab), Scene.MakeFileMenu("LoadSynth", false, prefab) };
-		foreach (var f in menus)
-			Scene.Add<SongSaveLoadMenu>(f.gameObject, m => { m.dialogType = f == menus[0] ? SongSaveLoadMenu.DialogType.Save : SongSaveLoadMenu.DialogType.Load; m.category = "Synths"; m.savableComponent = synth; m.fileMenu = f; });
+		Scene.AudioScene();
+		Scene.MakeStudio();
+		var open = new[] { Scene.Value("SaveSynth", null), Scene.Value("LoadSynth", null) };
+		var menus = new[] { SongSaveLoadMenu.DialogType.Save, SongSaveLoadMenu.DialogType.Load }.Select((t, i) => Scene.MakeSynthMenu(t, open[i], Scene.padPanel, prefab).fileMenu).ToArray();
 		Scene.Activate();
 		IntroShown();
 		Run(1f);
-		synth.WarpTo(0.4f);
-		MenuManager.PushMenu(menus[0].thisMenu); // as a submenu button would
+		var synth = Scene.padSequence.GetComponent<SynthNode>().GetInstrument().GetComponent().GetComponentName();
+		Scene.padCutoff.Value = 0.9f;
+		open[0].MoveTo(1);
 		Run(2f);
 		Input.Type("Bass");
 		Run(2f);
 		Click(menus[0].okWidget);
-		synth.WarpTo(0);
-		MenuManager.PushMenu(menus[1].thisMenu);
+		Scene.padCutoff.Value = 0.1f;
+		open[1].MoveTo(1);
 		Run(2f);
 		Pick(menus[1].fileList, "Bass");
 		Click(menus[1].okWidget);
-		Assert.Equal(0.4f, synth.Value);
+		Assert.Equal(0.9f, (float)PdEngine.Sent(synth + "-set-cutoff").Last().Args[0]);
 
-		MenuManager.PushMenu(menus[1].thisMenu);
+		open[1].MoveTo(1);
 		Run(2f);
 		Input.Type("Lead");
 		Run(2f);
