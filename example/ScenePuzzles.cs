@@ -3,7 +3,8 @@
 // success beam powers two pods (that beam at each other); drum maze (x 130, z 60): walk in at z 52, then onto the four
 // drums at z 66, and the walls go down; bass grid (x 100, z -30): from (101.5, 1, -34) press Interact on the second tile
 // to turn it and let the signal through (a synth plays the notes it writes, a sampler its samples); gondolas (z 100):
-// stand on station B (x 40), then A (x 0), then board at z 95; a fast-travel pad at x -8; the world (x -100): day and
+// stand on station B (x 40), then A (x 0), then board at z 95; fast travel (z 100): from x -8 click the button ahead
+// (at eye height, z 102) to go to x 62, and from x 58 the one there to come back to x -12; the world (x -100): day and
 // night, weather nodes, lights and an environment spawner (z 30), a beacon lit within 40 of x -100, a value following
 // the time of day, a hovering platform at (-108, 3, 0) to stand on, and a sign at z -6 that turns to the player while
 // the player's camera sees it (from z -16, say). The main camera's ScreenEffect draws the screen, its noise following
@@ -23,6 +24,7 @@ public static partial class Scene
 	public static BassGeneratorNode[] bassTiles;
 	public static SequencerState bassNotes, bassSamples;
 	public static GondolaNode[] gondolaStops;
+	public static FastTravelNode[] travel;
 	public static Interpolator[] regions;
 	public static EnvironmentSpawner spawner;
 	public static Interpolator nightLamp, beaconOn, timeOfDay;
@@ -214,8 +216,9 @@ public static partial class Scene
 
 		var t1 = TravelNode("TravelA", area, new Vector3(-10, 1, 0));
 		var t2 = TravelNode("TravelB", area, new Vector3(60, 1, 0));
-		TravelPad(t1, t2, 2);
-		TravelPad(t2, t1, -2);
+		TravelButton(t1, t2, 2);
+		TravelButton(t2, t1, -2);
+		travel = new[] { t1, t2 };
 		// Arriving fades the player in at the node travelled to: the fast travel's achievement.
 		Achieve(t1.fadeOutInterpolator, SteamManager.Achievement.FTP);
 		Achieve(t2.fadeOutInterpolator, SteamManager.Achievement.FTP);
@@ -255,12 +258,11 @@ public static partial class Scene
 		});
 	}
 
-	static void TravelPad(FastTravelNode from, FastTravelNode to, float x)
+	/// <summary>A button at eye height 2 ahead of the node, x beside it: a click takes the player to the other node.</summary>
+	static void TravelButton(FastTravelNode from, FastTravelNode to, float x)
 	{
-		var pad = PuzzleZone("Pad", from.transform, new Vector3(x, 0.5f, 0), 2);
-		var pressed = Value("Pressed", pad.transform);
-		Add<TriggerInterpolation>(pad, t => t.interpolators.Add(pressed));
-		Add<FastTravelNodeButton>(pad, f => { f.target = to; f.pressedInterpolator = pressed; f.thisNode = from; });
+		var pressed = Touch(Value("TravelButton", from.transform), new Vector3(x, 0.7f, 2), false, new Vector3(0.5f, 0.5f, 0.1f));
+		Add<FastTravelNodeButton>(pressed.gameObject, f => { f.target = to; f.pressedInterpolator = pressed; f.thisNode = from; });
 	}
 
 	/// <summary>Day and night, lights and effects; with the player there, weather regions 0 (near x -100) and 1 (near x -60)
@@ -371,6 +373,8 @@ public static partial class Scene
 		if (gondolaStops != null && gondolaStops[0] != null)
 			parts.Add("gondola: active " + b(gondolaStops[0].IsActivated) + b(gondolaStops[4].IsActivated) + " lit " + string.Concat(gondolaStops.Select(n => n.poweredInterpolators[0].TargetValue))
 				+ " cables " + Cables());
+		if (travel != null && travel[0] != null)
+			parts.Add(string.Format(f, "fast travel: from A {0:0.00}, from B {1:0.00}", travel[0].activationInterpolator.Value, travel[1].activationInterpolator.Value));
 		if (regions != null && regions[0] != null)
 			parts.Add(string.Format(f, "weather {0:0.00}/{1:0.00} clip {2:0}, spawned {3}, day {4:0.00}, lamp {5:0.00}",
 				regions[0].Value, regions[1].Value, Weather.ClipDistance, spawner.GetComponentsInChildren<SpawnedObject>().Length, DayNightCycle.CurrentTime, nightLamp.Value));

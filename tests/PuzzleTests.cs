@@ -1,5 +1,6 @@
-// Jobs 9, 10, 18 and 19: the power bars, the bass grid, the gondolas, and the weather and spawner of the world, built by the
-// example's makers and played as the host would (objects moved, the Cursor's click message sent to a tile).
+// Jobs 9, 10, 18 and 19: the power bars, the bass grid, the gondolas and fast travel, and the weather and spawner of the
+// world, built by the example's makers and played as the host would (objects moved, the Cursor's click message sent to a
+// tile or a button).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -134,6 +135,21 @@ public class PuzzleTests : World
 		Assert.True(lone.IsActivated && Scene.gondolaStops[0].IsActivated);
 		Assert.Empty(GondolaNode.GetPath(Scene.gondolaStops[0], lone));
 		Assert.All(Lit(), v => Assert.Equal(0f, v));
+	}
+
+	[Fact]
+	public void AClickOnATravelButtonTakesThePlayerToTheOtherNodeOnce()
+	{
+		var player = MinimalPlayer(new Vector3(-8, 1, 100));
+		Scene.BuildGondolas();
+		Scene.Activate();
+		Frames(2);
+		Scene.travel[0].transform.Find("TravelButton").SendMessage("OnCrosshairDown", SendMessageOptions.DontRequireReceiver);
+		Run(3);
+		Assert.Equal(0f, (player.position - new Vector3(62, 1, 100)).magnitude, 2);
+		player.position = new Vector3(58, 1, 100); // walking about on arrival, up to the other node's button
+		Run(3);
+		Assert.Equal(new Vector3(58, 1, 100), player.position);
 	}
 
 	static int Spawned() { return Scene.spawner.GetComponentsInChildren<SpawnedObject>().Length; }
