@@ -368,8 +368,9 @@ public static partial class Scene
 		// the melody shown (its visible rows, cells on, the texture's columns: lit texels each) and the old sequencer.
 		var shown = melodyButtons.buttonStateGrid;
 		var visible = Enumerable.Range(0, melodyButtons.hiddenRows.Count).Where(r => !melodyButtons.hiddenRows[r]).DefaultIfEmpty(-1).ToArray();
-		var texture = (Texture2D)melodyTextures[System.Array.IndexOf(melodies, shown)].DisplayMaterial.mainTexture;
-		var columns = Enumerable.Range(0, 16).Select(x => Enumerable.Range(0, 16).Count(y => texture.GetPixel(x, y).a > 0)).Select(n => n == 0 ? '.' : (char)('0' + n % 10));
+		var display = melodyTextures[System.Array.IndexOf(melodies, shown)].DisplayMaterial;
+		var texture = display != null ? (Texture2D)display.mainTexture : null; // made in its Start
+		var columns = texture == null ? (IEnumerable<char>)"-" : Enumerable.Range(0, 16).Select(x => Enumerable.Range(0, 16).Count(y => texture.GetPixel(x, y).a > 0)).Select(n => n == 0 ? '.' : (char)('0' + n % 10));
 		var sources = sampleSequencer.transform.Cast<Transform>().Count(t => t.name.Contains(".pool[") && t.audio.isPlaying);
 		parts.Add("sequencers: grid " + padButtons.buttonStateGrid.name + (padButtons.buttonStateGrid != padPattern ? " " + Rows(padButtons.buttonStateGrid) : "")
 			+ ", scroll " + padScroll.TargetValue + ", speed " + padSpeed.TargetValue + ", heard " + StepsSent("heard") + ", verify " + StepsSent("verify") + ", routes " + StepsSent("routes") + " now " + string.Concat(padRouter.GetComponentsInChildren<SynthConnection>().Select(c => c.GetActive() ? 1 : 0))
