@@ -3,6 +3,7 @@
 // bottom left of the 1280x720 screen): Return 460,206, Exit 820,206, Reset 923,284, Studio 640,611, world2 640,109.
 // Three zones on the player's floor raise a dialog while the player stands in them: the choice dialog at x 3.5 (its
 // choices at 535,320 and 745,320), the load dialog at x -3.5 and the notification at z 9 (continue at 640,320).
+// The dialogs take the mouse while the old menu is open, which frees it (a locked cursor stays at the centre).
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

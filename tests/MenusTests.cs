@@ -269,6 +269,7 @@ public class OldMenusTests : World
 		Assert.True(confirmed);
 		Assert.True(GUIManager.StackEmpty);
 
+		GUIManager.PushMenu(Scene.oldOptions); // which frees the mouse for the dialogs
 		Click(MenuUtils.Center() + new Vector2(105, 40));
 		Assert.Equal(-1, Scene.choiceDialog.result);
 		Scene.choiceDialog.alpha.MoveTo(1);

@@ -56,9 +56,7 @@ public class PlayerTests : World
 		Walk(1f);
 		Assert.Equal(0f, Scene.zoneLit.TargetValue);
 		Assert.Equal(1f, Scene.buttonHover.TargetValue);
-		Click(100, 100);
-		Assert.Null(Scene.button.GetComponent<Animation>().lastPlayed);
-		Click(640, 360);
+		Click(100, 100); // the locked cursor stays at the centre, on the button looked at
 		Assert.Equal("OnActivate", Scene.button.GetComponent<Animation>().lastPlayed);
 		Interact();
 		Run(0.5f);
@@ -69,6 +67,19 @@ public class PlayerTests : World
 		Near(Scene.checkpoint.position);
 		Assert.True(Scene.player.characterController.Grounded);
 		Assert.Equal(0f, Scene.player.deathInterpolator.TargetValue);
+	}
+
+	[Fact]
+	public void AFreedCursorClicksWhereTheMouseIsAndTheClickLocksItAgain()
+	{
+		Scene.Activate();
+		Run(1);
+		Screen.lockCursor = false;
+		Click(100, 100);
+		Assert.Null(Scene.button.GetComponent<Animation>().lastPlayed);
+		Assert.True(Screen.lockCursor);
+		Click(100, 100);
+		Assert.Equal("OnActivate", Scene.button.GetComponent<Animation>().lastPlayed);
 	}
 
 	// The crosshair put on a point, as the look turned there would put it.
@@ -165,6 +176,7 @@ public class PlayerTests : World
 		Assert.True(DebugMode.IsOn());
 		Assert.Equal(new[] { "DEBUG MODE ENABLED", "Frame time: 0.01666667 (60 fps)" }, GUI.Labels.Select(l => l.text));
 		DebugConsole.Print("saved\nok");
+		Cursor.SetFrozen(true); Screen.lockCursor = false; // the mouse freed, as a menu frees it
 		Click(10, Screen.height - 70); // the overlay's console toggle
 		Assert.Equal(new[] { "saved", "ok" }, GUI.Labels.Skip(GUI.Labels.Count - 2).Select(l => l.text)); // the log's last lines
 		Input.SetKey(KeyCode.R, true); Run(0.1f); Input.SetKey(KeyCode.R, false); Frames(1);

@@ -37,7 +37,8 @@ namespace UnityEngine {
 		public static float GetAxisRaw(string name) { float v; return !reset && axes.TryGetValue(name, out v) ? v : 0; }
 		public static bool GetMouseButton(int button) { return !reset && mb[button]; }
 		public static bool GetMouseButtonDown(int button) { return GetMouseButton(button) && !prevMb[button]; }
-		public static Vector3 mousePosition { get { return mouse; } }
+		// Unity 4 keeps a locked cursor at the centre of the view.
+		public static Vector3 mousePosition { get { return Screen.lockCursor ? new Vector3(Screen.width / 2, Screen.height / 2, 0) : mouse; } }
 		// Everything reads as released and zero until the next frame.
 		public static void ResetInputAxes() { reset = true; }
 
@@ -94,7 +95,7 @@ namespace UnityEngine {
 			if (mb[0] && !prevMb[0]) {
 				Camera cam = Camera.main;
 				RaycastHit hit;
-				if (cam != null && Physics.Raycast(cam.ScreenPointToRay(mouse), out hit)) {
+				if (cam != null && Physics.Raycast(cam.ScreenPointToRay(mousePosition), out hit)) {
 					pressed = hit.collider.gameObject;
 					pressed.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
 				}
