@@ -4,12 +4,15 @@
 // at (3.5, 1, 8), beside the player's way. The scene's flow: a value that is 1 in world2 (InSceneInterpolator), a door
 // to Exit at (3.5, 1, -3) that fades out and quits, and the end-of-game zone at (3.5, 1, 5.5) whose OnGUI menu has its
 // continue and exit buttons at GUI (460, 514) and (820, 514) from the top left. A stereo looper behind the player's
-// start (0, 1, -4) plays while the player is within 7 of it and gives its voice back beyond 8.
+// start (0, 1, -4) plays while the player is within 7 of it and gives its voice back beyond 8. The listener is on the
+// player's camera (ScenePlayer), and a looped source with its fader stands beside the start (-1.5, 1, -1.5). A marker
+// that exists only in the editor's scene is gone after the first frame.
 // Messages reaching the Pd engine stand-in are printed ("pd: ..."); a patch made in a slot is one "pd: new" line.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -22,6 +25,7 @@ public static partial class Scene
 	public static SampledSound chime;
 	public static SampledSoundLooper looper;
 	public static Interpolator inWorld, endOfGame;
+	public static AudioLoopFader fader;
 	static PdLog pdLog = new PdLog();
 
 	static partial void BuildAudio()
@@ -31,6 +35,10 @@ public static partial class Scene
 		chime = MakeSound("Chime", new Vector3(-3.5f, 1, 8), "samples/chime.wav", 0.5f);
 		MakeDoor("WorldDoor", new Vector3(3.5f, 1, 8), SceneManager.Scene.SynthWorld);
 		looper = MakeLooper(new Vector3(0, 1, -4), "samples/loop.wav", 2, 2);
+		var loop = Node("LoopFader", null, new Vector3(-1.5f, 1, -1.5f));
+		Add<AudioSource>(loop, a => a.clip = new AudioClip { samples = 88200 });
+		fader = Add<AudioLoopFader>(loop, f => { f.baseVolume = 0.2f; f.basePitch = 0.75f; f.pitchSemitoneOffset = 12; });
+		Add<DestroyOnLoad>(Node("EditorMarker"));
 		inWorld = Value("InSynthWorld", null);
 		Add<InSceneInterpolator>(inWorld.gameObject, c => { c.scene = SceneManager.Scene.SynthWorld; c.inSceneInterpolators.Add(inWorld); });
 		MakeDoor("ExitDoor", new Vector3(3.5f, 1, -3), SceneManager.Scene.Exit);
@@ -52,7 +60,6 @@ public static partial class Scene
 		Add<GamePdSlotManager>(Node("GamePd"));
 		network = Add<SynthPuzzleNetwork>(Node("SynthPuzzleNetwork"));
 		sampleManager = Add<SampleManager>(Node("SampleManager"));
-		listener = Add<GamePdAudioListener>(Node("Listener", null, new Vector3(-10, 1, 0)));
 	}
 
 	static SceneManager MakeSceneManager() { return Add<SceneManager>(Node("SceneManager"), s => s.fadeInterpolator = Value("Fade", s.transform)); }
@@ -128,6 +135,11 @@ public static partial class Scene
 			sceneManager.fadeInterpolator.Value, pool != null ? pool.Count : 0, loaded ? "" : "not ", PdEngine.FadeOuts, sceneManager.CurrentScene));
 		var loopers = sampleManager.StereoLooperPool;
 		parts.Add(string.Format(CultureInfo.InvariantCulture, "in-scene SynthWorld {0:0}, {1} stereo looper voices free, end menu {2}", inWorld.Value, loopers != null ? loopers.Count : 0, EndOfGameMenu.endOfGameMenuOn ? "on" : "off"));
+		// The listener's last transform (x, y, z, yaw, glide in ms) and the fader's loop.
+		var heard = listener.GetComponent<GamePdComponent>();
+		var moved = heard != null ? PdEngine.Sent(heard.GetComponentName() + "-transform").LastOrDefault() : null;
+		parts.Add(string.Format(CultureInfo.InvariantCulture, "listener {0}, fader loop {1}, fade {2:0.00} volume {3:0.00} pitch {4:0.00}", moved != null ? string.Join(" ", moved.Args.Select(a => ((float)a).ToString("0.##", CultureInfo.InvariantCulture)).ToArray()) : "-",
+			fader.audio.isPlaying && fader.audio.loop ? "playing" : "stopped", fader.GetFade(), fader.audio.volume, fader.audio.pitch));
 	}
 
 	// Prints the engine's messages; the canvas edits that make a patch in a slot become one line, a run of alike ones counted.

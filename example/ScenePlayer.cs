@@ -2,6 +2,7 @@
 // over a pit, a trigger zone that lights up while the player stands in it, a button ahead over the pit (a click
 // steps it and plays its animation), a respawn zone that sets the checkpoint, the pit that kills, and the debug tools.
 // The world's synth track (SynthWorld) goes with the player: its pad rises while the player walks.
+// The audio listener is on its camera: sounds are heard from where the player stands and faces.
 // Beside the way at z 12, right of it: a sign lit while the crosshair is on it (2, 1.7), a button for the HUD's free
 // cursor (3, 1.7; open the HUD with the Hud button while looking at it, then click) and a watcher facing the player
 // (4, 1.7) that the lantern the player carries on its camera turns to when the player looks near it. A guide light
@@ -97,6 +98,7 @@ public static partial class Scene
 		var cam = Node("Camera", p.transform, new Vector3(0, 0.7f, 0));
 		cam.tag = "MainCamera";
 		Add<Camera>(cam);
+		listener = Add<GamePdAudioListener>(cam);
 		if (hud != null) { hud.transform.parent = cam.transform; hud.transform.localPosition = Vector3.zero; }
 		var aim = Node("CursorDirection", p.transform, new Vector3(0, 0.7f, 0));
 		var inAir = Value("InAir", p.transform);

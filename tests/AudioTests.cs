@@ -83,13 +83,13 @@ public class AudioTests : World
 		first.UninitializeAudio += () => order.Add(string.Format("uninitialise, fade {0}, fade-outs {1}, scene '{2}'", first.fadeInterpolator.Value, PdEngine.FadeOuts, Application.loadedLevelName));
 		Run(0.1f);
 		var made = Patches().Select(i => i.Abstraction).ToList();
-		Assert.Equal(new[] { "synth-network", "one-shot-mono~", "one-shot-stereo~", "looper-stereo~", "synth-component~", "audio-listener", "sample" },
+		Assert.Equal(new[] { "synth-network", "one-shot-mono~", "one-shot-stereo~", "looper-stereo~", "synth-component~", "sample" },
 			made.Where((a, i) => i == 0 || made[i - 1] != a));
 		Assert.True(first.Playing);
 
 		door.widget.Interpolator.MoveTo(1);
 		Run(3f);
-		Assert.Equal(new[] { "load game, patches 1", "done, patches 32", "uninitialise, fade 0, fade-outs 1, scene ''" }, order);
+		Assert.Equal(new[] { "load game, patches 1", "done, patches 31", "uninitialise, fade 0, fade-outs 1, scene ''" }, order);
 		Assert.Equal("world2", Application.loadedLevelName);
 		Assert.True(SceneManager.Instance.Playing);
 		Assert.Equal(1, inWorld.Value);

@@ -82,6 +82,20 @@ public class PlayerTests : World
 		Assert.Equal("OnActivate", Scene.button.GetComponent<Animation>().lastPlayed);
 	}
 
+	[Fact]
+	public void TheListenerOnTheCameraSendsWhereThePlayerWalksAndFaces()
+	{
+		PdEngine.Reset();
+		Scene.Activate();
+		Run(1);
+		string listener = PdEngine.Instances.Single(i => i.Abstraction == "audio-listener").Name;
+		Walk(0.5f);
+		Input.SetAxis("Mouse X", 6); Run(1); Input.SetAxis("Mouse X", 0); Run(1);
+		var cam = Camera.main.transform;
+		Assert.Equal(new[] { cam.position.x, cam.position.y, cam.position.z, cam.eulerAngles.y }, PdEngine.Sent(listener + "-transform").Last().Args.Take(4).Cast<float>());
+		Assert.True(cam.position.z > 2 && cam.eulerAngles.y > 30, cam.position + " " + cam.eulerAngles);
+	}
+
 	// The crosshair put on a point, as the look turned there would put it.
 	static void Aim(Vector3 at)
 	{
