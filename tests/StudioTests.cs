@@ -19,6 +19,7 @@ public class StudioTests : World
 		Scene.BuildLogic();
 		Scene.AudioScene();
 		Scene.MakeStudio();
+		var tempo = Tempo();
 		Scene.Activate();
 		Frames(3);
 		synth = Scene.padSequence.GetComponent<SynthNode>().GetInstrument().GetComponent().GetComponentName();
@@ -29,6 +30,9 @@ public class StudioTests : World
 			if (n > seen) triggered.Add(step);
 			seen = n;
 		};
+		// The tempo on: the bar's first step plays in the next frame.
+		tempo.MoveTo(1);
+		Frames(1);
 	}
 
 	void Bar(int button, string control, float value) { Scene.BarControl(button, control).MoveTo(value); }
@@ -51,7 +55,7 @@ public class StudioTests : World
 	{
 		Scene.PadButton(2, 1).MoveTo(1);
 		Scene.PadButton(5, 0).MoveTo(1);
-		Run(2f);
+		Run(1.9f);
 		Assert.Equal(Enumerable.Range(0, 16), steps);
 		Assert.Equal(new[] { 2, 5 }, triggered);
 		var note = PdEngine.Messages.First(m => m.Selector == "set-node-signal" && (float)m.Args[1] == 64);
@@ -149,7 +153,7 @@ public class StudioTests : World
 	{
 		Scene.padScroll.WarpTo(8);
 		Loop(4, 8);
-		Run(0.5f);
+		Run(0.4f);
 		Assert.Equal(1f, Scene.BarControl(4, "LoopStartIndicator").TargetValue);
 		Assert.Equal(1f, Scene.BarControl(7, "LoopEndIndicator").TargetValue);
 		steps.Clear();
@@ -184,6 +188,8 @@ public class StudioTests : World
 // Job 11's other sequencers, as the studio joins them: the grid's switch, the router, the melody's scale and pad, the pads' voices.
 public class SequencersTests : World
 {
+	readonly Interpolator tempo;
+
 	public SequencersTests()
 	{
 		PdEngine.Reset();
@@ -193,8 +199,34 @@ public class SequencersTests : World
 		Scene.PlayerScene();
 		Scene.MakeStudio();
 		Scene.MakeSequencers();
+		tempo = Tempo();
 		Scene.Activate();
 		Frames(3);
+		tempo.MoveTo(1);
+	}
+
+	[Fact]
+	public void EverySequencerStepsOnlyWhileTheGlobalTempoPlaysFromTheBarItStarts()
+	{
+		var sequencers = Object.FindObjectsOfType(typeof(PureDataSequencer)).Cast<PureDataSequencer>().ToList();
+		var played = new List<PureDataSequencer>();
+		foreach (var s in sequencers) s.StepChanged += (q, step) => played.Add(q);
+		tempo.MoveTo(0);
+		Run(1f);
+		Assert.Empty(played);
+
+		tempo.MoveTo(1);
+		Frames(1);
+		// Pad, routes, drums and melody each play the bar's step at once.
+		Assert.Equal(4, played.Distinct().Count());
+		Assert.Equal(4, played.Count);
+		Run(1f);
+		Assert.All(sequencers, s => Assert.Equal(9, played.Count(p => p == s)));
+
+		tempo.MoveTo(0);
+		played.Clear();
+		Run(1f);
+		Assert.Empty(played);
 	}
 
 	[Fact]

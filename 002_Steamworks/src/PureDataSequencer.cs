@@ -1,4 +1,5 @@
-// Stands in for the game's step sequencer that ran in Pd on the patches' global tempo: a C# clock steps it on a grid of sixteenth notes.
+// Stands in for the game's step sequencer that ran in Pd on the patches' global tempo: a C# clock steps it on a grid of sixteenth notes
+// while the global tempo plays (play-global-tempo), from the bar that global-tempo-snap-to-bar starts.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,15 +10,17 @@ public class PureDataSequencer : MonoBehaviour {
 
 	/// <summary>
 	/// The global tempo; nothing in the game sets it, so it is Sequencer's 120. A step lasts a
-	/// sixteenth note times the divisor, and every sequencer steps on the same grid of Time.time.
+	/// sixteenth note times the divisor, and every sequencer steps on the same grid of Time.time,
+	/// counted from the bar's start.
 	/// </summary>
 	private const float bpm = 120;
 
 	private SynthNode node;
 	private List<Action>[] steps = new List<Action>[0];
 	private int tempoDivisor = 1, nextStep, loopStart, loopEnd;
-	private bool beamActivation, nodeActivation, resetOnPlay, updateLate, playing, running;
+	private bool beamActivation, nodeActivation, resetOnPlay, updateLate, playing, running, tempoPlaying, onBar;
 	private long lastTick;
+	private float barTime;
 
 	public int StepCount {
 		get { return steps.Length; }
@@ -29,6 +32,31 @@ public class PureDataSequencer : MonoBehaviour {
 			nextStep = loopStart = 0;
 			loopEnd = value;
 		}
+	}
+
+	/// <summary>
+	/// Receives the global tempo's messages, as the patch's sequencer did.
+	/// </summary>
+	void Awake() {
+		PdEngine.Bind("global-tempo-snap-to-bar", SnapToBar);
+		PdEngine.Bind("play-global-tempo", PlayGlobalTempo);
+	}
+
+	void OnDestroy() {
+		PdEngine.Unbind("global-tempo-snap-to-bar", SnapToBar);
+		PdEngine.Unbind("play-global-tempo", PlayGlobalTempo);
+	}
+
+	/// <summary>
+	/// The bar starts now; its first tick plays at once if the sequencer runs.
+	/// </summary>
+	private void SnapToBar(object[] args) {
+		barTime = Time.time;
+		onBar = true;
+	}
+
+	private void PlayGlobalTempo(object[] args) {
+		tempoPlaying = (float)args[0] != 0;
 	}
 
 	/// <summary>
@@ -110,7 +138,7 @@ public class PureDataSequencer : MonoBehaviour {
 	}
 
 	private long Tick() {
-		return (long)(Time.time * bpm * 4 / 60 / tempoDivisor);
+		return (long)((Time.time - barTime) * bpm * 4 / 60 / tempoDivisor);
 	}
 
 	void Update() {
@@ -126,17 +154,22 @@ public class PureDataSequencer : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A start waits for the next tick; ticks missed in a long frame are all played.
+	/// A start waits for the next tick, but the bar's start plays at once; ticks missed in a long
+	/// frame are all played.
 	/// </summary>
 	private void Clock() {
 		bool wasRunning = running;
-		running = playing && (!beamActivation || node.IsReceiving()) && (!nodeActivation || node.IsActive());
+		running = playing && tempoPlaying && (!beamActivation || node.IsReceiving()) && (!nodeActivation || node.IsActive());
 		if (running && !wasRunning) {
 			lastTick = Tick();
 			if (resetOnPlay) {
 				nextStep = loopStart;
 			}
 		}
+		if (running && onBar) {
+			lastTick = -1;
+		}
+		onBar = false;
 		for (long tick = Tick(); running && lastTick < tick; lastTick++) {
 			PlayStep();
 		}

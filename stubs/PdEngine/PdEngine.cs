@@ -58,12 +58,24 @@ public static class PdEngine {
 		return Messages.FindAll(m => m.Receiver == receiver);
 	}
 
+	// Each handler bound to a receiver gets its messages, as each [receive] of that name does in Pd.
 	public static void Bind (string receiver, Action<object[]> handler) {
-		handlers[receiver] = handler;
+		Action<object[]> bound;
+		handlers.TryGetValue(receiver, out bound);
+		handlers[receiver] = bound + handler;
 	}
 
 	public static void Unbind (string receiver) {
 		handlers.Remove(receiver);
+	}
+
+	public static void Unbind (string receiver, Action<object[]> handler) {
+		Action<object[]> bound;
+		if (handlers.TryGetValue(receiver, out bound) && (bound -= handler) != null) {
+			handlers[receiver] = bound;
+		} else {
+			handlers.Remove(receiver);
+		}
 	}
 
 	public static void Send (IList<PdMessage> messages) {
