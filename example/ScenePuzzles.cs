@@ -2,7 +2,8 @@
 // power bars (x 100): "move Mirror 100 1 10" turns the synth beam onto the receiver, which solves the beam puzzle, whose
 // success beam powers two pods (that beam at each other); drum maze (x 130, z 60): walk in at z 52, then onto the four
 // drums at z 66, and the walls go down; bass grid (x 100, z -30): from (101.5, 1, -34) press Interact on the second tile
-// to turn it and let the signal through (a synth plays the notes it writes, a sampler its samples); gondolas (z 100):
+// to turn it and let the signal through (while the tempo plays, a synth plays the notes it writes, a sampler its
+// samples); gondolas (z 100):
 // stand on station B (x 40), then A (x 0), then board at z 95; a fast-travel pad at x -8; the world (x -100): day and
 // night, weather nodes, lights and an environment spawner (z 30), a beacon lit within 40 of x -100, a value following
 // the time of day, a hovering platform at (-108, 3, 0) to stand on, and a sign at z -6 that turns to the player while

@@ -35,7 +35,7 @@ public static partial class Scene
 		recordingPrimed = Value("RecordingPrimed", studio);
 		recording = Value("Recording", studio);
 		tempo = Value("Tempo", studio);
-		// The tempo plays the studio's pad while it is on.
+		// While it is on, the tempo plays the sequencers and the studio's pad node.
 		Add<GlobalTempoToggle>(tempo.gameObject, g => { g.interpolator = tempo; if (padSequence != null) g.nodesToPlay.Add(padSequence.GetComponent<SynthNode>()); });
 		Add<Recorder>(studio.gameObject, r => { r.buttonInterpolator = recordButton; r.recordingPrimedInterpolator = recordingPrimed; r.recordingInterpolator = recording; r.tempoInterpolator = tempo; r.startRecordingMessage = "Recording"; r.stopRecordingMessage = "Recording saved"; });
 		Button(recordButton, Px(-300, -200, 2) + 2 * Vector3.forward, new Vector3(0.3f, 0.3f, 0.1f));

@@ -39,6 +39,7 @@ public static partial class Scene
 	static int studioStep = -1, studioMark, sampleSequencerStep = -1;
 	static string studioSent = "";
 	static Dictionary<string, char[]> stepsSent = new Dictionary<string, char[]>();
+	static Dictionary<SequencerState, int> stepsPlayed = new Dictionary<SequencerState, int>();
 
 	static partial void BuildStudio()
 	{
@@ -175,10 +176,11 @@ public static partial class Scene
 	}
 
 	/// <summary>Keeps under that name, for each step of the pattern, a character for what its last playing sent to the engine
-	/// (the messages of the step's block, summed up by sent).</summary>
+	/// (the messages of the step's block, summed up by sent), and counts the steps the pattern's sequencer played.</summary>
 	public static void WatchSteps(string name, SequencerState pattern, System.Func<IEnumerable<PdMessage>, char> sent)
 	{
 		int mark = PdEngine.Messages.Count;
+		if (!stepsPlayed.ContainsKey(pattern)) { stepsPlayed[pattern] = 0; pattern.StepChanged += (s, step) => stepsPlayed[s]++; }
 		pattern.StepChanged += (s, step) => {
 			var m = PdEngine.Messages;
 			char[] row;
@@ -274,6 +276,7 @@ public static partial class Scene
 
 		studioStep = -1;
 		stepsSent.Clear();
+		stepsPlayed.Clear();
 		studioMark = PdEngine.Messages.Count;
 		padPattern.StepChanged += (s, step) => {
 			var m = PdEngine.Messages;
@@ -376,6 +379,8 @@ public static partial class Scene
 			+ ", drums " + StepsSent("drums") + "; melody " + shown.name + " rows " + visible.First() + "-" + visible.Last()
 			+ " cells " + string.Join(" ", shown.ActiveButtonIndexes.Select(v => v.x + ":" + v.y).ToArray()) + " texture " + new string(columns.ToArray())
 			+ ", pads " + StepsSent("pads") + ", sequencer " + (sampleSequencerStep < 0 ? "-" : "step " + sampleSequencerStep) + " sources " + sources);
+		// How many steps each watched pattern's sequencer has played: they step only while the global tempo plays.
+		parts.Add("steps played: " + string.Join(", ", stepsPlayed.Select(p => p.Key.name + " " + p.Value).ToArray()));
 	}
 
 	static string Rows(SequencerState p)
