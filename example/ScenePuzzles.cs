@@ -5,10 +5,10 @@
 // to turn it and let the signal through (while the tempo plays, a synth plays the notes it writes, a sampler its
 // samples); gondolas (z 100): stand on station B (x 40), then A (x 0), then board at z 95; fast travel (z 100): from
 // x -8 click the button ahead (at eye height, z 102) to go to x 62, and from x 58 the one there to come back to x -12;
-// the world (x -100): day and night, weather nodes, lights and an environment spawner (z 30), a beacon lit within 40
-// of x -100, a value following the time of day, a hovering platform at (-108, 3, 0) to stand on, and a sign at z -6 that turns to the player while
-// the player's camera sees it (from z -16, say). The main camera's ScreenEffect draws the screen, its noise following
-// the scene's fade.
+// the world (x -100): day and night, weather nodes, lights and an environment spawner (z 30), a beacon lit within 40 of
+// x -100, a value following the time of day, a hovering platform at (-108, 3, 0) to stand on, and a sign at z -6 that
+// turns to the player while the player's camera sees it (from z -16, say). The main camera's ScreenEffect draws the
+// screen, its noise following the scene's fade.
 // What needs the player, the HUD and the SceneManager (built by their own parts) is only built when those are there.
 using System.Collections.Generic;
 using System.Globalization;
