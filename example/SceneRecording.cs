@@ -34,9 +34,7 @@ public static partial class Scene
 		recordButton = Value("RecordButton", studio);
 		recordingPrimed = Value("RecordingPrimed", studio);
 		recording = Value("Recording", studio);
-		tempo = Value("Tempo", studio);
-		// While it is on, the tempo plays the sequencers and the studio's pad node.
-		Add<GlobalTempoToggle>(tempo.gameObject, g => { g.interpolator = tempo; if (padSequence != null) g.nodesToPlay.Add(padSequence.GetComponent<SynthNode>()); });
+		tempo = MakeTempo(studio);
 		Add<Recorder>(studio.gameObject, r => { r.buttonInterpolator = recordButton; r.recordingPrimedInterpolator = recordingPrimed; r.recordingInterpolator = recording; r.tempoInterpolator = tempo; r.startRecordingMessage = "Recording"; r.stopRecordingMessage = "Recording saved"; });
 		Button(recordButton, Px(-300, -200, 2) + 2 * Vector3.forward, new Vector3(0.3f, 0.3f, 0.1f));
 		Button(tempo, Px(-100, -200, 2) + 2 * Vector3.forward, new Vector3(0.3f, 0.3f, 0.1f));
@@ -67,6 +65,14 @@ public static partial class Scene
 			u.uploadProgressInterpolator = Value("Uploading", uploadMenu.transform); u.recordingList = list; u.title = title; u.unlistedCheckbox = unlisted; });
 		Add<MenuButtonStartYoutubeUpload>(m.gameObject, b => { b.thisMenu = recordingsMenu; b.uploadProgressMenu = uploadProgress; b.widget = uploadButton; });
 		if (Built<MenuManager>() == null) Add<MenuManager>(Node("MenuManager"), x => x.defaultMenu = recordingsMenu);
+	}
+
+	/// <summary>The global tempo's value: while it is on, the tempo plays the sequencers and the studio's pad node.</summary>
+	public static Interpolator MakeTempo(Transform parent)
+	{
+		var t = Value("Tempo", parent);
+		Add<GlobalTempoToggle>(t.gameObject, g => { g.interpolator = t; if (padSequence != null) g.nodesToPlay.Add(padSequence.GetComponent<SynthNode>()); });
+		return t;
 	}
 
 	// What the Audio, Menus and Player parts own, built only while the scene lacks it: the scene flow, the audio clock,

@@ -19,7 +19,7 @@ public class StudioTests : World
 		Scene.BuildLogic();
 		Scene.AudioScene();
 		Scene.MakeStudio();
-		var tempo = Tempo();
+		var tempo = Scene.MakeTempo(null);
 		Scene.Activate();
 		Frames(3);
 		synth = Scene.padSequence.GetComponent<SynthNode>().GetInstrument().GetComponent().GetComponentName();
@@ -199,7 +199,7 @@ public class SequencersTests : World
 		Scene.PlayerScene();
 		Scene.MakeStudio();
 		Scene.MakeSequencers();
-		tempo = Tempo();
+		tempo = Scene.MakeTempo(null);
 		Scene.Activate();
 		Frames(3);
 		tempo.MoveTo(1);

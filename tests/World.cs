@@ -23,13 +23,4 @@ public abstract class World : IDisposable
 	}
 
 	protected static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
-
-	/// <summary>The global tempo's button as the example joins it to the studio (MakeStudio first): a GlobalTempoToggle on a
-	/// value, playing the pad's node; off until the value moves to 1.</summary>
-	protected static Interpolator Tempo()
-	{
-		var tempo = Scene.Value("Tempo", null);
-		Scene.Add<GlobalTempoToggle>(tempo.gameObject, g => { g.interpolator = tempo; g.nodesToPlay.Add(Scene.padSequence.GetComponent<SynthNode>()); });
-		return tempo;
-	}
 }
