@@ -166,8 +166,10 @@ public class BassGeneratorGrid : MonoBehaviour {
                         PutBeam(node.transform.position, node.transform.position + endpoint);
                     } else if(!visitedNodes.ContainsKey(next)) {
                         // The signal builds up along the path, each node adding its own
-                        // Modulation.
-                        nodesToVisit[next] = signal + next.Modulation;
+                        // Modulation; a node already queued keeps the first path's signal.
+                        if(!nodesToVisit.ContainsKey(next)) {
+                            nodesToVisit[next] = signal + next.Modulation;
+                        }
                         PutBeam(node.transform.position, next.transform.position);
                     }
                 } else {

@@ -95,6 +95,7 @@ public class CombinedInterpolation : MonoBehaviour {
             if (inputs[i] == null)
             {
                 Debug.LogError("Missing input for CombinedInterpolator " + this, this);
+                continue;
             }
             combined = combination(combined, inputs[i].TargetValue);
         }

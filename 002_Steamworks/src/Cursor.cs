@@ -149,11 +149,11 @@ public class Cursor : MonoBehaviour
     public static void ResetToHorizontal() {
         Cursor cursor = Get();
         // Clears pitch (x) on the body and the cursor pivot and keeps yaw and roll. The camera
-        // pitch is then set to the jump offset, to match WarpTo(0) below.
+        // pitch is cleared too, as WarpTo(0) below leaves no jump offset.
         cursor.transform.rotation = Quaternion.Euler(Vector3.Scale(cursor.transform.eulerAngles, new Vector3(0, 1, 1)));
         cursor.cursorDirection.rotation = Quaternion.Euler(Vector3.Scale(cursor.cursorDirection.eulerAngles, new Vector3(0, 1, 1)));
         Vector3 cameraAngles = Camera.main.transform.rotation.eulerAngles;
-        cameraAngles.x = cursor.jumpAngleOffset;
+        cameraAngles.x = 0;
         Camera.main.transform.rotation = Quaternion.Euler(cameraAngles);
         cursor.jumpInterpolator.WarpTo(0);
     }
@@ -240,8 +240,8 @@ public class Cursor : MonoBehaviour
             Screen.lockCursor = true;
             Screen.showCursor = false;
         } else if (Input.GetKeyDown(KeyCode.Escape)) {
-            Screen.lockCursor = true;
-            Screen.showCursor = false;
+            Screen.lockCursor = false;
+            Screen.showCursor = true;
         }
     }
 

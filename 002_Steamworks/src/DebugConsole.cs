@@ -39,7 +39,8 @@ public class DebugConsole : MonoBehaviour
     }
 
     /// <summary>
-    /// Synchronized here locks this instance, not the type that Print locks.
+    /// Synchronized here locks this instance, so the messages are read under the type's lock that
+    /// Print takes.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     void ShowConsole()
@@ -49,9 +50,12 @@ public class DebugConsole : MonoBehaviour
         // Assignment inside the condition stores the toggle state and tests it in one step.
         if (showConsole = GUILayout.Toggle(showConsole, "console"))
         {
-            for (int messageIndex = 0; messageIndex < consoleMessages.Count; ++messageIndex)
+            lock (typeof(DebugConsole))
             {
-                GUILayout.Label(consoleMessages[messageIndex], GUILayout.Width(380));
+                for (int messageIndex = 0; messageIndex < consoleMessages.Count; ++messageIndex)
+                {
+                    GUILayout.Label(consoleMessages[messageIndex], GUILayout.Width(380));
+                }
             }
         }
 

@@ -125,7 +125,7 @@ public class FractCharacterController : MonoBehaviour
             float factor = Mathf.Clamp(1 - 4 * timeInAir * timeInAir, 0, 1);
             curSpeed += (runSpeed - speed) * factor;
         }
-        inputVelocity = inputVelocity * smoothing + ((InputRun && wasGrounded) ? runSpeed : speed) * InputDirection * (1 - smoothing);
+        inputVelocity = inputVelocity * smoothing + curSpeed * InputDirection * (1 - smoothing);
         Vector3 displacement = (fallingVelocity + inputVelocity) * Time.deltaTime;
         if (wasGrounded || Grounded) {
             // Pushes down by at least the horizontal step, so walking down slopes stays grounded

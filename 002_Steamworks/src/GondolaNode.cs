@@ -86,9 +86,10 @@ public class GondolaNode : MonoBehaviour, IConnectable
 				connection.SetState(state);
 		}
 
+		// Like the connections, powered interpolators only rise: a Low path leaves On ones lit.
 		foreach (var node in path)
 			foreach (var interp in node.poweredInterpolators)
-				interp.MoveTo(state == GondolaConnection.State.On ? 1 : 0);
+				interp.MoveTo(Mathf.Max(interp.TargetValue, state == GondolaConnection.State.On ? 1 : 0));
 	}
 
 	static void RefreshPaths()

@@ -97,9 +97,11 @@ public class Hologram : MonoBehaviour
                 colliders.Add(co);
 
         // Holding the flag stops the Showing setter from starting a fade coroutine during the
-        // first Refresh.
+        // first Refresh; the fade starts where Showing is.
         calculatingFade = true;
         Refresh();
+        fade = Showing ? 1 : 0;
+        RefreshColor();
         RefreshScale();
         calculatingFade = false;
     }
@@ -108,7 +110,13 @@ public class Hologram : MonoBehaviour
     {
         foreach (var interpolator in showingInterpolators)
             interpolator.ValueChanged -= OnInterpolatorChange;
+        if (clickableInterpolator != null)
+            clickableInterpolator.ValueChanged -= OnInterpolatorChange;
+        if (hoverInterpolator != null)
+            hoverInterpolator.ValueChanged -= OnInterpolatorChange;
         Hud.Instance.ActivationChanged -= OnHudActivationChanged;
+        if (instanceMaterial != null)
+            Destroy(instanceMaterial);
     }
 
     void OnHudActivationChanged(Hud hud)

@@ -125,12 +125,12 @@ public class Hud : MonoBehaviour
             {
                 timeButtonHeld = 0;
                 oldCursorPos = Cursor.CursorPosition;
+                cursorMovement = 0;
                 // With no menu open the cursor is locked during the hold so the held button can
                 // drive the view.
                 if (MenuManager.StackEmpty)
                 {
                     Cursor.SetCursorMode(Cursor.CursorMode.Fixed);
-                    cursorMovement = 0;
                 }
             }
             else if (InputManager.GetAlternateButton())

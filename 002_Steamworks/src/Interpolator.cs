@@ -271,6 +271,14 @@ public class Interpolator : SavableComponent
     }
 
     /// <summary>
+    /// Deactivation stops the smoothing coroutine, so the next MoveTo starts a new one.
+    /// </summary>
+    private void OnDisable()
+    {
+        smoothing = false;
+    }
+
+    /// <summary>
     /// Do actual smooth interpolation over time (coroutine).
     /// </summary>
     private IEnumerator DoSmoothing()

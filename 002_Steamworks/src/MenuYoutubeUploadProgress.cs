@@ -145,9 +145,9 @@ public class MenuYoutubeUploadProgress : MonoBehaviour {
 		using (var process = System.Diagnostics.Process.Start(processStartInfo)) {
 			process.OutputDataReceived += (object p, System.Diagnostics.DataReceivedEventArgs s) => {
 				if (s.Data != null) {
-					// Each stdout line is expected to be a bare number; anything else makes
-					// float.Parse throw.
-					setProgress(float.Parse(s.Data));
+					// Each stdout line is expected to be a bare number with a dot, whatever the
+					// locale; anything else makes float.Parse throw.
+					setProgress(float.Parse(s.Data, System.Globalization.CultureInfo.InvariantCulture));
 				}
 			};
 			process.BeginOutputReadLine();

@@ -87,7 +87,7 @@ public class PowerBarDrumPuzzleBlockMovement : MonoBehaviour {
 			}
 
 			// put it at that place
-			transform.localPosition = originalPosition + new Vector3 (0, -this.t * this.blockHeight, 0);
+			transform.position = originalPosition + new Vector3 (0, -this.t * this.blockHeight, 0);
 
 			// see if we should be done
 

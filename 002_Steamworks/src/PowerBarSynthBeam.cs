@@ -54,7 +54,7 @@ public class PowerBarSynthBeam : MonoBehaviour {
 		triangles [i++] = PX;
 		triangles [i++] = PX | PZ;
 		triangles [i++] = PX | PZ;
-		triangles [i++] = PX;
+		triangles [i++] = PZ;
 		triangles [i++] = 0;
 
 		triangles [i++] = PY;

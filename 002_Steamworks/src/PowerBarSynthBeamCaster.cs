@@ -86,8 +86,8 @@ public class PowerBarSynthBeamCaster : MonoBehaviour {
 				this.splash.particleEmitter.emit = true;
 			}
 		} else {
-			// A miss draws the segment out to direction * 100, not origin plus it.
-			PutBeam (sourceRay.origin, sourceNormal, sourceRay.direction * 100, -sourceNormal, null);
+			// A miss draws the segment 100 units out from the origin.
+			PutBeam (sourceRay.origin, sourceNormal, sourceRay.origin + sourceRay.direction * 100, -sourceNormal, null);
 			this.splash.particleEmitter.emit = false;
 		}
 	}

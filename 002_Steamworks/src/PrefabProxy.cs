@@ -19,10 +19,10 @@ public class PrefabProxy : MonoBehaviour
             else
                 instance.transform.parent = transform.parent;
 
-            // Reset after parenting so the instance takes on this object's pose, or its parent's.
-            instance.transform.localPosition = Vector3.zero;
-            instance.transform.localRotation = Quaternion.identity;
-            instance.transform.localScale = Vector3.one;
+            // Set after parenting so the instance takes on this object's pose, as a child or beside it.
+            instance.transform.localPosition = spawnAsChild ? Vector3.zero : transform.localPosition;
+            instance.transform.localRotation = spawnAsChild ? Quaternion.identity : transform.localRotation;
+            instance.transform.localScale = spawnAsChild ? Vector3.one : transform.localScale;
         }
 
         // As a child, only this component is removed so the new instance survives.

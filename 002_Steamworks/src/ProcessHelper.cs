@@ -15,9 +15,9 @@ public static class ProcessHelper
         {
             // Doubles backslashes that come before a quote and escapes the quote, so a\"b becomes
             // a\\\"b.
-            string fixedArg = Regex.Replace(arg, @"(\\)*" + "\"", @"$1$1\" + "\"");
+            string fixedArg = Regex.Replace(arg, @"(\\*)" + "\"", @"$1$1\" + "\"");
             // Trailing backslashes are doubled so they do not escape the closing quote.
-            fixedArg = "\"" + Regex.Replace(fixedArg, @"(\\)+$", @"$1$1") + "\"";
+            fixedArg = "\"" + Regex.Replace(fixedArg, @"(\\+)$", @"$1$1") + "\"";
             // Leaves a trailing space after the last argument.
             cmdLine += fixedArg + " ";
         }

@@ -32,7 +32,7 @@ public class Sample : ScriptableObject {
 		return false;
 	}
 	public override int GetHashCode() {
-		return clip.GetHashCode() ^ speed.GetHashCode()
+		return (clip != null ? clip.GetHashCode() : 0) ^ speed.GetHashCode()
 			^ speedVariation.GetHashCode() ^ outputParams.GetHashCode();
 	}
 }

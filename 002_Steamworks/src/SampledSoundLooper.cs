@@ -76,11 +76,10 @@ public class SampledSoundLooper : MonoBehaviour {
 		};
 		playerProximityCheck.LeftRange += (a) => {
 			inRange = false;
+			RefreshPlaying();
 			if (alwaysUseVoiceWhenInRange) {
 				DestroyComponent();
 			}
-			
-			RefreshPlaying();
 		};
 
 		SampleManager.Get().PrepareSample(sample);
@@ -118,12 +117,16 @@ public class SampledSoundLooper : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Only the play interpolator is unsubscribed; the offset handler stays attached.
+	/// Both interpolators are unsubscribed, and a held voice goes back to the pool.
 	/// </summary>
 	void OnDestroy () {
 		if (playInterpolator != null) {
 			playInterpolator.TargetChanged -= OnInterpolatorChanged;
 		}
+		if (playbackOffsetInterpolator != null) {
+			playbackOffsetInterpolator.ValueChanged -= OnOffsetChanged;
+		}
+		DestroyComponent();
 	}
 
 	void OnInterpolatorChanged (Interpolator i) {
@@ -131,10 +134,12 @@ public class SampledSoundLooper : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Assumes a component exists; calls before one is acquired would dereference null.
+	/// Sent only while a voice is held.
 	/// </summary>
 	void OnOffsetChanged (Interpolator i) {
-		component.SendComponentMessage("set-playback-offset", "float", i.NormalizedValue);
+		if (component != null) {
+			component.SendComponentMessage("set-playback-offset", "float", i.NormalizedValue);
+		}
 	}
 
 	public void WaitAtEnd (bool wait) {
@@ -151,9 +156,12 @@ public class SampledSoundLooper : MonoBehaviour {
 		if (inRange && !playing
 		    && (playInterpolator == null || playInterpolator.TargetValue != 0f)) {
 			// With alwaysUseVoiceWhenInRange the voice came from EnteredRange; if the pool was
-			// empty it is still null here.
+			// empty it is still null here, and nothing plays.
 			if (!alwaysUseVoiceWhenInRange && component == null) {
 				CreateComponent();
+			}
+			if (component == null) {
+				return;
 			}
 			playing = true;
 			// Gain is forced to zero before play so the fade-in starts from silence.

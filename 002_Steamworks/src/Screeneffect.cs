@@ -22,8 +22,8 @@ public class ScreenEffect : MonoBehaviour
     private Vector3 gridOffsetVelocity;
 
     /// <summary>
-    /// Lazily creates the material on first render; when unsupported it disables the component, but
-    /// that frame still goes on to use the material.
+    /// Lazily creates the material on first render; when unsupported it disables the component, and
+    /// that frame is copied through unchanged.
     /// </summary>
     void Init()
     {
@@ -93,6 +93,11 @@ public class ScreenEffect : MonoBehaviour
     void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
         Init();
+        if (!crtMaterial)
+        {
+            Graphics.Blit(source, destination);
+            return;
+        }
 
         // Scales the grid down below 1080 pixels tall but never up, e.g. 720p gives 0.667.
         float sizeFactor = Mathf.Min((float)Screen.height / 1080, 1);
@@ -113,7 +118,7 @@ public class ScreenEffect : MonoBehaviour
         float playerFade = Player.GetFadeAmount();
 
         crtMaterial.SetFloat("backgroundAmount", backgroundAmount.Evaluate(Hud.Opacity) * fade * fade * fade);
-        crtMaterial.SetFloat("phosphorAmount", backgroundAmount.Evaluate(Hud.Opacity) * fade * fade * fade);
+        crtMaterial.SetFloat("phosphorAmount", phosphorAmount.Evaluate(Hud.Opacity) * fade * fade * fade);
         crtMaterial.SetFloat("loadingAmount", loadingPowFade * loadingPowFade * loadingPowFade * loadingPowFade);
         crtMaterial.SetFloat("noiseAmount", 1.0f - fade*fade);
         // This value replaces the one set just before it; noise is the stronger of the scene fade

@@ -262,9 +262,9 @@ public class SequencerButtonGrid : MonoBehaviour
 	private void SequencerStateChangedHandler(SequencerState grid, int step, int row)
 	{
 		// The state-grid cell is converted to a button position. Cells that are scrolled out or
-		// hidden have no key and are ignored.
+		// hidden have no key and are ignored, as are buttons scrolled past the grid's end.
 		Vector2 position = new Vector2(step, row) - ScrollOffset();
-		if (buttonsByPosition.ContainsKey(position))
+		if (buttonsByPosition.ContainsKey(position) && step < grid.StepCount && row < grid.RowCount)
 		{
 			StepSequencerButton button = buttonsByPosition[position];
 			

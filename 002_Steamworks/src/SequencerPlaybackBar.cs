@@ -98,9 +98,11 @@ public class SequencerPlaybackBar : MonoBehaviour
 				Refresh();
 			};
 			
-			stepScrollInterpolator.ValueChanged += delegate(Interpolator a) {
-				Refresh();
-			};
+			if (stepScrollInterpolator != null) {
+				stepScrollInterpolator.ValueChanged += delegate(Interpolator a) {
+					Refresh();
+				};
+			}
 			
 			Refresh();
 		};

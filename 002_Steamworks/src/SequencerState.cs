@@ -202,15 +202,15 @@ public class SequencerState : SavableComponent {
 
     void ResizeArray(int newStepCount, int newRowCount) {
         // Also runs when the stored list length does not match the size, so Awake repairs a bad
-        // serialized list. Any resize wipes the whole grid.
+        // serialized list. Any resize wipes the whole grid, switching the active cells off first.
         if(stepCount != newStepCount || rowCount != newRowCount || savedState.Count != stepCount * rowCount) {
+            Clear();
             stepCount = newStepCount;
             rowCount = newRowCount;
             savedState.Clear();
             for(int i = 0; i < stepCount * rowCount; i++) {
                 savedState.Add(0);
             }
-            Clear();
         }
     }
 }

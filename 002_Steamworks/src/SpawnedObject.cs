@@ -26,10 +26,18 @@ public class SpawnedObject : MonoBehaviour
 	{
 		if (keepAliveInterpolator != null)
 		{
-			keepAliveInterpolator.ValueChanged += delegate(Interpolator i) { Refresh(); };
+			keepAliveInterpolator.ValueChanged += OnKeepAliveChanged;
 		}
 
 		Refresh();
+	}
+
+	void OnKeepAliveChanged(Interpolator i) { Refresh(); }
+
+	void OnDestroy()
+	{
+		if (keepAliveInterpolator != null)
+			keepAliveInterpolator.ValueChanged -= OnKeepAliveChanged;
 	}
 
 	/// <summary>

@@ -73,6 +73,10 @@ public class SynthInstrumentControlPanel : SavableComponent {
 		}
 		SceneManager.Instance.UpdateMain += OnUpdate;
 	}
+
+	void OnDestroy() {
+		SceneManager.Instance.UpdateMain -= OnUpdate;
+	}
 	
 	void OnUpdate() {
 		if (IsActive()

@@ -21,7 +21,7 @@ public class Version {
 				return ret;
 			}
 			else {
-				return ret; // invalid
+				return null; // invalid
 			}
 		}
 		else {

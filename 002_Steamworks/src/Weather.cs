@@ -131,13 +131,19 @@ public class Weather : MonoBehaviour
             sum += regionWeights[r];
         }
 
-        // normalize the region influences
+        // normalize the region influences; when every counted node is as far as the last one
+        // (or there is only one), each gets an equal share
         if (sum > 0)
         {
             for (int r = 0; r < regionWeights.Count; r++)
             {
                 regionWeights[r] /= sum;
             }
+        }
+        else
+        {
+            for (int i = 0; i < maxNodes; i++)
+                regionWeights[nodes[i].region] += 1f / maxNodes;
         }
 
         float now = DayNightCycle.CurrentTime;
@@ -172,7 +178,7 @@ public class Weather : MonoBehaviour
         // Opposite hues can cancel to zero, in which case the previous hue is kept.
         if (hueSum != Vector2.zero)
             lastHue = Mathf.Atan2(hueSum.y, hueSum.x);
-        Color bg = HsvToColor(lastHue, satSum, Mathf.Exp(valSum));
+        Color bg = HsvToColor(lastHue / (2 * Mathf.PI), satSum, Mathf.Exp(valSum));
         Camera.main.backgroundColor = bg;
         FogColor = bg;
         
@@ -189,8 +195,8 @@ public class Weather : MonoBehaviour
     }
 
     /// <summary>
-    /// The hue argument is taken modulo 1, so radians from Atan2 land somewhere within the colour
-    /// wheel.
+    /// The hue argument is in turns and taken modulo 1, so the negative half of Atan2's range wraps
+    /// onto the colour wheel.
     /// </summary>
     Color HsvToColor(float h, float s, float v)
     {

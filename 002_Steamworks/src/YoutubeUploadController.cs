@@ -42,7 +42,7 @@ public static class YoutubeUploadController
                 break;
         }
 
-        uploaderPath = Path.Combine(UnityEngine.Application.streamingAssetsPath, assemblyPath);
+        uploaderPath = assemblyPath == null ? null : Path.Combine(UnityEngine.Application.streamingAssetsPath, assemblyPath);
         secretsPath = Path.Combine(GameState.SavePath, "private_youtube_token.json");
     }
 
@@ -104,9 +104,9 @@ public static class YoutubeUploadController
         RunProcess(new string[] { "upload", secretsPath, filename, title, description, (unlisted ? "unlisted" : "listed") }
             , (string s) =>
             {
-                // Each stdout line is expected to be a number; a bad line throws on the reader
-                // thread.
-                Progress = float.Parse(s);
+                // Each stdout line is expected to be a number with a dot, whatever the locale; a
+                // bad line throws on the reader thread.
+                Progress = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
             }
             , (int code, string stderr) =>
             {
@@ -131,15 +131,15 @@ public static class YoutubeUploadController
             }
         }
 
-        process = new Process();
+        Process newProcess = process = new Process();
 
         InitPaths();
         
         Thread thread = new Thread(new ThreadStart(() =>
         {
-            // Captured so a newer process replacing the field does not get cleared or disposed by
-            // this thread.
-            var currentProcess = process;
+            // Captured when the thread is made, so a newer process replacing the field does not get
+            // started, cleared or disposed by this thread.
+            var currentProcess = newProcess;
 
             try
             {

@@ -108,9 +108,14 @@ namespace UnityEngine
 		public void SetActive(bool value)
 		{
 			if (active == value) return;
+			bool wasActive = activeInHierarchy;
 			active = value;
 			if (value) Engine.AwakeHierarchy(this);
-			else Engine.StopCoroutines(c => c.owner.gameObject == this || c.owner.transform.IsChildOf(transform));
+			else
+			{
+				if (wasActive) Engine.DisableHierarchy(this);
+				Engine.StopCoroutines(c => c.owner.gameObject == this || c.owner.transform.IsChildOf(transform));
+			}
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -605,6 +610,12 @@ namespace UnityEngine
 			if (!g.activeInHierarchy) return;
 			foreach (var c in g.components.ToArray()) Awake(c);
 			foreach (Transform child in g.transform) AwakeHierarchy(child.gameObject);
+		}
+		// OnDisable goes to the awake, enabled behaviours of a hierarchy that is deactivated.
+		internal static void DisableHierarchy(GameObject g)
+		{
+			foreach (var b in g.components.OfType<MonoBehaviour>().ToArray()) if (b.awakened && b.enabled && !b.destroyed) Call(b, "OnDisable");
+			foreach (Transform child in g.transform) if (child.gameObject.activeSelf) DisableHierarchy(child.gameObject);
 		}
 
 		static bool Live(MonoBehaviour b) { return !b.destroyed && b.awakened && b.enabled && b.gameObject.activeInHierarchy; }

@@ -146,7 +146,7 @@ namespace UnityEngine {
 		public static bool supportsRenderTextures { get { return true; } }
 	}
 
-	public static class Graphics { public static void Blit(Texture source, RenderTexture dest, Material mat) {} }
+	public static class Graphics { public static void Blit(Texture source, RenderTexture dest, Material mat) {} public static void Blit(Texture source, RenderTexture dest) {} }
 
 	public static class Gizmos {
 		public static Color color { get; set; }

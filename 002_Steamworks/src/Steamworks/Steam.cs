@@ -476,7 +476,9 @@ namespace Steamworks{
 			// Returns null rather than an empty array when the user has no friends.
 			if (GetFriendCount() > 0) {
 				Friend[] friendArray = new Friend[GetFriendCount()];
-				friendArray[0].friendName = GetFriendNameByID( GetFriendByIndex( 0 ) );
+				for (int i = 0; i < friendArray.Length; i++) {
+					friendArray[i].friendName = GetFriendNameByID( GetFriendByIndex( i ) );
+				}
 				return friendArray;
 			}
 			return null;
@@ -1007,19 +1009,19 @@ namespace Steamworks{
 		
 		#region Steam UGC Methods
 		public static class SteamUGC {
-			[DllImport (nativeLibName, EntryPoint = "GetUserDataFolder", CallingConvention = CallingConvention.Cdecl)]
+			[DllImport (nativeLibName, EntryPoint = "PublishFile", CallingConvention = CallingConvention.Cdecl)]
 			static public extern void PublishFile(uint appId, [MarshalAs(UnmanagedType.LPStr), In] string name, [MarshalAs(UnmanagedType.LPStr), In] string previewName, [MarshalAs(UnmanagedType.LPStr), In] string title, [MarshalAs(UnmanagedType.LPStr), In] string description, EFileVisibility visibility, EFileType tyle);
 			
-			[DllImport (nativeLibName, EntryPoint = "GetUserDataFolder", CallingConvention = CallingConvention.Cdecl)]
+			[DllImport (nativeLibName, EntryPoint = "UpdatePublishedFile", CallingConvention = CallingConvention.Cdecl)]
 			static public extern void UpdatePublishedFile(ulong fileID, [MarshalAs(UnmanagedType.LPStr), In] string name, [MarshalAs(UnmanagedType.LPStr), In] string previewName, [MarshalAs(UnmanagedType.LPStr), In] string title, [MarshalAs(UnmanagedType.LPStr), In] string description, EFileVisibility visibility);
 			
-			[DllImport (nativeLibName, EntryPoint = "GetUserDataFolder", CallingConvention = CallingConvention.Cdecl)]
+			[DllImport (nativeLibName, EntryPoint = "DeletePublishedFile", CallingConvention = CallingConvention.Cdecl)]
 			static public extern void DeletePublishedFile(ulong fileID);
 			
-			[DllImport (nativeLibName, EntryPoint = "GetUserDataFolder", CallingConvention = CallingConvention.Cdecl)]
+			[DllImport (nativeLibName, EntryPoint = "EnumeratePublishedFiles", CallingConvention = CallingConvention.Cdecl)]
 			static public extern void EnumeratePublishedFiles();
 			
-			[DllImport (nativeLibName, EntryPoint = "GetUserDataFolder", CallingConvention = CallingConvention.Cdecl)]
+			[DllImport (nativeLibName, EntryPoint = "GetPublishedFileInfo", CallingConvention = CallingConvention.Cdecl)]
 			static public extern void GetPublishedFileInfo(ulong fileID, uint secondsOld);
 		}
 		#endregion
@@ -1033,7 +1035,7 @@ namespace Steamworks{
 		delegate void ManagedPublishedFileDelegate(bool isSuccess, ulong fileID);
 		delegate void ManagedReceivedFileInfoDelegate(bool isSuccess, ulong fileID, IntPtr title, IntPtr description, IntPtr tags);
 		delegate void ManagedDeletedFileDelegate(bool isSuccess);
-		delegate void ManagedEnumeratedFilesDelegate(bool isSuccess, ulong[] fileIDs, int numFileIDs);
+		delegate void ManagedEnumeratedFilesDelegate(bool isSuccess, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 2)] ulong[] fileIDs, int numFileIDs);
 		delegate void ManagedSharedFileDelegate(bool isSuccess);
 		delegate void ManagedTextInputDismissedDelegate(bool submitted, IntPtr submittedText);
 		delegate void ManagedUpdatedFileDelegate(bool isSuccess);
