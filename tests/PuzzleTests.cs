@@ -32,6 +32,9 @@ public class PuzzleTests : World
 		Scene.Activate();
 		Run(0.5f);
 		Assert.False(Scene.beamPuzzle.IsSolved());
+		// Hitting nothing yet, the beam's one segment runs 100 ahead of the source.
+		var missing = GameObject.Find("BeamSource").transform.GetComponentsInChildren<PowerBarSynthBeam>().Single();
+		Assert.Equal(0f, (missing.transform.position - new Vector3(100, 1, 50)).magnitude, 3);
 		GameObject.Find("Mirror").transform.position = new Vector3(100, 1, 10);
 		Run(0.5f);
 	}
@@ -61,13 +64,33 @@ public class PuzzleTests : World
 		Assert.False(Scene.podA.renderer.enabled);
 	}
 
+	[Fact]
+	public void TheDrumMazesBlocksStayWhereTheMazeStandsAndItsWallsGoDownOnceAllFourDrumsAreFound()
+	{
+		var player = MinimalPlayer(new Vector3(130, 1, 40));
+		Scene.BuildPowerBars();
+		Scene.drumWall.parent.parent.parent.position = new Vector3(0, 0, 10); // the whole maze (DrumPuzzle) 10 further along z
+		Scene.Activate();
+		Run(1);
+		Assert.Equal(0f, (Scene.drumWall.position - new Vector3(125, 0, 70)).magnitude, 3);
+		player.position = new Vector3(130, 1, 62);
+		Run(0.5f);
+		for (int i = 0; i < 4; i++)
+		{
+			player.position = new Vector3(122 + 5 * i, 1, 76);
+			Run(0.5f);
+		}
+		Run(1);
+		Assert.Equal(0f, (Scene.drumWall.position - new Vector3(125, -2, 70)).magnitude, 3);
+	}
+
 	static string Row(SequencerState s) { return string.Concat(Enumerable.Range(0, s.StepCount).Select(c => s.GetState(c, 0))); }
 
-	static void TurnTile()
+	static void TurnTile(string notesBefore = "10000")
 	{
 		Scene.Activate();
 		Frames(2);
-		Assert.Equal("10000", Row(Scene.bassNotes));
+		Assert.Equal(notesBefore, Row(Scene.bassNotes));
 		Scene.bassTiles[1].SendMessage("OnCrosshairDown", SendMessageOptions.DontRequireReceiver);
 		Run(0.5f);
 	}
@@ -94,6 +117,15 @@ public class PuzzleTests : World
 		Assert.Equal(0f, Scene.bassTiles[4].isActivatedInterpolator.TargetValue);
 	}
 
+	[Fact]
+	public void AnEndThatEmitsTooKeepsItsOwnSignalWhenThePathReachesItBeforeItsTurn()
+	{
+		Scene.BuildBassGrid();
+		Scene.bassTiles[4].isEmitter = true;
+		TurnTile("10011");
+		Assert.Equal(new[] { 1, 1, 2, 2, 0 }, Scene.bassTiles.Select(t => t.Signal));
+	}
+
 	static IEnumerable<float> Lit() { return Scene.gondolaStops.Select(n => n.poweredInterpolators[0].TargetValue); }
 
 	[Fact]
@@ -109,6 +141,9 @@ public class PuzzleTests : World
 		Run(2);
 		Assert.Equal(new[] { 1f, 1f, 0f, 0f, 1f }, Lit());
 		Assert.Equal("-- LH -- LH --", Scene.Cables()); // the route's cables (N1-B, A-N1) alone, as each clone's Awake left the rest
+		player.position = new Vector3(40, 1, 100); // back on B, whose activation lights the route Low once more
+		Run(2);
+		Assert.Equal(new[] { 1f, 1f, 0f, 0f, 1f }, Lit());
 		player.position = new Vector3(0, 1, 95);
 		bool overN1 = false;
 		for (int i = 0; i < 300; i++)
@@ -163,6 +198,8 @@ public class PuzzleTests : World
 		Run(1);
 		Assert.Equal(1f, Scene.regions[0].Value, 2);
 		Assert.Equal(800f, Weather.ClipDistance, 0);
+		Assert.Equal(new[] { 0.8f, 0.63f, 0.4f }, new[] { Weather.FogColor.r, Weather.FogColor.g, Weather.FogColor.b }.Select(c => (float)System.Math.Round(c, 2))); // hue 0.6 (radians) is orange
+		Assert.Equal(new Vector3(-92, 0, 4), GameObject.Find("LampPost(Clone)").transform.position); // where its proxy stood
 		player.position = new Vector3(-80, 1, 0);
 		Run(1);
 		Assert.Equal(0.5f, Scene.regions[0].Value, 2);
@@ -175,6 +212,12 @@ public class PuzzleTests : World
 		player.position = new Vector3(-100, 1, -60);
 		Run(2);
 		Assert.Equal(0, Spawned());
+		// The node at x -100 left alone has all the weight.
+		foreach (var node in Object.FindObjectsOfType(typeof(WeatherNode)).Cast<WeatherNode>().Where(n => n.transform.position.x != -100))
+			Object.Destroy(node.gameObject);
+		Run(1);
+		Assert.Equal(1f, Scene.regions[0].Value, 2);
+		Assert.Equal(800f, Weather.ClipDistance, 0);
 
 		Settings.Get("Antialiasing").MoveTo(0);
 		Run(1);
