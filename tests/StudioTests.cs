@@ -12,6 +12,7 @@ public class StudioTests : World
 {
 	readonly List<int> steps = new List<int>(), triggered = new List<int>();
 	readonly string synth;
+	readonly SequencerPlaybackBar fixedBar;
 
 	public StudioTests()
 	{
@@ -19,6 +20,8 @@ public class StudioTests : World
 		Scene.BuildLogic();
 		Scene.AudioScene();
 		Scene.MakeStudio();
+		// A second bar over the pad's first eight steps, with no scroll.
+		fixedBar = Scene.Add<SequencerPlaybackBar>(Scene.Node("FixedBar", Scene.playbackBar.transform.parent), b => { b.buttonPrefab = Scene.playbackBar.buttonPrefab; b.sequencers = Scene.playbackBar.sequencers; b.loopSequencers = new List<SequencedSamples>(); });
 		var tempo = Scene.MakeTempo(null);
 		Scene.Activate();
 		Frames(3);
@@ -53,6 +56,7 @@ public class StudioTests : World
 	[Fact]
 	public void GridButtonsPlayAsStepsAdvanceAndTheBarSeeksLoopsAndSlows()
 	{
+		Assert.Equal(1f, fixedBar.transform.Cast<Transform>().First().Find("PlayInterpolator").GetComponent<Interpolator>().TargetValue);
 		Scene.PadButton(2, 1).MoveTo(1);
 		Scene.PadButton(5, 0).MoveTo(1);
 		Run(1.9f);
@@ -146,6 +150,15 @@ public class StudioTests : World
 		Run(2f);
 		Assert.Empty(triggered);
 		Assert.Equal(0f, (float)PdEngine.Messages.Last(m => m.Selector == "set-node-signal").Args[3]);
+
+		// Lengthening the pattern empties it: the button goes off and the step is played no more.
+		Scene.padPattern.SetState(6, 2, 1);
+		Scene.padPattern.StepCount = 32;
+		Assert.Empty(Scene.padPattern.ActiveButtonIndexes);
+		Assert.Equal(0f, Scene.PadButton(6, 2).TargetValue);
+		triggered.Clear();
+		Run(2f);
+		Assert.Empty(triggered);
 	}
 
 	[Fact]
@@ -162,6 +175,41 @@ public class StudioTests : World
 
 		Seek(0);
 		Assert.All(Enumerable.Range(0, 8), i => Assert.Equal(0f, Scene.BarControl(i, "LoopMiddleIndicator").TargetValue));
+	}
+
+	[Fact]
+	public void AGridShowingEveryStepOrSkippingARowScrollsToItsEndAndBack()
+	{
+		Scene.padPattern.SetState(3, 1, 1);
+		Scene.padPattern.SetState(5, 0, 1);
+		var stepScroll = Scene.Value("WholeStepScroll", Scene.padScroll.transform.parent);
+		var rowScroll = Scene.Value("WholeRowScroll", Scene.padScroll.transform.parent);
+		// Every step, and two rows with row 1 hidden (rows 0 and 2): each scroll has a length of one. Its first row is read.
+		var grid = Scene.Add<SequencerButtonGrid>(Scene.Node("WholeGrid"), g => {
+			g.buttonPrefab = Scene.padButtons.buttonPrefab;
+			g.buttonStateGrid = Scene.padPattern;
+			g.displayedSteps = 16;
+			g.stepScrollInterpolator = stepScroll;
+			g.displayedRows = 2;
+			g.rowScrollInterpolator = rowScroll;
+			g.hiddenRows = new List<bool> { false, true };
+			g.stepsLeftInterpolators = new List<Interpolator>();
+		});
+		Scene.Activate();
+		System.Func<string> shown = () => new string(grid.transform.Cast<Transform>().Where((b, i) => i % 2 == 0).Select(b => b.GetComponent<Interpolator>().TargetValue == 1 ? 'x' : '.').ToArray());
+		Frames(2);
+		Assert.Equal(".....x..........", shown());
+
+		stepScroll.MoveTo(1);
+		Run(1f);
+		Assert.Equal("....x...........", shown());
+		stepScroll.MoveTo(0);
+		Run(1f);
+		Assert.Equal(".....x..........", shown());
+
+		rowScroll.MoveTo(1);
+		Run(1f);
+		Assert.Equal("...x............", shown());
 	}
 
 	[Fact]
