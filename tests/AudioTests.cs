@@ -150,7 +150,8 @@ public class AudioTests : World
 	public void AStereoLooperNearThePlayerTakesAVoiceAndFadesInAndGivesItBackWhenThePlayerLeaves()
 	{
 		BuildScene();
-		Scene.MakeLooper(new Vector3(0, 1, -4), "samples/loop.wav", 2, 2);
+		var looper = Scene.MakeLooper(new Vector3(0, 1, -4), "samples/loop.wav", 2, 2);
+		var offset = looper.playbackOffsetInterpolator = Scene.Value("Offset", looper.transform);
 		Scene.Activate();
 		Run(0.5f);
 		var pool = Scene.sampleManager.StereoLooperPool;
@@ -166,9 +167,36 @@ public class AudioTests : World
 		Run(0.5f);
 		Assert.Equal(11, pool.Count);
 		Assert.EndsWith("set-fade list 1 10 set-fade list 0 0", Fades());
+		offset.WarpTo(0.5f);
 		Player.Get().transform.position = Vector3.zero;
 		Player.RefreshAfterMovement();
 		Run(0.5f);
+		Assert.Equal(10, pool.Count);
+		Object.Destroy(looper.gameObject);
+		Frames(1);
+		Assert.Equal(11, pool.Count);
+	}
+
+	[Fact]
+	public void LoopersKeepingAVoiceInRangeFadeItOutWhenThePlayerLeavesAndOneFindingThePoolEmptyPlaysWhenThePlayerComesBack()
+	{
+		BuildScene();
+		for (int i = 0; i < 11; i++) Scene.MakeLooper(new Vector3(0, 1, -4), "samples/loop.wav", 0.1f, 2).alwaysUseVoiceWhenInRange = true;
+		Scene.MakeLooper(new Vector3(0, 1, 8), "samples/loop.wav", 0.1f, 2).alwaysUseVoiceWhenInRange = true;
+		Scene.Activate();
+		Run(0.5f);
+		var pool = Scene.sampleManager.StereoLooperPool;
+		Assert.Equal(0, pool.Count);
+		string voice = PdEngine.Messages.First(m => m.Receiver.EndsWith("-set-stereo")).Receiver.Replace("set-stereo", "");
+		string Fades() => string.Join(" ", PdEngine.Messages.Where(m => m.Receiver == voice + "set-fade").Select(m => m.ToString().Replace(voice, "")));
+		// The player walks, without a teleport's refresh: into the last looper's reach, out of all, and back to the last alone.
+		void Walk(float z) { Player.Get().transform.position = new Vector3(0, 0, z); Run(0.5f); }
+		Walk(2);
+		Assert.Equal(0, pool.Count);
+		Walk(20);
+		Assert.Equal(11, pool.Count);
+		Assert.EndsWith("set-fade list 1 10 set-fade list 0 0", Fades());
+		Walk(8);
 		Assert.Equal(10, pool.Count);
 	}
 
