@@ -38,6 +38,18 @@ public class InterpolatorLogicTests : World
 	}
 
 	[Fact]
+	public void ASwitchDeactivatedMidMoveMovesAgainOnceReactivated()
+	{
+		Frames(1);
+		var flip = Scene.switches[0];
+		flip.MoveTo(1); Frames(3);
+		flip.gameObject.SetActive(false); Frames(1);
+		flip.gameObject.SetActive(true);
+		flip.MoveTo(0); Run(2f);
+		Assert.Equal(0f, flip.Value);
+	}
+
+	[Fact]
 	public void RangeFollowsTheDialInAndOut()
 	{
 		Run(1f);

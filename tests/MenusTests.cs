@@ -119,11 +119,27 @@ public class MenusTests : World, IDisposable
 		Assert.True(Hud.IsActive);
 		Press("Menu");
 		Run(1.5f);
+		// A hold that moves the cursor closes nothing, and leaves none of its movement to the tap after it.
+		Input.SetButton("Hud", true); Input.SetAxis("Mouse X", 5); Run(0.5f);
+		Input.SetButton("Hud", false); Input.SetAxis("Mouse X", 0); Frames(1);
+		Assert.True(Scene.mainMenu.IsOpen);
 		Press("Hud");
 		Assert.False(Scene.mainMenu.IsOpen);
 		Assert.True(Hud.IsActive);
 		Press("Hud");
 		Assert.False(Hud.IsActive);
+	}
+
+	[Fact]
+	public void AWidgetMadeWhileTheHudIsOnShowsAtFullSizeFromTheStart()
+	{
+		Press("Hud");
+		var widget = Scene.MakeWidget("Late", null, Vector3.zero, 0);
+		var look = Scene.Add<Renderer>(widget.gameObject);
+		Scene.Activate();
+		Run(1);
+		Assert.True(look.enabled);
+		Assert.Equal(Vector3.one, widget.transform.localScale);
 	}
 
 	[Fact]

@@ -74,7 +74,9 @@ public class PlayerTests : World
 	{
 		Scene.Activate();
 		Run(1);
-		Screen.lockCursor = false;
+		Press(KeyCode.Escape);
+		Assert.False(Screen.lockCursor);
+		Assert.True(Screen.showCursor);
 		Click(100, 100);
 		Assert.Null(Scene.button.GetComponent<Animation>().lastPlayed);
 		Assert.True(Screen.lockCursor);
@@ -176,6 +178,8 @@ public class PlayerTests : World
 		Assert.True((At - Scene.platform.position - onIt).magnitude < 0.2f);
 		Assert.Equal(1f, Scene.beaconOn.TargetValue);
 		Assert.Equal(DayNightCycle.CurrentTime, Scene.timeOfDay.TargetValue, 3);
+		// The screen effect's phosphor from its own curve, at the opacity of the HUD that is off.
+		Assert.Equal(Scene.screenEffect.phosphorAmount.Evaluate(0), Scene.ScreenMaterial().GetFloat("phosphorAmount"), 3);
 	}
 
 	[Fact]
@@ -296,6 +300,7 @@ public class PlayerTests : World
 		Scene.player.RespawnInstantly();
 		Frames(2);
 		Near(Scene.checkpoint.position);
+		Assert.Equal(0f, Camera.main.transform.eulerAngles.x, 1); // level at once, not swinging back from the jump's offset
 
 		homeSet.MoveTo(1);
 		Scene.player.ReturnToHome();
