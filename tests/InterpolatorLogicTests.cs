@@ -38,13 +38,14 @@ public class InterpolatorLogicTests : World
 	}
 
 	[Fact]
-	public void ASwitchDeactivatedMidMoveMovesAgainOnceReactivated()
+	public void ASwitchDeactivatedMidMoveFinishesItOnceReactivatedAndMovesAgain()
 	{
 		Frames(1);
 		var flip = Scene.switches[0];
 		flip.MoveTo(1); Frames(3);
 		flip.gameObject.SetActive(false); Frames(1);
-		flip.gameObject.SetActive(true);
+		flip.gameObject.SetActive(true); Run(2f);
+		Assert.Equal(1f, flip.Value);
 		flip.MoveTo(0); Run(2f);
 		Assert.Equal(0f, flip.Value);
 	}

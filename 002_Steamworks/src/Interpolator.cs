@@ -271,11 +271,19 @@ public class Interpolator : SavableComponent
     }
 
     /// <summary>
-    /// Deactivation stops the smoothing coroutine, so the next MoveTo starts a new one.
+    /// Deactivation stops the smoothing coroutine; reactivation resumes an unfinished move.
     /// </summary>
     private void OnDisable()
     {
         smoothing = false;
+    }
+
+    private void OnEnable()
+    {
+        if (!smoothing)
+        {
+            StartCoroutine(DoSmoothing());
+        }
     }
 
     /// <summary>

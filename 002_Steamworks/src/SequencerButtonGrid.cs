@@ -262,13 +262,13 @@ public class SequencerButtonGrid : MonoBehaviour
 	private void SequencerStateChangedHandler(SequencerState grid, int step, int row)
 	{
 		// The state-grid cell is converted to a button position. Cells that are scrolled out or
-		// hidden have no key and are ignored, as are buttons scrolled past the grid's end.
+		// hidden have no key and are ignored. A button scrolled past the grid's end shows off.
 		Vector2 position = new Vector2(step, row) - ScrollOffset();
-		if (buttonsByPosition.ContainsKey(position) && step < grid.StepCount && row < grid.RowCount)
+		if (buttonsByPosition.ContainsKey(position))
 		{
 			StepSequencerButton button = buttonsByPosition[position];
 			
-			button.State = grid.GetState(step, row);
+			button.State = step < grid.StepCount && row < grid.RowCount ? grid.GetState(step, row) : 0;
 			
 			// Move left-steps interpolators to show what's available to them when steps are disabled.
 			foreach (Interpolator interpolator in stepsLeftInterpolators)

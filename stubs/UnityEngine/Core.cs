@@ -601,9 +601,9 @@ namespace UnityEngine
 		internal static void Awake(Component c)
 		{
 			var b = c as MonoBehaviour;
-			if (b == null || b.awakened) return;
-			b.awakened = true;
-			Call(b, "Awake");
+			if (b == null) return;
+			if (!b.awakened) { b.awakened = true; Call(b, "Awake"); }
+			if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Call(b, "OnEnable");
 		}
 		internal static void AwakeHierarchy(GameObject g)
 		{
