@@ -39,7 +39,7 @@ public class DebugConsole : MonoBehaviour
     }
 
     /// <summary>
-    /// Synchronized here locks this instance, so the messages are read under the type's lock that
+    /// Synchronized here locks this instance, so the messages are read under the type's lock, which
     /// Print takes.
     /// </summary>
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
