@@ -146,6 +146,9 @@ public class AudioTests : World
 		Cursor.SetFrozen(false);
 	}
 
+	// A looper voice's fades and plays, in the order sent.
+	static string Fades(string voice) { return string.Join(" ", PdEngine.Messages.Where(m => m.Receiver == voice + "set-fade" || m.Receiver == voice + "play").Select(m => m.ToString().Replace(voice, ""))); }
+
 	[Fact]
 	public void AStereoLooperNearThePlayerTakesAVoiceAndFadesInAndGivesItBackWhenThePlayerLeaves()
 	{
@@ -159,14 +162,13 @@ public class AudioTests : World
 		var stereo = PdEngine.Messages.Single(m => m.Receiver.EndsWith("-set-stereo"));
 		Assert.Equal(1f, stereo.Args[0]);
 		string voice = stereo.Receiver.Replace("set-stereo", "");
-		string Fades() => string.Join(" ", PdEngine.Messages.Where(m => m.Receiver == voice + "set-fade" || m.Receiver == voice + "play").Select(m => m.ToString().Replace(voice, "")));
-		Assert.Equal("set-fade list 0 0 play bang set-fade list 1 10", Fades());
+		Assert.Equal("set-fade list 0 0 play bang set-fade list 1 10", Fades(voice));
 
 		Player.Get().transform.position = new Vector3(0, 0, 20);
 		Player.RefreshAfterMovement();
 		Run(0.5f);
 		Assert.Equal(11, pool.Count);
-		Assert.EndsWith("set-fade list 1 10 set-fade list 0 0", Fades());
+		Assert.EndsWith("set-fade list 1 10 set-fade list 0 0", Fades(voice));
 		offset.WarpTo(0.5f);
 		Player.Get().transform.position = Vector3.zero;
 		Player.RefreshAfterMovement();
@@ -188,14 +190,13 @@ public class AudioTests : World
 		var pool = Scene.sampleManager.StereoLooperPool;
 		Assert.Equal(0, pool.Count);
 		string voice = PdEngine.Messages.First(m => m.Receiver.EndsWith("-set-stereo")).Receiver.Replace("set-stereo", "");
-		string Fades() => string.Join(" ", PdEngine.Messages.Where(m => m.Receiver == voice + "set-fade").Select(m => m.ToString().Replace(voice, "")));
 		// The player walks, without a teleport's refresh: into the last looper's reach, out of all, and back to the last alone.
 		void Walk(float z) { Player.Get().transform.position = new Vector3(0, 0, z); Run(0.5f); }
 		Walk(2);
 		Assert.Equal(0, pool.Count);
 		Walk(20);
 		Assert.Equal(11, pool.Count);
-		Assert.EndsWith("set-fade list 1 10 set-fade list 0 0", Fades());
+		Assert.EndsWith("set-fade list 1 10 set-fade list 0 0", Fades(voice));
 		Walk(8);
 		Assert.Equal(10, pool.Count);
 	}
