@@ -5,10 +5,6 @@ using UnityEngine;
 [Serializable]
 public class ClickPlayAnim : MonoBehaviour
 {
-	public ClickPlayAnim()
-	{
-	}
-
 	public virtual void OnMouseDown()
 	{
 		// Unity calls this when the button is pressed over this object's collider; without a

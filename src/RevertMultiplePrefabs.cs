@@ -5,10 +5,6 @@ using UnityEngine;
 [Serializable]
 public class RevertMultiplePrefabs : MonoBehaviour
 {
-	public RevertMultiplePrefabs()
-	{
-	}
-
 	/// <summary>
 	/// Empty body, so attaching this component changes nothing at runtime.
 	/// </summary>
