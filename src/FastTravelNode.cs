@@ -38,18 +38,18 @@ public class FastTravelNode : MonoBehaviour
             // Destination must be set by TravelTo before activation completes.
             destination.ReceivePlayer();
 
-            Transform der = destination.transform;
-            Transform tr = Player.Get().transform;
+            Transform destinationTransform = destination.transform;
+            Transform playerTransform = Player.Get().transform;
 
             // move the player, ignoring rotations
-            tr.position = der.TransformPoint( transform.InverseTransformPoint( tr.position ) ) + new Vector3( 0, 0.001f, 0f );
+            playerTransform.position = destinationTransform.TransformPoint( transform.InverseTransformPoint( playerTransform.position ) ) + new Vector3( 0, 0.001f, 0f );
 
-            Vector3 euler = tr.rotation.eulerAngles;
+            Vector3 euler = playerTransform.rotation.eulerAngles;
             // Applies only the yaw difference between nodes; pitch and roll of the player are
             // kept.
             euler.y -= transform.rotation.eulerAngles.y;
-            euler.y += der.rotation.eulerAngles.y;
-            tr.rotation = Quaternion.Euler( euler );
+            euler.y += destinationTransform.rotation.eulerAngles.y;
+            playerTransform.rotation = Quaternion.Euler( euler );
         }
     }
 
