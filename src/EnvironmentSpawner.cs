@@ -54,11 +54,11 @@ public class EnvironmentSpawner : MonoBehaviour
 	
 	Vector2 GeneratePointInCircle(System.Random random)
 	{
-		float a = (float)random.NextDouble() * 2.0f * Mathf.PI;
+		float angle = (float)random.NextDouble() * 2.0f * Mathf.PI;
 		// Taking the square root of a uniform value spreads points evenly over the disc's area
 		// instead of bunching them at the centre.
 		float r = Mathf.Sqrt((float)random.NextDouble());
-		return new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * r;
+		return new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * r;
 	}
 	
 	SpawnParams GenerateSpawnParams(System.Random random)
@@ -84,9 +84,9 @@ public class EnvironmentSpawner : MonoBehaviour
 	{
 		if (playerNearby)
 		{
-			foreach (var obj in spawnedObjects)
-				if (obj != null)
-					obj.SpawnedObjectActive = true;
+			foreach (var spawnedObject in spawnedObjects)
+				if (spawnedObject != null)
+					spawnedObject.SpawnedObjectActive = true;
 			
 			// Reseeding on every refresh replays the same sequence, so slot i always gets the same
 			// parameters. Parameters are generated for filled slots too, to keep later slots
@@ -94,23 +94,23 @@ public class EnvironmentSpawner : MonoBehaviour
 			random = new System.Random(randomSeed);
 			for(int i = 0; i < spawnedObjects.Count; ++i)
 			{
-				SpawnParams sp = GenerateSpawnParams(random);
+				SpawnParams spawnParams = GenerateSpawnParams(random);
 				
 				if (spawnedObjects[i] == null)
 				{
 					RaycastHit hit;
 					// Layer mask 1 hits only the Default layer.
-					Physics.Raycast(transform.position, sp.rayDirection, out hit, raycastDistance, 1);
+					Physics.Raycast(transform.position, spawnParams.rayDirection, out hit, raycastDistance, 1);
 
 					if (hit.collider)
 					{
-						spawnedObjects[i] = (SpawnedObject)Instantiate(spawnPrefabs[sp.prefabIndex], hit.point, Quaternion.identity);
+						spawnedObjects[i] = (SpawnedObject)Instantiate(spawnPrefabs[spawnParams.prefabIndex], hit.point, Quaternion.identity);
 						spawnedObjects[i].transform.parent = transform;
 						spawnedObjects[i].SpawnedObjectActive = true;
 
 						// Turns the prop's up axis onto the surface normal, then applies the
 						// random rotation.
-						spawnedObjects[i].transform.rotation = Quaternion.FromToRotation(Vector3.up, hit.normal) * sp.rotation;
+						spawnedObjects[i].transform.rotation = Quaternion.FromToRotation(Vector3.up, hit.normal) * spawnParams.rotation;
 					}
 					// Yields once per empty slot, so spawns are spread across frames.
 					yield return null;
@@ -119,10 +119,10 @@ public class EnvironmentSpawner : MonoBehaviour
 		}
 		else
 		{
-			foreach (var obj in spawnedObjects)
+			foreach (var spawnedObject in spawnedObjects)
 			{
-				if (obj)
-					obj.SpawnedObjectActive = false;
+				if (spawnedObject)
+					spawnedObject.SpawnedObjectActive = false;
 				yield return null;
 			}
 		}
@@ -135,8 +135,8 @@ public class EnvironmentSpawner : MonoBehaviour
 		
 		for(int i = 0; i < numberToSpawn; ++i)
 		{
-			SpawnParams sp = GenerateSpawnParams(random);
-			Gizmos.DrawRay(transform.position, sp.rayDirection * raycastDistance);
+			SpawnParams spawnParams = GenerateSpawnParams(random);
+			Gizmos.DrawRay(transform.position, spawnParams.rayDirection * raycastDistance);
 		}
 	}
 }
