@@ -78,8 +78,8 @@ public class DebugMode : MonoBehaviour
         GUILayout.BeginVertical("box");
         float accumulatedTime = 0.0f;
 
-        for (int frameIndex = 0; frameIndex < frameTimes.Length; ++frameIndex)
-            accumulatedTime += frameTimes[frameIndex];
+        for (int i = 0; i < frameTimes.Length; ++i)
+            accumulatedTime += frameTimes[i];
 
         // Ten frames of 0.02 s average to 0.02, shown as 50 fps.
         float averageTime = accumulatedTime / frameTimes.Length;
