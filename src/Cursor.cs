@@ -90,8 +90,8 @@ public class Cursor : MonoBehaviour
         }
     }
 
-    public static void LockRollover(MonoBehaviour o) {
-        lockRolloverObject = o;
+    public static void LockRollover(MonoBehaviour rolloverObject) {
+        lockRolloverObject = rolloverObject;
     }
 
     public static void RotatePlayer(float yRotation) {
@@ -283,19 +283,19 @@ public class Cursor : MonoBehaviour
             // more than 35 degrees behind. For a 50 degree gap, 15 degrees are applied at once.
             // Look targets cancel this offset.
             float offset = Mathf.Max(0, delta - 35);
-            float armSmooth = lookSmoothFactor;
+            float smoothFactor = lookSmoothFactor;
             if (lookTarget != null) {
                 offset = 0;
-                armSmooth = eventLookSmoothFactor;
+                smoothFactor = eventLookSmoothFactor;
                 if (lookInstantly) {
-                    armSmooth = 1;
+                    smoothFactor = 1;
                 }
             }
             delta -= offset;
             // Frame-rate independent easing: 1 - (1-f)^dt of the gap is applied per frame. With f
             // 0.9995 and dt 0.016, about 11.4% of the gap is closed. A factor of 1 closes the
             // whole gap at once.
-            delta *= 1 - Mathf.Pow(1 - armSmooth, Time.deltaTime);
+            delta *= 1 - Mathf.Pow(1 - smoothFactor, Time.deltaTime);
             delta += offset;
         }
         Quaternion rotation = Quaternion.AngleAxis(delta, axis);
@@ -441,11 +441,11 @@ public class Cursor : MonoBehaviour
         }
     }
 
-    private void SendEvent(Collider target, CursorMode mode, string e) {
+    private void SendEvent(Collider target, CursorMode mode, string eventName) {
         string type = mode == CursorMode.Free ? "Cursor" : "Crosshair";
         // Builds messages such as OnCursorEnter or OnCrosshairDown; targets without a handler are
         // ignored.
-        target.SendMessage("On" + type + e, SendMessageOptions.DontRequireReceiver);
+        target.SendMessage("On" + type + eventName, SendMessageOptions.DontRequireReceiver);
     }
 
     private void UpdateRollover() {
