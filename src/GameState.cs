@@ -242,11 +242,11 @@ public class GameState
         string suffix = "_discarded_" + timestr;
 
         string saveDataPath = GetPath(category, name);
-        string saveDataPath2 = GetPath(category, name + suffix);
+        string discardedPath = GetPath(category, name + suffix);
 
 
         string saveDataBackupPath = GetPath(category, name, 1);
-        string saveDataBackupPath2 = GetPath(category, name + suffix, 1);
+        string discardedBackupPath = GetPath(category, name + suffix, 1);
 
         // Checked after waiting so a write that just finished is seen.
         if (!File.Exists(saveDataPath))
@@ -254,13 +254,13 @@ public class GameState
             throw new Exception("Couldn't find savegame.");
         }
 
-        Debug.Log("Moving '" + saveDataPath + "' to '" + saveDataPath2 + "'.");
-        File.Move(saveDataPath, saveDataPath2);
+        Debug.Log("Moving '" + saveDataPath + "' to '" + discardedPath + "'.");
+        File.Move(saveDataPath, discardedPath);
 
         if (File.Exists(saveDataBackupPath))
         {
-            Debug.Log("Moving '" + saveDataBackupPath + "' to '" + saveDataBackupPath2 + "'.");
-            File.Move(saveDataBackupPath, saveDataBackupPath2);
+            Debug.Log("Moving '" + saveDataBackupPath + "' to '" + discardedBackupPath + "'.");
+            File.Move(saveDataBackupPath, discardedBackupPath);
         }
     }
 
@@ -301,7 +301,7 @@ public class GameState
 
         Dictionary<string, object> output = null;
 
-        Exception error1 = null;
+        Exception liveFileError = null;
 
         try
         {
@@ -310,7 +310,7 @@ public class GameState
         catch (Exception err)
         {
             // save the error to be thrown later if backup fails
-            error1 = err;
+            liveFileError = err;
             Debug.LogException(err);
         }
 
@@ -354,11 +354,11 @@ public class GameState
             // than an error.
             if (output == null)
             {
-                if (error1 != null)
+                if (liveFileError != null)
                 {
                     Debug.LogError("couldn't recover by using backup");
                     // couldn't recover, throw original error
-                    throw error1;
+                    throw liveFileError;
                 }
             }
         }
