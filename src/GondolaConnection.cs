@@ -31,9 +31,9 @@ public class GondolaConnection : MonoBehaviour
 
 	public void SetNodes(GondolaNode a, GondolaNode b)
 	{
-		foreach(var b2 in beams)
+		foreach(var beam in beams)
 		{
-			b2.Place(a.transform.position, b.transform.position);
+			beam.Place(a.transform.position, b.transform.position);
 		}
 	}
 	
