@@ -20,8 +20,8 @@ public class GlobalTempoToggle : MonoBehaviour {
 		GamePd.BeginAtomicMessageBlock();
 		// Without an interpolator the nodes are always active.
 		var active = interpolator == null || interpolator.TargetValue != 0;
-		foreach(var v in nodesToPlay) {
-			v.SetActive(active);
+		foreach(var node in nodesToPlay) {
+			node.SetActive(active);
 		}
 		if(active) {
 			// Snapping to the bar before play starts keeps the restart aligned with the bar.
