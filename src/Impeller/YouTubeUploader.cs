@@ -114,16 +114,16 @@ namespace Impeller
 
 				// All text parts are encoded as UTF-8, so Content-Length below counts bytes rather
 				// than characters.
-				Func<string,byte[]> toASCIIArray = s => Encoding.UTF8.GetBytes(s);
+				Func<string,byte[]> toUtf8Bytes = s => Encoding.UTF8.GetBytes(s);
 
 				// The multipart body holds the Atom metadata part, then the video part. The final
 				// boundary ends with "--" to close the body.
 				var VideoSegment = Combine (new byte[][] {
-					toASCIIArray ("--" + boundary + "\r\n"),
-					toASCIIArray (GenerateVideoMetadataXml ()),
-					toASCIIArray ("\r\n--" + boundary + "\r\n"),
+					toUtf8Bytes ("--" + boundary + "\r\n"),
+					toUtf8Bytes (GenerateVideoMetadataXml ()),
+					toUtf8Bytes ("\r\n--" + boundary + "\r\n"),
 					GenerateVideoSegment (videoData),
-					toASCIIArray ("\r\n--" + boundary + "--")
+					toUtf8Bytes ("\r\n--" + boundary + "--")
 				});
 				
 				// The two trailing empty strings produce the blank line that ends the headers.
@@ -143,7 +143,7 @@ namespace Impeller
 					string.Empty);
 				
 				var request = Combine (new byte[][] {
-					toASCIIArray(stringRequestSegment),
+					toUtf8Bytes(stringRequestSegment),
 					VideoSegment,
 				});
 				
