@@ -185,10 +185,10 @@ namespace Impeller
 					if (response.Contains ("<yt:videoid>")) {
 						// Skips past the opening tag so the substring holds only the id between
 						// the tags.
-						int ix = response.IndexOf ("<yt:videoid>") + "<yt:videoid>".Length;
-						int ix2 = response.IndexOf ("</yt:videoid>");
-						if (ix != -1 && ix2 != -1 && ix2 > ix) {
-							string videoId = response.Substring(ix,ix2-ix);
+						int idStart = response.IndexOf ("<yt:videoid>") + "<yt:videoid>".Length;
+						int idEnd = response.IndexOf ("</yt:videoid>");
+						if (idStart != -1 && idEnd != -1 && idEnd > idStart) {
+							string videoId = response.Substring(idStart,idEnd-idStart);
 							uploadTask.YouTubeURL = "http://www.youtube.com/watch?hd=1&v=" + videoId;
 						}
 					}
