@@ -163,7 +163,7 @@ namespace Impeller
 						var index = i * UploadChunkSize;
 						var amountToWrite = Math.Min(request.Length - index, UploadChunkSize);
 						stream.Write(request, index, amountToWrite);
-						uploadTask.Progress = (float)i / (float)chunks;
+						uploadTask.Progress = (float)i / chunks;
 					}
 					
 					var response = string.Empty;
