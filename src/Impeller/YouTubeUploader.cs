@@ -252,12 +252,10 @@ namespace Impeller
 				string.Empty,
 				string.Empty));
 			
-			var VideoSegment = Combine(new byte[][] {
+			return Combine(new byte[][] {
 				headerSegment,
 				videoData
 			});
-						
-			return VideoSegment;
 		}
 
 		public string Authenticate(string username, string password)
@@ -271,8 +269,7 @@ namespace Impeller
 			
 			var request = new WebClient();
 			request.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-			string response = string.Empty;
-			response = request.UploadString(ClientLoginUrl, formContent);
+			string response = request.UploadString(ClientLoginUrl, formContent);
 			
 			// Multiline lets ^ and $ match each response line, so the token is taken from the line
 			// that starts with "Auth=".
