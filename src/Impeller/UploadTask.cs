@@ -1,4 +1,4 @@
-// Stands in for Impeller's UploadTask: the handle that YouTubeUploader fills in while it uploads.
+// The handle that YouTubeUploader fills in while it uploads.
 namespace Impeller
 {
 	public class UploadTask
