@@ -114,16 +114,16 @@ namespace Impeller
 
 				// All text parts are encoded as UTF-8, so Content-Length below counts bytes rather
 				// than characters.
-				Func<string,byte[]> toASCIIArray = s => Encoding.UTF8.GetBytes(s);
+				Func<string,byte[]> toUtf8Bytes = s => Encoding.UTF8.GetBytes(s);
 
 				// The multipart body holds the Atom metadata part, then the video part. The final
 				// boundary ends with "--" to close the body.
 				var VideoSegment = Combine (new byte[][] {
-					toASCIIArray ("--" + boundary + "\r\n"),
-					toASCIIArray (GenerateVideoMetadataXml ()),
-					toASCIIArray ("\r\n--" + boundary + "\r\n"),
+					toUtf8Bytes ("--" + boundary + "\r\n"),
+					toUtf8Bytes (GenerateVideoMetadataXml ()),
+					toUtf8Bytes ("\r\n--" + boundary + "\r\n"),
 					GenerateVideoSegment (videoData),
-					toASCIIArray ("\r\n--" + boundary + "--")
+					toUtf8Bytes ("\r\n--" + boundary + "--")
 				});
 				
 				// The two trailing empty strings produce the blank line that ends the headers.
@@ -143,7 +143,7 @@ namespace Impeller
 					string.Empty);
 				
 				var request = Combine (new byte[][] {
-					toASCIIArray(stringRequestSegment),
+					toUtf8Bytes(stringRequestSegment),
 					VideoSegment,
 				});
 				
@@ -163,7 +163,7 @@ namespace Impeller
 						var index = i * UploadChunkSize;
 						var amountToWrite = Math.Min(request.Length - index, UploadChunkSize);
 						stream.Write(request, index, amountToWrite);
-						uploadTask.Progress = (float)i / (float)chunks;
+						uploadTask.Progress = (float)i / chunks;
 					}
 					
 					var response = string.Empty;
@@ -185,10 +185,10 @@ namespace Impeller
 					if (response.Contains ("<yt:videoid>")) {
 						// Skips past the opening tag so the substring holds only the id between
 						// the tags.
-						int ix = response.IndexOf ("<yt:videoid>") + "<yt:videoid>".Length;
-						int ix2 = response.IndexOf ("</yt:videoid>");
-						if (ix != -1 && ix2 != -1 && ix2 > ix) {
-							string videoId = response.Substring(ix,ix2-ix);
+						int idStart = response.IndexOf ("<yt:videoid>") + "<yt:videoid>".Length;
+						int idEnd = response.IndexOf ("</yt:videoid>");
+						if (idStart != -1 && idEnd != -1 && idEnd > idStart) {
+							string videoId = response.Substring(idStart,idEnd-idStart);
 							uploadTask.YouTubeURL = "http://www.youtube.com/watch?hd=1&v=" + videoId;
 						}
 					}
@@ -252,12 +252,10 @@ namespace Impeller
 				string.Empty,
 				string.Empty));
 			
-			var VideoSegment = Combine(new byte[][] {
+			return Combine(new byte[][] {
 				headerSegment,
 				videoData
 			});
-						
-			return VideoSegment;
 		}
 
 		public string Authenticate(string username, string password)
@@ -271,8 +269,7 @@ namespace Impeller
 			
 			var request = new WebClient();
 			request.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-			string response = string.Empty;
-			response = request.UploadString(ClientLoginUrl, formContent);
+			string response = request.UploadString(ClientLoginUrl, formContent);
 			
 			// Multiline lets ^ and $ match each response line, so the token is taken from the line
 			// that starts with "Auth=".
