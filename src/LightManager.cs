@@ -119,7 +119,7 @@ public class LightManager : MonoBehaviour
 	// Manages fading and which cameras show the light
 	private class LightFader
 	{
-		private Transform transform;
+		private Transform viewerTransform;
 		public Light light;
 		private Color originalColor;
 		
@@ -134,7 +134,7 @@ public class LightManager : MonoBehaviour
 			this.originalColor = light.color;
 			this.Showing = light.enabled;
 			this.fadeState = Showing ? 1 : 0;
-			transform = viewerTransform;
+			this.viewerTransform = viewerTransform;
 			RefreshWeight();
 		}
 
@@ -147,7 +147,7 @@ public class LightManager : MonoBehaviour
 
 		public void RefreshWeight()
 		{
-			var distanceSquared = (light.transform.position - this.transform.position).sqrMagnitude;
+			var distanceSquared = (light.transform.position - this.viewerTransform.position).sqrMagnitude;
 
 			var lightRange = light.range;
 			if (light.type == LightType.Spot)
