@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class LightManager : MonoBehaviour
 {
 	/// <summary>
-	/// Threshold and ThresholdBuffer are not read by the shown code.
+	/// Threshold and ThresholdBuffer are not read.
 	/// </summary>
 	private const float Threshold = 0.2792527f;
 	private const float ThresholdBuffer = 0.017453294f;

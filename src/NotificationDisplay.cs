@@ -15,7 +15,7 @@ public class NotificationDisplay : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The flag's meaning is unknown (both callers pass false); it is ignored.
+	/// The flag is ignored.
 	/// </summary>
 	public static void ShowNotification (string text, bool flag) {
 		if (global::ShowNotification.Suppress || instance == null) {
