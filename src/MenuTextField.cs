@@ -51,7 +51,7 @@ public class MenuTextField : MonoBehaviour {
 	}
 
 	private void RefreshTextMesh() {
-		// Caret shows for the first half of each second since the last edit: 0.3 s on, 0.7 s off.
+		// Caret shows for the first half of each second since the last edit: 0.5 s on, 0.5 s off.
 		textMesh.text = Text + (((int)((Time.time - blinkOffset)*2) % 2 == 0) ? "|" : string.Empty);
 		
 	}
