@@ -8,8 +8,8 @@ public class InterpolatorSetMenuWidgetClickable : MonoBehaviour
 
     void Start()
     {
-        foreach (var inp in interpolators)
-            inp.TargetChanged += _ => { Refresh(); };
+        foreach (var interpolator in interpolators)
+            interpolator.TargetChanged += _ => { Refresh(); };
 
         Refresh();
     }
@@ -21,8 +21,8 @@ public class InterpolatorSetMenuWidgetClickable : MonoBehaviour
     void Refresh()
     {
         var at1 = true;
-        foreach (var i in interpolators)
-            if (i.TargetValue != 1.0f)
+        foreach (var interpolator in interpolators)
+            if (interpolator.TargetValue != 1.0f)
                 at1 = false;
 
         foreach (var widget in widgets)

@@ -12,7 +12,7 @@ public class InterpolatorSteamAchievement : MonoBehaviour {
 		}
 		// Unlocks once, the first time the interpolator stops at a nonzero value. Later stops are
 		// ignored.
-		interpolator.Stopped += delegate(Interpolator obj) {
+		interpolator.Stopped += delegate(Interpolator sender) {
 			if(interpolator.Value != 0
 			&& ! triggered){
 				triggered = true;
