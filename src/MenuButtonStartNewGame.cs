@@ -48,12 +48,12 @@ public class MenuButtonStartNewGame : MonoBehaviour
         // Only touches the label and clickability when the shown number changes.
         if (countdown != oldCountdown)
         {
-            var widget = confirmationOkButton.widget;
-            widget.ClickableInterpolator.MoveTo(countdown == 0 ? 1 : 0);
+            var okWidget = confirmationOkButton.widget;
+            okWidget.ClickableInterpolator.MoveTo(countdown == 0 ? 1 : 0);
             if(countdown == 0)
-                widget.SetText("DISCARD SAVEGAME");
+                okWidget.SetText("DISCARD SAVEGAME");
             else
-                widget.SetText("DISCARD SAVEGAME (" + countdown + ")");
+                okWidget.SetText("DISCARD SAVEGAME (" + countdown + ")");
             oldCountdown = countdown;
         }
     }
