@@ -174,17 +174,17 @@ public class Player : MonoBehaviour
 			}
 			else
 			{
-				Transform position;
+				Transform spawnPoint;
 				if (PlayerHome.ActiveHome != null)
 				{
-					position = PlayerHome.ActiveHome.transform;
+					spawnPoint = PlayerHome.ActiveHome.transform;
 				}
 				else
 				{
 					// Without a saved home the player stays at the position placed in the scene.
-					position = transform;
+					spawnPoint = transform;
 				}
-				InitializePositionTo(position.position, position.rotation);
+				InitializePositionTo(spawnPoint.position, spawnPoint.rotation);
 			}
 		};
 	}
