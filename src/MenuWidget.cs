@@ -7,5 +7,5 @@ public abstract class MenuWidget : MonoBehaviour {
 	public Interpolator interpolator;
 	public Interpolator clickableInterpolator;
 
-	public abstract void SetText(string name);
+	public abstract void SetText(string text);
 }

@@ -143,11 +143,11 @@ public class MenuYoutubeUploadProgress : MonoBehaviour {
 		processStartInfo.RedirectStandardError = true;
 		processStartInfo.CreateNoWindow = true;
 		using (var process = System.Diagnostics.Process.Start(processStartInfo)) {
-			process.OutputDataReceived += (object p, System.Diagnostics.DataReceivedEventArgs s) => {
-				if (s.Data != null) {
+			process.OutputDataReceived += (object sender, System.Diagnostics.DataReceivedEventArgs args) => {
+				if (args.Data != null) {
 					// Each stdout line is expected to be a bare number with a dot, whatever the
 					// locale; anything else makes float.Parse throw.
-					setProgress(float.Parse(s.Data, System.Globalization.CultureInfo.InvariantCulture));
+					setProgress(float.Parse(args.Data, System.Globalization.CultureInfo.InvariantCulture));
 				}
 			};
 			process.BeginOutputReadLine();
