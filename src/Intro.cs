@@ -21,7 +21,7 @@ public class Intro : MonoBehaviour
 		Instance = this;
 
 		// Input stays off until the intro's Stopped handler turns it back on.
-		if (!(AlreadyShown))
+		if (!AlreadyShown)
 		{
 			InputManager.InputActive = false;
 		}

@@ -51,7 +51,7 @@ public class MenuResolution : MonoBehaviour {
 			// get our resolutions from unity
 			foreach (Resolution resolution in Screen.resolutions) {
 				Vector2 r = new Vector2(resolution.width, resolution.height);
-				float ratio = (float)resolution.width / (float)resolution.height;
+				float ratio = (float)resolution.width / resolution.height;
 				const float maxRatio = 1.7787037f;
 				const float minRatio = 1.2487805f;
 				// Keeps unique modes at least 1024x720 with aspect strictly between the two

@@ -157,8 +157,7 @@ public class MenuYoutubeUploadProgress : MonoBehaviour {
 			string err = process.StandardError.ReadToEnd();
 
 			process.WaitForExit();
-			int exitCode = process.ExitCode;
-			if (exitCode != 0) {
+			if (process.ExitCode != 0) {
 				return err;
 			}
 			return null;
