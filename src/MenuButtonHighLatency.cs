@@ -31,7 +31,7 @@ public class MenuButtonHighLatency : MonoBehaviour
         // then.
         SceneManager.Instance.InitializeAudio += delegate
         {
-            SetHighLatency(settingInterpolator.TargetValue == 0 ? false : true);
+            SetHighLatency(settingInterpolator.TargetValue != 0);
             initialized = true;
         };
 
@@ -45,7 +45,7 @@ public class MenuButtonHighLatency : MonoBehaviour
     {
         // Keeps the setting and the button in step with the audio engine's actual latency mode if
         // it changes elsewhere.
-        if (initialized && GamePd.GetUsingHighLatency() != !(settingInterpolator.TargetValue == 0f))
+        if (initialized && GamePd.GetUsingHighLatency() != (settingInterpolator.TargetValue != 0f))
         {
             settingInterpolator.MoveTo(GamePd.GetUsingHighLatency() ? 1 : 0);
             widget.Interpolator.MoveTo(GamePd.GetUsingHighLatency() ? 1 : 0);
