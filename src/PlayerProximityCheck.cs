@@ -100,7 +100,7 @@ public class PlayerProximityCheck : MonoBehaviour
             if (!InRange)
             {
                 // wait longer if far away. 82 is approximate but minimum player speed.
-                float timeToWait = offset.magnitude / 82.0f;
+                float timeToWait = offset.magnitude / Player.MaxSpeed;
                 if (timeToWait < 0.2f)
                 {
                     timeToWait = 0.2f;
