@@ -106,8 +106,8 @@ public class ScreenEffect : MonoBehaviour
         // width gives 0.95.
         crtMaterial.SetVector("gridCenter", new Vector2(cursorPos.x / Screen.width * 0.9f - 0.45f + 0.5f, cursorPos.y / Screen.height * 0.9f - 0.45f + 0.5f) + (Vector2)gridOffset);
 
-        float degToRad = Mathf.Deg2Rad * camera.fieldOfView;
-        crtMaterial.SetVector("fov", new Vector2(camera.aspect * degToRad, degToRad));
+        float fovRadians = Mathf.Deg2Rad * camera.fieldOfView;
+        crtMaterial.SetVector("fov", new Vector2(camera.aspect * fovRadians, fovRadians));
 
         // fog color
         crtMaterial.SetVector("fogColor", Weather.FogColor);
