@@ -12,7 +12,7 @@ public class SampleManager : MonoBehaviour {
 	/// instance.
 	/// </summary>
 	public static SampleManager Get() {
-		if ((bool)instance) {
+		if (instance) {
 			instance.Initialize();
 		}
 		return instance;
