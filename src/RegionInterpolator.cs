@@ -11,9 +11,9 @@ public class RegionInterpolator : MonoBehaviour
         // Pushes every interpolator to this region's current weight each frame; the interpolators
         // set how fast they follow.
         float regionWeight = Weather.GetRegionWeight(region);
-        foreach (Interpolator obj in interpolators)
+        foreach (Interpolator interpolator in interpolators)
         {
-            obj.MoveTo(regionWeight);
+            interpolator.MoveTo(regionWeight);
         }
     }
 
