@@ -19,7 +19,7 @@ public class PowerBarPodBeamMesh : MonoBehaviour {
 
 		// With subdiv 2 each of the 6 root triangles splits into 16, giving 96 rays.
 		int subdiv = 2; // each subd quadruples total number of triangles
-		float maxWidth = Mathf.Pow (2, subdiv) * 1;
+		float maxWidth = Mathf.Pow (2, subdiv) * BeamRay.WIDTH;
 		int triangleCount = ((int)Mathf.Pow (4, subdiv)) * 6;
 
 		this.mesh = new Mesh ();
