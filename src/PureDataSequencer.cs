@@ -1,4 +1,4 @@
-// Stands in for the game's step sequencer that ran in Pd on the patches' global tempo: a C# clock steps it on a grid of sixteenth notes
+// A step sequencer on the patches' global tempo: a C# clock steps it on a grid of sixteenth notes
 // while the global tempo plays (play-global-tempo), from the bar that global-tempo-snap-to-bar starts.
 using System;
 using System.Collections.Generic;
@@ -35,7 +35,7 @@ public class PureDataSequencer : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Receives the global tempo's messages, as the patch's sequencer did.
+	/// Receives the global tempo's messages.
 	/// </summary>
 	void Awake() {
 		PdEngine.Bind("global-tempo-snap-to-bar", SnapToBar);

@@ -1,4 +1,4 @@
-// The game's check of a sequencer's pattern against a target tune: each step is compared as the pattern is rebuilt, and the step's message tells Pd whether it matches.
+// A check of a sequencer's pattern against a target tune: each step is compared as the pattern is rebuilt, and the step's message tells Pd whether it matches.
 using System.Collections.Generic;
 using UnityEngine;
 
