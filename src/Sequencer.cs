@@ -115,7 +115,7 @@ public class Sequencer : MonoBehaviour {
 	/// audio.
 	/// </summary>
 	IEnumerator QueueAction (Note.Action action, int sampleTime) {
-		yield return new WaitForSeconds ((float)sampleTime / (float)oneSecondClip.samples);
+		yield return new WaitForSeconds ((float)sampleTime / oneSecondClip.samples);
 		action ();
 	}
 

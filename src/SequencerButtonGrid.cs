@@ -372,7 +372,7 @@ class StepSequencerButton
 		// SetState.
 		stateInterpolator.TargetChanged += InterpolatorChangedHandler;
 		
-		pulseInterpolator = ((Transform)childTransform.Find("EdgePulse")).GetComponent<Interpolator>();
+		pulseInterpolator = childTransform.Find("EdgePulse").GetComponent<Interpolator>();
 	}
 	
 	public int State
