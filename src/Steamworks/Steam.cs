@@ -965,27 +965,27 @@ namespace Steamworks{
 			/// Each mask is one bit of the button field, bits 0 to 20; combine them with OR, for
 			/// example right trigger plus button 0 is 0x11.
 			/// </summary>
-			public const ulong STEAM_RIGHT_TRIGGER_MASK = ((ulong)((ulong)1));
-			public const ulong STEAM_LEFT_TRIGGER_MASK = ((ulong)((ulong)1<<1));
-			public const ulong STEAM_RIGHT_BUMPER_MASK = ((ulong)((ulong)1<<2));
-			public const ulong STEAM_LEFT_BUMPER_MASK = ((ulong)((ulong)1<<3));
-			public const ulong STEAM_BUTTON_0_MASK = ((ulong)((ulong)1<<4));
-			public const ulong STEAM_BUTTON_1_MASK = ((ulong)((ulong)1<<5));
-			public const ulong STEAM_BUTTON_2_MASK = ((ulong)((ulong)1<<6));
-			public const ulong STEAM_BUTTON_3_MASK = ((ulong)((ulong)1<<7));
-			public const ulong STEAM_TOUCH_0_MASK = ((ulong)((ulong)1<<8));
-			public const ulong STEAM_TOUCH_1_MASK = ((ulong)((ulong)1<<9));
-			public const ulong STEAM_TOUCH_2_MASK = ((ulong)((ulong)1<<10));
-			public const ulong STEAM_TOUCH_3_MASK = ((ulong)((ulong)1<<11));
-			public const ulong STEAM_BUTTON_MENU_MASK = ((ulong)((ulong)1<<12));
-			public const ulong STEAM_BUTTON_STEAM_MASK = ((ulong)((ulong)1<<13));
-			public const ulong STEAM_BUTTON_ESCAPE_MASK = ((ulong)((ulong)1<<14));
-			public const ulong STEAM_BUTTON_BACK_LEFT_MASK = ((ulong)((ulong)1<<15));
-			public const ulong STEAM_BUTTON_BACK_RIGHT_MASK = ((ulong)((ulong)1<<16));
-			public const ulong STEAM_BUTTON_LEFTPAD_CLICKED_MASK = ((ulong)((ulong)1<<17));
-			public const ulong STEAM_BUTTON_RIGHTPAD_CLICKED_MASK = ((ulong)((ulong)1<<18));
-			public const ulong STEAM_LEFTPAD_FINGERDOWN_MASK = ((ulong)((ulong)1<<19));
-			public const ulong STEAM_RIGHTPAD_FINGERDOWN_MASK = ((ulong)((ulong)1<<20));
+			public const ulong STEAM_RIGHT_TRIGGER_MASK = ((ulong)1);
+			public const ulong STEAM_LEFT_TRIGGER_MASK = ((ulong)1<<1);
+			public const ulong STEAM_RIGHT_BUMPER_MASK = ((ulong)1<<2);
+			public const ulong STEAM_LEFT_BUMPER_MASK = ((ulong)1<<3);
+			public const ulong STEAM_BUTTON_0_MASK = ((ulong)1<<4);
+			public const ulong STEAM_BUTTON_1_MASK = ((ulong)1<<5);
+			public const ulong STEAM_BUTTON_2_MASK = ((ulong)1<<6);
+			public const ulong STEAM_BUTTON_3_MASK = ((ulong)1<<7);
+			public const ulong STEAM_TOUCH_0_MASK = ((ulong)1<<8);
+			public const ulong STEAM_TOUCH_1_MASK = ((ulong)1<<9);
+			public const ulong STEAM_TOUCH_2_MASK = ((ulong)1<<10);
+			public const ulong STEAM_TOUCH_3_MASK = ((ulong)1<<11);
+			public const ulong STEAM_BUTTON_MENU_MASK = ((ulong)1<<12);
+			public const ulong STEAM_BUTTON_STEAM_MASK = ((ulong)1<<13);
+			public const ulong STEAM_BUTTON_ESCAPE_MASK = ((ulong)1<<14);
+			public const ulong STEAM_BUTTON_BACK_LEFT_MASK = ((ulong)1<<15);
+			public const ulong STEAM_BUTTON_BACK_RIGHT_MASK = ((ulong)1<<16);
+			public const ulong STEAM_BUTTON_LEFTPAD_CLICKED_MASK = ((ulong)1<<17);
+			public const ulong STEAM_BUTTON_RIGHTPAD_CLICKED_MASK = ((ulong)1<<18);
+			public const ulong STEAM_LEFTPAD_FINGERDOWN_MASK = ((ulong)1<<19);
+			public const ulong STEAM_RIGHTPAD_FINGERDOWN_MASK = ((ulong)1<<20);
 			
 			[DllImport (nativeLibName, EntryPoint = "ControllerInit", CallingConvention = CallingConvention.Cdecl)]
 			static public extern bool Init([MarshalAs(UnmanagedType.LPStr), In] string absolutePathToControllerConfigVDF);
