@@ -141,16 +141,15 @@ public class SequencerButtonGrid : MonoBehaviour
 			};
 		}
 		
-		// This is the count of visible rows, not hidden ones: RowCount minus every true entry in
-		// hiddenRows.
-		int totalHiddenRows = buttonStateGrid.RowCount;
+		// The count of visible rows: RowCount minus every true entry in hiddenRows.
+		int visibleRows = buttonStateGrid.RowCount;
 		foreach (bool hidden in hiddenRows)
 		{
-			if (hidden) totalHiddenRows--;
+			if (hidden) visibleRows--;
 		}
 			
 		// Do some math to find out how many rows and steps we'll have.
-		int rows = (displayedRows == 0) ? totalHiddenRows : displayedRows;
+		int rows = (displayedRows == 0) ? visibleRows : displayedRows;
 		int steps = (displayedSteps == 0) ? buttonStateGrid.StepCount : displayedSteps;
 		
 		// Create the grid and center it on the transform.
