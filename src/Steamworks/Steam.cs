@@ -669,7 +669,7 @@ namespace Steamworks{
 				// externID passed to FindLeaderboard is an index into the name list, and
 				// UpdateLeaderboardInfo uses the same number to index leaderboardInfoList, so both
 				// lists must line up entry for entry from index 0.
-				int oldCount = Steam.Leaderboards.leaderboardNameList.Count;
+				int nameCount = Steam.Leaderboards.leaderboardNameList.Count;
 				int currentLeaderboardCount = 0;
 				
 				// Set up our list of leaderboards
@@ -681,7 +681,7 @@ namespace Steamworks{
 					currentLeaderboardCount = leaderboardInfoList.Count;
 				}
 				
-				for (int x = 0; x < oldCount; x++){
+				for (int x = 0; x < nameCount; x++){
 					// Names are appended only when no existing entry already has a nonzero handle;
 					// once any leaderboard has been found, later calls add no new entries.
 					bool setNameOnly = true;
