@@ -13,16 +13,16 @@ public class Settings : MonoBehaviour {
 		instance = this;
 		settings = new List<Interpolator>();
 
-		foreach (Interpolator a in GetComponentsInChildren<Interpolator>()) {
-			settings.Add(a);
+		foreach (Interpolator interpolator in GetComponentsInChildren<Interpolator>()) {
+			settings.Add(interpolator);
 		}
 	}
 
 	public static Interpolator Get(string name) {
-		foreach (Interpolator a in instance.settings) {
+		foreach (Interpolator interpolator in instance.settings) {
 			// First match wins; duplicate names shadow later entries.
-			if (a.name == name) {
-				return a;
+			if (interpolator.name == name) {
+				return interpolator;
 			}
 		}
 		return null;

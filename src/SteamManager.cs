@@ -69,10 +69,10 @@ public class SteamManager : MonoBehaviour {
 	private static void RefreshSteam(){
 		if (usingSteam && ! shutdown) {
 			if (statsInitialized && queuedAchievements.Count > 0) {
-				foreach (var a in queuedAchievements) {
+				foreach (var achievement in queuedAchievements) {
 					// The enum member name is sent as the achievement API name, so the two must
 					// match exactly.
-					Steam.Stats.SetAchievement (a.ToString ());
+					Steam.Stats.SetAchievement (achievement.ToString ());
 				}
 				Steam.Stats.CommitStats (); // Updates the stats on the Steam backend
 				// The queue is cleared only after a commit, so unlocks made before stats arrive
