@@ -18,8 +18,7 @@ class SequencerPlaybackButton {
     bool queued;
 
     public SequencerPlaybackButton(GameObject prefab, Transform parent, Vector3 position) {
-        var obj = (GameObject)GameObject.Instantiate(prefab);
-        var transform = obj.transform;
+        var transform = ((GameObject)GameObject.Instantiate(prefab)).transform;
         transform.parent = parent;
         transform.localPosition = position;
         transform.localRotation = Quaternion.identity;
