@@ -47,14 +47,14 @@ public class SynthPuzzleNetwork : MonoBehaviour {
 			n.SendMessage("OnNetworkStart", SendMessageOptions.DontRequireReceiver);
 		}
 		foreach (SynthNode n in nodes) {
-			foreach (SynthNode o in n.outputs) {
-				Link l = new Link { from = n, to = o };
-				l.connection = connectionPrefab ? (SynthConnection)Instantiate(connectionPrefab) : new GameObject("SynthConnection").AddComponent<SynthConnection>();
-				l.connection.gameObject.SetActive(true);
-				l.connection.transform.position = n.transform.position;
-				l.connection.transform.parent = n.transform;
-				links.Add(l);
-				l.connection.Initialize(this, n, o);
+			foreach (SynthNode destination in n.outputs) {
+				Link link = new Link { from = n, to = destination };
+				link.connection = connectionPrefab ? (SynthConnection)Instantiate(connectionPrefab) : new GameObject("SynthConnection").AddComponent<SynthConnection>();
+				link.connection.gameObject.SetActive(true);
+				link.connection.transform.position = n.transform.position;
+				link.connection.transform.parent = n.transform;
+				links.Add(link);
+				link.connection.Initialize(this, n, destination);
 			}
 		}
 		foreach (SynthNode n in nodes) {
@@ -110,42 +110,42 @@ public class SynthPuzzleNetwork : MonoBehaviour {
 		for (int pass = 0; changed && pass <= nodes.Count; pass++) {
 			changed = false;
 			foreach (SynthNode n in nodes) {
-				SynthParams r = null;
+				SynthParams received = null;
 				if (n.GetInstrument() != null) {
-					if (n.active) r = new SynthParams(0, SynthParams.WaveShape.Any, n.GetInstrument().gain, 0);
+					if (n.active) received = new SynthParams(0, SynthParams.WaveShape.Any, n.GetInstrument().gain, 0);
 				} else {
-					foreach (Link l in links) {
-						if (l.to == n && Live(l) && !l.blocked && (r == null || l.from.output.amplitude > r.amplitude)) r = l.from.output;
+					foreach (Link link in links) {
+						if (link.to == n && Live(link) && !link.blocked && (received == null || link.from.output.amplitude > received.amplitude)) received = link.from.output;
 					}
 				}
-				SynthParams o = n.active && r != null ? n.Modulated(r) : nothing;
-				changed |= (r == null) != (n.received == null) || !Same(o, n.output);
-				n.received = r;
-				n.output = o;
+				SynthParams output = n.active && received != null ? n.Modulated(received) : nothing;
+				changed |= (received == null) != (n.received == null) || !Same(output, n.output);
+				n.received = received;
+				n.output = output;
 			}
 		}
 		for (int i = 0; i < nodes.Count; i++) {
-			SynthParams o = nodes[i].output;
-			if (!Same(o, before[i])) {
-				component.SendComponentMessage("graph", "set-node-signal", i, o.midiNote, (int)o.waveShape, o.amplitude, o.distortion);
+			SynthParams output = nodes[i].output;
+			if (!Same(output, before[i])) {
+				component.SendComponentMessage("graph", "set-node-signal", i, output.midiNote, (int)output.waveShape, output.amplitude, output.distortion);
 			}
 		}
-		foreach (Link l in links) {
-			if (Live(l) != l.live || l.blocked != l.toldBlocked) {
-				l.live = Live(l);
-				l.toldBlocked = l.blocked;
-				l.connection.OnConnectionChange(l.live, l.blocked);
+		foreach (Link link in links) {
+			if (Live(link) != link.live || link.blocked != link.toldBlocked) {
+				link.live = Live(link);
+				link.toldBlocked = link.blocked;
+				link.connection.OnConnectionChange(link.live, link.blocked);
 			}
 		}
 		foreach (SynthNode n in nodes) {
-			SynthTrigger t = n.GetComponent<SynthTrigger>();
+			SynthTrigger trigger = n.GetComponent<SynthTrigger>();
 			bool on = n.output.amplitude > 0;
-			if (t != null && on != signalled.Contains(n)) {
+			if (trigger != null && on != signalled.Contains(n)) {
 				if (on) signalled.Add(n); else signalled.Remove(n);
-				SynthTrigger.ActionType a = on ? t.onActivate : t.onDeactivate;
-				if (a != SynthTrigger.ActionType.DoNothing) {
-					foreach (SynthNode s in t.targetNodes) {
-						SetNodeActive(s, a == SynthTrigger.ActionType.ActivateTargets);
+				SynthTrigger.ActionType action = on ? trigger.onActivate : trigger.onDeactivate;
+				if (action != SynthTrigger.ActionType.DoNothing) {
+					foreach (SynthNode target in trigger.targetNodes) {
+						SetNodeActive(target, action == SynthTrigger.ActionType.ActivateTargets);
 					}
 				}
 			}
