@@ -14,33 +14,33 @@ public class SynthTrigger : MonoBehaviour {
 	// Called after entire synth network arrangement has been connected
 	void OnNetworkConnected() {
 		SynthNode node = gameObject.GetComponent<SynthNode>();
-		GamePdComponent pdc = gameObject.AddComponent<GamePdComponent>();
+		GamePdComponent messenger = gameObject.AddComponent<GamePdComponent>();
 		// The trigger's messages target the network's graph by this name plus "-graph".
-		String gpdc = node.GetNetwork().GetGamePdComponent().
+		String networkName = node.GetNetwork().GetGamePdComponent().
 			GetComponentName();
-		pdc.Create("synth-messenger", gpdc, node.GetIndex());
+		messenger.Create("synth-messenger", networkName, node.GetIndex());
 		// Clearing both lists first keeps a repeat connect from stacking duplicate actions.
-		pdc.SendComponentMessage("on", "clear");
-		pdc.SendComponentMessage("off", "clear");
-		foreach(SynthNode s in targetNodes) {
+		messenger.SendComponentMessage("on", "clear");
+		messenger.SendComponentMessage("off", "clear");
+		foreach(SynthNode target in targetNodes) {
 			// The start action is applied at once; the activate and deactivate actions are queued
 			// as messages.
 			if (onStart != ActionType.DoNothing)
-				node.GetNetwork().SetNodeActive(s, 
+				node.GetNetwork().SetNodeActive(target, 
 					onStart == ActionType.ActivateTargets);
 			if (onActivate != ActionType.DoNothing)
-				pdc.SendComponentMessage("on", "add", gpdc + "-graph",
-					"set-node-active", s.GetIndex(), 
+				messenger.SendComponentMessage("on", "add", networkName + "-graph",
+					"set-node-active", target.GetIndex(), 
 					onActivate == ActionType.ActivateTargets ? 1 : 0);
 			if (onDeactivate != ActionType.DoNothing)
-				pdc.SendComponentMessage("off", "add", gpdc + "-graph",
-					"set-node-active", s.GetIndex(), 
+				messenger.SendComponentMessage("off", "add", networkName + "-graph",
+					"set-node-active", target.GetIndex(), 
 					onDeactivate == ActionType.ActivateTargets ? 1 : 0);
 		}
 		// Queued actions take effect only once each list is flushed, so flush must come after the
 		// loop.
-		pdc.SendComponentMessage("on", "flush");
-		pdc.SendComponentMessage("off", "flush");
+		messenger.SendComponentMessage("on", "flush");
+		messenger.SendComponentMessage("off", "flush");
 	}
 
 }
