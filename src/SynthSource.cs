@@ -13,10 +13,10 @@ public class SynthSource : MonoBehaviour {
 	public bool connectOutputs = true;
 
 	void OnNetworkConnected() {
-		SynthNode s = GetComponent<SynthNode>();
-		s.SetInstrument(instrument);
-		s.SetMaterial(beamMaterial);
-		s.SetActive(activate);
-		if (connectOutputs) s.ActivateAllOutputs();
+		SynthNode node = GetComponent<SynthNode>();
+		node.SetInstrument(instrument);
+		node.SetMaterial(beamMaterial);
+		node.SetActive(activate);
+		if (connectOutputs) node.ActivateAllOutputs();
 	}
 }
