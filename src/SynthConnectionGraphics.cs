@@ -66,15 +66,15 @@ public class SynthConnectionGraphics : MonoBehaviour {
 		}
 		
 		if (renderers.Length > 0 && renderers[0].enabled) {
-			SynthParams sp = connection.GetSignal();
+			SynthParams signal = connection.GetSignal();
 			
 			// Width jitters randomly each frame by up to ±2.5% × (distortion + 0.1); zero
 			// distortion still gives ±0.25%.
-			float f = 1 + (Random.value - 0.5f) * 0.05f * (sp.distortion + 0.1f);
+			float jitter = 1 + (Random.value - 0.5f) * 0.05f * (signal.distortion + 0.1f);
 			
 			float amp = displayedAmplitude / 5;
 			
-			float baseWidth = f * amp / 2;
+			float baseWidth = jitter * amp / 2;
 			
 			foreach (FractBeam beam in beamGraphics) {
 				beam.Place(transform.position, connection.GetHitPoint());
