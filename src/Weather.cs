@@ -164,15 +164,15 @@ public class Weather : MonoBehaviour
 
         for (int i = 0; i < regionWeights.Count; i++)
         {
-            WeatherState w = regionWeatherStates[i];
-            float n = regionWeights[i];
+            WeatherState state = regionWeatherStates[i];
+            float weight = regionWeights[i];
             // Hues are averaged as unit vectors so values wrapping around the circle blend instead
             // of cancelling.
-            hueSum    += n * new Vector2(Mathf.Cos(w.fogHue.Evaluate(now)), Mathf.Sin(w.fogHue.Evaluate(now)));
-            satSum    += n * w.fogSaturation.Evaluate(now);
+            hueSum    += weight * new Vector2(Mathf.Cos(state.fogHue.Evaluate(now)), Mathf.Sin(state.fogHue.Evaluate(now)));
+            satSum    += weight * state.fogSaturation.Evaluate(now);
             // Curve values must stay above zero; Log of zero gives negative infinity.
-            valSum    += n * Mathf.Log( w.fogValue.Evaluate(now) );
-            logDistSum += n * Mathf.Log(Mathf.Min(drawDistance, w.fogDistance.Evaluate(now)));
+            valSum    += weight * Mathf.Log( state.fogValue.Evaluate(now) );
+            logDistSum += weight * Mathf.Log(Mathf.Min(drawDistance, state.fogDistance.Evaluate(now)));
         }
 
         // Opposite hues can cancel to zero, in which case the previous hue is kept.
@@ -202,16 +202,16 @@ public class Weather : MonoBehaviour
     {
         h = Mathf.Repeat(h, 1f);
         float chroma = v * s;
-        float tmp = h * 6f;
-        float x = chroma * (1 - Mathf.Abs(Mathf.Repeat(tmp, 2f) - 1));
+        float sector = h * 6f;
+        float x = chroma * (1 - Mathf.Abs(Mathf.Repeat(sector, 2f) - 1));
         Color ret;
         
-        if (tmp < 1f) ret = new Color(chroma, x, 0);
-        else if (tmp < 2f) ret = new Color(x, chroma, 0);
-        else if (tmp < 3f) ret = new Color(0, chroma, x);
-        else if (tmp < 4f) ret = new Color(0, x, chroma);
-        else if (tmp < 5f) ret = new Color(x, 0, chroma);
-        else /* tmp < 6f */ ret = new Color(chroma, 0, x);
+        if (sector < 1f) ret = new Color(chroma, x, 0);
+        else if (sector < 2f) ret = new Color(x, chroma, 0);
+        else if (sector < 3f) ret = new Color(0, chroma, x);
+        else if (sector < 4f) ret = new Color(0, x, chroma);
+        else if (sector < 5f) ret = new Color(x, 0, chroma);
+        else /* sector < 6f */ ret = new Color(chroma, 0, x);
 
         return ret + new Color(v - chroma, v - chroma, v - chroma);
     }
