@@ -34,15 +34,15 @@ public class Version {
 	/// 1.2.10 is greater than 1.2.9.
 	/// </summary>
 	public static int Compare(string v1, string v2) {
-		var _v1 = ParseVersion(v1);
-		var _v2 = ParseVersion(v2);
-		UnityEngine.Debug.Log("comparing "+_v1[0]+"."+_v1[1]+"."+_v1[2]+" with "+_v2[0]+"."+_v2[1]+"."+_v2[2]);
-		var ret = _v1[0].CompareTo(_v2[0]);
+		var parts1 = ParseVersion(v1);
+		var parts2 = ParseVersion(v2);
+		UnityEngine.Debug.Log("comparing "+parts1[0]+"."+parts1[1]+"."+parts1[2]+" with "+parts2[0]+"."+parts2[1]+"."+parts2[2]);
+		var ret = parts1[0].CompareTo(parts2[0]);
 		if (ret == 0) {
-			ret = _v1[1].CompareTo(_v2[1]);
+			ret = parts1[1].CompareTo(parts2[1]);
 		}
 		if (ret == 0) {
-			ret = _v1[2].CompareTo(_v2[2]);
+			ret = parts1[2].CompareTo(parts2[2]);
 		}
 		return ret;
 	}
