@@ -10,13 +10,13 @@ public class YoutubeAccountWidget : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        Interpolator i = loginButtonWidget.Interpolator;
+        Interpolator loginInterpolator = loginButtonWidget.Interpolator;
         // The login button acts when its interpolator comes to rest at 1, then resets to 0.
-        i.Stopped += (Interpolator a) =>
+        loginInterpolator.Stopped += (Interpolator a) =>
         {
-            if (i.Value == 1f)
+            if (loginInterpolator.Value == 1f)
             {
-                i.MoveTo(0);
+                loginInterpolator.MoveTo(0);
 
                 // A null user name means signed out, so the same button toggles between login and
                 // logout.
@@ -30,13 +30,13 @@ public class YoutubeAccountWidget : MonoBehaviour
 
     void Update()
     {
-        Interpolator i = uploadButtonWidget.ClickableInterpolator;
+        Interpolator uploadInterpolator = uploadButtonWidget.ClickableInterpolator;
 
         // Upload is only clickable while signed in and a file name is present.
         if (YoutubeUploadController.UserName != null && menuList.FilenameExists)
-            i.MoveTo(1);
+            uploadInterpolator.MoveTo(1);
         else
-            i.MoveTo(0);
+            uploadInterpolator.MoveTo(0);
 
         if (YoutubeUploadController.UserName == null)
         {
