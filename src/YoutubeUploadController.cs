@@ -23,17 +23,17 @@ public static class YoutubeUploadController
         if (uploaderPath != null)
             return;
 
-        string assemblyPath = null;
+        string relativePath = null;
         switch (UnityEngine.Application.platform)
         {
             case UnityEngine.RuntimePlatform.OSXEditor:
             case UnityEngine.RuntimePlatform.OSXPlayer:
                 // Path is relative to the streaming assets folder.
-                assemblyPath = "YoutubeUploader/YoutubeUploader-osx";
+                relativePath = "YoutubeUploader/YoutubeUploader-osx";
                 break;
             case UnityEngine.RuntimePlatform.WindowsEditor:
             case UnityEngine.RuntimePlatform.WindowsPlayer:
-                assemblyPath = "YoutubeUploader/YoutubeUploader-win.exe";
+                relativePath = "YoutubeUploader/YoutubeUploader-win.exe";
                 break;
             default:
                 // An unknown platform leaves the path null, so later process starts fail and
@@ -42,7 +42,7 @@ public static class YoutubeUploadController
                 break;
         }
 
-        uploaderPath = assemblyPath == null ? null : Path.Combine(UnityEngine.Application.streamingAssetsPath, assemblyPath);
+        uploaderPath = relativePath == null ? null : Path.Combine(UnityEngine.Application.streamingAssetsPath, relativePath);
         secretsPath = Path.Combine(GameState.SavePath, "private_youtube_token.json");
     }
 
@@ -54,13 +54,13 @@ public static class YoutubeUploadController
             Debug.LogError(stderr);
     }
 
-    static void UserNameOutputHandler(string s)
+    static void UserNameOutputHandler(string line)
     {
         // The helper prints an empty line when no account is signed in.
-        if (s == string.Empty)
+        if (line == string.Empty)
             UserName = null;
         else
-            UserName = s;
+            UserName = line;
     }
 
     public static void Init()
@@ -102,11 +102,11 @@ public static class YoutubeUploadController
         Progress = 0;
 
         RunProcess(new string[] { "upload", secretsPath, filename, title, description, (unlisted ? "unlisted" : "listed") }
-            , (string s) =>
+            , (string line) =>
             {
                 // Each stdout line is expected to be a number with a dot, whatever the locale; a
                 // bad line throws on the reader thread.
-                Progress = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+                Progress = float.Parse(line, System.Globalization.CultureInfo.InvariantCulture);
             }
             , (int code, string stderr) =>
             {
