@@ -167,8 +167,7 @@ public static class YoutubeUploadController
                 string stderr = currentProcess.StandardError.ReadToEnd();
                 currentProcess.WaitForExit();
 
-                int code = currentProcess.ExitCode;
-                finishedAction(code, stderr);
+                finishedAction(currentProcess.ExitCode, stderr);
             }
             catch (Exception exception)
             {
