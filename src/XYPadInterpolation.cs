@@ -123,7 +123,7 @@ public class XYPadInterpolation : MonoBehaviour
         // The loop keeps running after the cursor leaves as long as the button stays down.
         while (hover || down)
         {
-            Ray ray = Camera.main.ScreenPointToRay((Vector3)Cursor.CursorPosition);
+            Ray ray = Camera.main.ScreenPointToRay(Cursor.CursorPosition);
 
             Matrix4x4 invTransform = transform.worldToLocalMatrix;
             Vector3 origin = invTransform.MultiplyPoint3x4(ray.origin);
