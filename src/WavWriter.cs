@@ -116,7 +116,7 @@ class WavWriter
                     if (length >= uint.MaxValue - 36)
                     {
                         recording = false;
-                        length = (uint)(uint.MaxValue - 36);
+                        length = uint.MaxValue - 36;
                     }
                 }
             }
