@@ -1,4 +1,4 @@
-// The game's ADSR envelope setting, sent to an envelope-module~ Pd component; shaped like SynthLFO.
+// An ADSR envelope setting, sent to an envelope-module~ Pd component; shaped like SynthLFO.
 using System;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The game's node of a synth beam puzzle: its outputs, instrument, beam material and state; its network decides its signal.
+// A node of a synth beam puzzle: its outputs, instrument, beam material and state; its network decides its signal.
 public class SynthNode : MonoBehaviour {
 
 	public List<SynthNode> outputs = new List<SynthNode>();
@@ -80,7 +80,7 @@ public class SynthNode : MonoBehaviour {
 		return output;
 	}
 
-	// The network decides every signal in C# as it changes, so there is nothing to ask the engine for.
+	// The network decides every signal as it changes, so there is nothing to ask the engine for.
 	public void WatchOutputSignal() {
 	}
 

@@ -1,4 +1,4 @@
-// The game's synth signal: what a node passes along its beams, and what modulates a node.
+// A synth signal: what a node passes along its beams, and what modulates a node.
 [System.Serializable]
 public class SynthParams {
 	public enum WaveShape { Any, Sine, Triangle, Square, Saw }

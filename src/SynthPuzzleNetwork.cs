@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The game's synth beam puzzle graph, one per scene: numbers its nodes, connects them, decides their signals and tells its Pd patch.
+// The synth beam puzzle graph, one per scene: numbers its nodes, connects them, decides their signals and tells its Pd patch.
 public class SynthPuzzleNetwork : MonoBehaviour {
 
 	public static SynthPuzzleNetwork instance;
@@ -96,7 +96,7 @@ public class SynthPuzzleNetwork : MonoBehaviour {
 	/// A source receives its instrument's signal while active; another node the loudest signal sent to it through an active,
 	/// unblocked connection by an active node that receives. An active node passes on what it receives, modulated; otherwise
 	/// nothing. Changed signals go to the patch, and each connection whose beam is live or blocked anew hears of it. Last,
-	/// as the patch's synth-messenger did, a SynthTrigger's node whose signal comes on sets its targets by onActivate, and
+	/// a SynthTrigger's node whose signal comes on sets its targets by onActivate, and
 	/// one whose signal goes off by onDeactivate.
 	/// </summary>
 	internal void Refresh() {

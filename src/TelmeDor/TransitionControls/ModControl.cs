@@ -1,4 +1,4 @@
-// The game's in-world control of a synth setting: its value is the linked interpolator's, saved, with a default to restore.
+// An in-world control of a synth setting: its value is the linked interpolator's, saved, with a default to restore.
 using UnityEngine;
 
 namespace TelmeDor.TransitionControls {
