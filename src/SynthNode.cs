@@ -64,8 +64,8 @@ public class SynthNode : MonoBehaviour {
 	}
 
 	public void ActivateAllOutputs() {
-		foreach (SynthNode o in outputs) {
-			network.SetConnectionActive(this, o, true);
+		foreach (SynthNode destination in outputs) {
+			network.SetConnectionActive(this, destination, true);
 		}
 	}
 
@@ -90,12 +90,12 @@ public class SynthNode : MonoBehaviour {
 		network.Refresh();
 	}
 
-	internal SynthParams Modulated(SynthParams s) {
+	internal SynthParams Modulated(SynthParams signal) {
 		SynthParams m = modulation;
-		return m == null ? s : new SynthParams(m.midiNote != 0 ? m.midiNote : s.midiNote,
-			m.waveShape != SynthParams.WaveShape.Any ? m.waveShape : s.waveShape,
-			Mathf.Max(0, m.amplitude != 0 ? m.amplitude : s.amplitude),
-			m.distortion != 0 ? m.distortion : s.distortion);
+		return m == null ? signal : new SynthParams(m.midiNote != 0 ? m.midiNote : signal.midiNote,
+			m.waveShape != SynthParams.WaveShape.Any ? m.waveShape : signal.waveShape,
+			Mathf.Max(0, m.amplitude != 0 ? m.amplitude : signal.amplitude),
+			m.distortion != 0 ? m.distortion : signal.distortion);
 	}
 
 	public void Trigger() {
