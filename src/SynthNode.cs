@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The game's node of a synth beam puzzle: its outputs, instrument, beam material and state; its network decides its signal.
+// A node of a synth beam puzzle: its outputs, instrument, beam material and state; its network decides its signal.
 public class SynthNode : MonoBehaviour {
 
 	public List<SynthNode> outputs = new List<SynthNode>();
@@ -64,8 +64,8 @@ public class SynthNode : MonoBehaviour {
 	}
 
 	public void ActivateAllOutputs() {
-		foreach (SynthNode o in outputs) {
-			network.SetConnectionActive(this, o, true);
+		foreach (SynthNode destination in outputs) {
+			network.SetConnectionActive(this, destination, true);
 		}
 	}
 
@@ -80,7 +80,7 @@ public class SynthNode : MonoBehaviour {
 		return output;
 	}
 
-	// The network decides every signal in C# as it changes, so there is nothing to ask the engine for.
+	// The network decides every signal as it changes, so there is nothing to ask the engine for.
 	public void WatchOutputSignal() {
 	}
 
@@ -90,12 +90,12 @@ public class SynthNode : MonoBehaviour {
 		network.Refresh();
 	}
 
-	internal SynthParams Modulated(SynthParams s) {
+	internal SynthParams Modulated(SynthParams signal) {
 		SynthParams m = modulation;
-		return m == null ? s : new SynthParams(m.midiNote != 0 ? m.midiNote : s.midiNote,
-			m.waveShape != SynthParams.WaveShape.Any ? m.waveShape : s.waveShape,
-			Mathf.Max(0, m.amplitude != 0 ? m.amplitude : s.amplitude),
-			m.distortion != 0 ? m.distortion : s.distortion);
+		return m == null ? signal : new SynthParams(m.midiNote != 0 ? m.midiNote : signal.midiNote,
+			m.waveShape != SynthParams.WaveShape.Any ? m.waveShape : signal.waveShape,
+			Mathf.Max(0, m.amplitude != 0 ? m.amplitude : signal.amplitude),
+			m.distortion != 0 ? m.distortion : signal.distortion);
 	}
 
 	public void Trigger() {
