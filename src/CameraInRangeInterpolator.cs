@@ -80,7 +80,7 @@ public class CameraInRangeInterpolator : MonoBehaviour
             if (!inRange)
             {
                 // wait longer if far away. 82 is approximate but minimum player speed.
-                float timeToWait = offset.magnitude / 82.0f;
+                float timeToWait = offset.magnitude / Player.MaxSpeed;
                 if (timeToWait < 0.2f)
                 {
                     timeToWait = 0.2f;
