@@ -158,42 +158,42 @@ public class InputManager : MonoBehaviour
 		// Setting 0 gives 0.5x, 0.5 gives 1x, 1 gives 2x mouse sensitivity.
 		float sensitivityMultiplier = 0.5f * Mathf.Pow(4f, Settings.Get("MouseSensitivity").Value);
 		
-		// Get smoothed input info
-		Vector2 smoothedMousePosition = new Vector2(Input.GetAxisRaw("Mouse X Gamepad"), Input.GetAxisRaw("Mouse Y Gamepad"));
+		// The gamepad stick's input
+		Vector2 gamepadDelta = new Vector2(Input.GetAxisRaw("Mouse X Gamepad"), Input.GetAxisRaw("Mouse Y Gamepad"));
 		
-		float gamepadMagnitude = smoothedMousePosition.magnitude;
+		float gamepadMagnitude = gamepadDelta.magnitude;
 		// Scaling by magnitude squares the stick response, so a half-tilted stick gives quarter
 		// speed for finer small movements.
-		smoothedMousePosition *= gamepadMagnitude;
+		gamepadDelta *= gamepadMagnitude;
 		
 		if (isCursor)
 		{
 			// Cursor mode scales once more, cubing the response, then scales by screen height so
 			// speed is resolution independent.
-			smoothedMousePosition *= gamepadMagnitude;
-			smoothedMousePosition *= Screen.height * 1.5f;
+			gamepadDelta *= gamepadMagnitude;
+			gamepadDelta *= Screen.height * 1.5f;
 		}
 		else
 		{
-			smoothedMousePosition *= 700f;
+			gamepadDelta *= 700f;
 		}
 		
 		if (isPrecise)
 		{
-			smoothedMousePosition /= 3.0f;
+			gamepadDelta /= 3.0f;
 		}
 		
-		smoothedMousePosition *= Time.deltaTime;
+		gamepadDelta *= Time.deltaTime;
 		
-		Vector2 rawMousePosition = Vector2.zero;
+		Vector2 mouseDelta = Vector2.zero;
 		// Raw mouse deltas only count while the cursor is locked; the stick term is added
 		// regardless.
 		if (Screen.lockCursor)
 		{
-			rawMousePosition = sensitivityMultiplier * new Vector2(Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
+			mouseDelta = sensitivityMultiplier * new Vector2(Input.GetAxisRaw("Mouse X"), Input.GetAxisRaw("Mouse Y"));
 		}
 		
-		return rawMousePosition + smoothedMousePosition;
+		return mouseDelta + gamepadDelta;
 	}
 	
 	public static Vector2 GetMovementAxes()
