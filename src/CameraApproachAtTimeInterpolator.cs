@@ -45,7 +45,7 @@ public class CameraApproachAtTimeInterpolator : MonoBehaviour
         timeController.fadeTime = fadeTime;
         timeController.randomTimeAmount = randomTimeAmount;
 
-        Interpolator.InterpolationEventHandler updateLight = delegate(Interpolator a)
+        Interpolator.InterpolationEventHandler updateOutputs = delegate(Interpolator a)
         {
             // Acts like an AND of the two: e.g. distance 0.8 and time 0.9 give 0.7, and either one
             // at 0 gives 0.
@@ -55,8 +55,8 @@ public class CameraApproachAtTimeInterpolator : MonoBehaviour
                 i.MoveTo(value);
             }
         };
-        distanceInterpolator.ValueChanged += updateLight;
-        timeInterpolator.ValueChanged += updateLight;
+        distanceInterpolator.ValueChanged += updateOutputs;
+        timeInterpolator.ValueChanged += updateOutputs;
     }
 
     private void OnDrawGizmosSelected()
