@@ -118,7 +118,7 @@ namespace Impeller
 
 				// The multipart body holds the Atom metadata part, then the video part. The final
 				// boundary ends with "--" to close the body.
-				var VideoSegment = Combine (new byte[][] {
+				var multipartBody = Combine (new byte[][] {
 					toUtf8Bytes ("--" + boundary + "\r\n"),
 					toUtf8Bytes (GenerateVideoMetadataXml ()),
 					toUtf8Bytes ("\r\n--" + boundary + "\r\n"),
@@ -137,14 +137,14 @@ namespace Impeller
 					"X-GData-Key: key=" + DeveloperKey,
 					"Slug: " + slug,
 					string.Format("Content-Type: multipart/related; boundary=\"{0}\"", boundary),
-					string.Format("Content-Length: {0}", VideoSegment.Length),
+					string.Format("Content-Length: {0}", multipartBody.Length),
 					"Connection: close",
 					string.Empty,
 					string.Empty);
 				
 				var request = Combine (new byte[][] {
 					toUtf8Bytes(stringRequestSegment),
-					VideoSegment,
+					multipartBody,
 				});
 				
 				// Writing the raw request over TLS in fixed chunks lets cancellation and progress
