@@ -7,7 +7,7 @@ public class GondolaStartMovement : MonoBehaviour {
 	public List<Interpolator> isDestinationActivatedInterpolators;
 	public GondolaNode thisStation;
 	public string destinationName;
-	bool isActivated;
+	bool isDestinationActivated;
 	
 	void Start()
 	{
@@ -16,7 +16,7 @@ public class GondolaStartMovement : MonoBehaviour {
 			{
 				// The ride starts only once the destination station is activated, or in debug
 				// mode.
-				if (isActivated || DebugMode.IsOn())
+				if (isDestinationActivated || DebugMode.IsOn())
 				{
 					var destination = GondolaNode.NodeByName(destinationName);
 					Assert.Condition(destination, "couldn't find the destination gondola node");
@@ -42,7 +42,7 @@ public class GondolaStartMovement : MonoBehaviour {
 	
 	void OnActivation(GondolaNode node)
 	{
-		isActivated = true;
+		isDestinationActivated = true;
 		isDestinationActivatedInterpolators.ForEach(i => i.MoveTo(1.0f));
 	}
 }
