@@ -223,7 +223,7 @@ namespace Impeller
 		/// called. The part carries its own Content-Type header and a blank line.
 		/// </summary>
 		private string GenerateVideoMetadataXml() {
-			var AtomString = string.Join("\n",
+			var atomString = string.Join("\n",
 				"<entry xmlns=\"http://www.w3.org/2005/Atom\"",
 				"  xmlns:media=\"http://search.yahoo.com/mrss/\"",
 				"  xmlns:yt=\"http://gdata.youtube.com/schemas/2007\">",
@@ -239,8 +239,8 @@ namespace Impeller
 				"  </media:group>",
 				"</entry>"
 			);
-			AtomString = string.Format (AtomString, _metaTitle, _metaDescription, _metaTags);
-			return "Content-Type: application/atom+xml; charset=UTF-8\r\n\r\n" + AtomString;
+			atomString = string.Format (atomString, _metaTitle, _metaDescription, _metaTags);
+			return "Content-Type: application/atom+xml; charset=UTF-8\r\n\r\n" + atomString;
 		}
 
 		private byte[] GenerateVideoSegment(byte[] videoData)
