@@ -267,9 +267,9 @@ namespace Impeller
 				Uri.EscapeDataString(password),
 				SourceName);
 			
-			var request = new WebClient();
-			request.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-			string response = request.UploadString(ClientLoginUrl, formContent);
+			var webClient = new WebClient();
+			webClient.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+			string response = webClient.UploadString(ClientLoginUrl, formContent);
 			
 			// Multiline lets ^ and $ match each response line, so the token is taken from the line
 			// that starts with "Auth=".
