@@ -120,9 +120,9 @@ public class MenuResolution : MonoBehaviour {
 						confirmationMenu.GetComponentInChildren<MenuTimeout>().StartCountdown();
 						MenuManager.PushMenu(confirmationMenu);
 					}
-					bool goingToFullscreen = windowedWidget.Interpolator.TargetValue != 0f && Screen.fullScreen;
+					bool comingFromFullscreen = windowedWidget.Interpolator.TargetValue != 0f && Screen.fullScreen;
 					Screen.SetResolution((int)resolutions[target].x, (int)resolutions[target].y, windowedWidget.Interpolator.TargetValue == 0f);
-					Cursor.LockCursorDelayed(!goingToFullscreen);
+					Cursor.LockCursorDelayed(!comingFromFullscreen);
 				}
 			}
 		};
