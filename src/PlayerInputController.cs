@@ -50,21 +50,21 @@ public class PlayerInputController : MonoBehaviour
 	// Produces the point in space that the player is headed for
 	private Vector3 CalculateTarget()
 	{
-		Vector3  playerToTarget = Vector3.zero;
+		Vector3  targetToPlayer = Vector3.zero;
 		// With distance 0 the target is the transform itself; otherwise a point that far from it
 		// on the player's side.
 		if (distance > 0)
 		{
-			playerToTarget = transform.position - moveTarget.position;
-			if (playerToTarget.sqrMagnitude == 0)
+			targetToPlayer = transform.position - moveTarget.position;
+			if (targetToPlayer.sqrMagnitude == 0)
 			{
 				// Exactly on the target there is no direction, so the spot behind the player is
 				// used to avoid normalizing zero.
-				playerToTarget = -transform.forward;
+				targetToPlayer = -transform.forward;
 			}
-			playerToTarget = playerToTarget.normalized * distance;
+			targetToPlayer = targetToPlayer.normalized * distance;
 		}
-		return moveTarget.position + playerToTarget;
+		return moveTarget.position + targetToPlayer;
 	}
 	
 	private void UpdateMoveTo()
