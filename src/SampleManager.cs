@@ -79,19 +79,19 @@ public class SampleManager : MonoBehaviour {
 	}
 	
 	private SampledSoundVoice MakeVoice(bool mono) {
-		GameObject o = new GameObject();
-		o.name = "SampledSoundVoice";
-		SampledSoundVoice component = o.AddComponent<SampledSoundVoice>();
+		GameObject voiceObject = new GameObject();
+		voiceObject.name = "SampledSoundVoice";
+		SampledSoundVoice component = voiceObject.AddComponent<SampledSoundVoice>();
 		component.Initialize(mono);
 		return component;
 	}
 	
 	private GamePdComponent MakeGenericVoice (string abstraction, params object[] args) {
-		GameObject o = new GameObject();
-		o.name = "Voice-" + abstraction;
-		GamePdComponent p = o.AddComponent<GamePdComponent>();
-		p.Create(abstraction, args);
-		return p;
+		GameObject voiceObject = new GameObject();
+		voiceObject.name = "Voice-" + abstraction;
+		GamePdComponent component = voiceObject.AddComponent<GamePdComponent>();
+		component.Create(abstraction, args);
+		return component;
 	}	
 	
 	private string GetSampleFilename(string localPath) {
