@@ -31,26 +31,26 @@ public class PowerBarPodBeamMesh : MonoBehaviour {
 
 		int nextVertex = 0;
 		int nextTriangle = 0;
-		System.Action<int, float, Vector3, Quaternion> MakeTriangle = null;
+		System.Action<int, float, Vector3, Quaternion> makeTriangle = null;
 		// One quadtree step: a flipped center triangle plus three corner triangles at half width,
 		// recursing down to single rays.
-		MakeTriangle = (int subd, float width, Vector3 position, Quaternion rotation) => {
+		makeTriangle = (int subd, float width, Vector3 position, Quaternion rotation) => {
 			if (subd == 0) {
 				this.rays.Add (new BeamRay ((Vector2)position, rotation, vertices, nextVertex, triangles, nextTriangle));
 				nextVertex += BeamRay.VERTEX_COUNT;
 				nextTriangle += BeamRay.TRIANGLE_COUNT * 3;
 			} else {
-				MakeTriangle (subd - 1, width / 2, position, rotation * flip);
+				makeTriangle (subd - 1, width / 2, position, rotation * flip);
 				foreach (var pt in Geometry.UnitTriangle ()) {
-					MakeTriangle (subd - 1, width / 2, position + rotation * ((Vector3)pt * (width / 2)), rotation);
+					makeTriangle (subd - 1, width / 2, position + rotation * ((Vector3)pt * (width / 2)), rotation);
 				}
 			}
 		};
 
 		// Six root triangles, three flipped and three upright, placed around the origin.
 		foreach (Vector2 pt in Geometry.UnitTriangle()) {
-			MakeTriangle (subdiv, maxWidth, (Vector3)(pt * maxWidth), flip);
-			MakeTriangle (subdiv, maxWidth, -(Vector3)(pt * maxWidth), Quaternion.identity);
+			makeTriangle (subdiv, maxWidth, (Vector3)(pt * maxWidth), flip);
+			makeTriangle (subdiv, maxWidth, -(Vector3)(pt * maxWidth), Quaternion.identity);
 		}
 		this.mesh.vertices = this.vertices;
 		this.mesh.uv = new Vector2[this.vertices.Length];
