@@ -243,8 +243,7 @@ public class SampledSoundLooper : MonoBehaviour {
 		if (s != sample) {
 			disableEditorRefreshing = true;
 		}
-		GamePdComponent c = SampleManager.Get().GetSampleComponent(s);
-		action(component.ComponentMessage("set-sample", "symbol", c.GetComponentName()));
+		action(component.ComponentMessage("set-sample", "symbol", SampleManager.Get().GetSampleComponent(s).GetComponentName()));
 		action(component.ComponentMessage("set-stereo", "float", s.mono ? 0 : 1));
 		s.outputParams.OutputMessage(action, component);
 		action(component.ComponentMessage("set-stretch", "float", s.stretch));
