@@ -11,10 +11,6 @@ public class PowerBarDrumPuzzleBlockMovement : MonoBehaviour {
 		AlwaysUp = 2
 	}
 
-	/// <summary>
-	/// The offset t runs from 0 (raised, at the original position) to 1 (lowered by one
-	/// blockHeight).
-	/// </summary>
 	private State state = State.AlwaysDown;
 	public void SetState (State newState) {
 		state = newState;
@@ -60,6 +56,10 @@ public class PowerBarDrumPuzzleBlockMovement : MonoBehaviour {
 			|| (this.state == State.Mobile && this.t == 0f && !this.inRange);
 	}
 
+	/// <summary>
+	/// The offset t runs from 0 (raised, at the original position) to 1 (lowered by one
+	/// blockHeight).
+	/// </summary>
 	float t;
 	float velocity;
 	IEnumerator Run () {
