@@ -65,8 +65,8 @@ using UnityEngine;
 		proximity = gameObject.AddComponent<PlayerProximityCheck>();
 		// Samples load at a wider radius (+10 and +12) than voices (+5 and +6), so sample data is
 		// in memory before the voices that play it.
-		proximity.innerRadius = range == 0 ? 0 : range + 10;
-		proximity.outerRadius = range == 0 ? 0 : range + 12;
+		proximity.innerRadius = range == 0 ? 0 : range + SampleManager.LoadingInnerBuffer;
+		proximity.outerRadius = range == 0 ? 0 : range + SampleManager.LoadingOuterBuffer;
 		proximity.EnteredRange += delegate(PlayerProximityCheck v) {
 			foreach (Sample s in samples)
 			{
