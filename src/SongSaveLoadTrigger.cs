@@ -50,9 +50,9 @@ public class SongSaveLoadTrigger : MonoBehaviour {
 
 				savableComponent.SaveLoad(new Serializer(false, (Dictionary<string, object>)saveData["Content"]));
 
-				saveData["version"] = "1.0.0";
+				saveData["version"] = Version.VersionString;
 				// minVersion "0.0.0" lets any version load this save.
-				saveData["minVersion"] = "0.0.0";
+				saveData["minVersion"] = Version.SongSaveVersionString;
 
 				GameState.WriteSaveState(category, filename, saveData);
 
@@ -68,7 +68,7 @@ public class SongSaveLoadTrigger : MonoBehaviour {
 
 					// Check version
 					if (saveData.ContainsKey("minVersion") && Version.IsValid(saveData["minVersion"] as string)
-						&& Version.Compare(saveData["minVersion"] as string, "1.0.0") > 0) {
+						&& Version.Compare(saveData["minVersion"] as string, Version.VersionString) > 0) {
 						MenuManager.PopMenu();
 						ErrorMenu.Instance.ShowError("You are using a version of FRACT OSC that\nis too old for the song you are trying to\nload.");
 						Debug.LogError("Can't load new song: requires " + saveData["minVersion"] + " we are 1.0.0");
