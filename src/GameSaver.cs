@@ -114,7 +114,7 @@ public class GameSaver : MonoBehaviour
         {
             // Rejects files whose minVersion is above 1.0.0, e.g. minVersion "1.2.0" compares
             // greater and quits; files without a valid minVersion are loaded as is.
-            if (Version.Compare(data["minVersion"] as string, "1.0.0") > 0)
+            if (Version.Compare(data["minVersion"] as string, Version.VersionString) > 0)
             {
                 ErrorMenu.Instance.ShowError("You are using a version of FRACT OSC that\nis too old for the savegame you are trying\nto load. Exiting to avoid losing progress.", () => { Application.Quit(); }, false);
                 Debug.LogError("Can't load new savegame: requires " + data["minVersion"] as string + " we are 1.0.0");
@@ -171,8 +171,8 @@ public class GameSaver : MonoBehaviour
             savableComponent.SaveLoad(new Serializer(false, (Dictionary<string, object>)data["Content"]));
 
             // make sure save data declares its version and required minimum version
-            data["version"] = "1.0.0";
-            data["minVersion"] = "0.0.0";
+            data["version"] = Version.VersionString;
+            data["minVersion"] = Version.SaveVersionString;
 
             // is saving allowed
             if (doSave)
