@@ -94,7 +94,7 @@ using UnityEngine;
 		};
 		
 		// Set up listener for changes in the state grid.
-		buttonStateGrid.StateChanged += delegate(SequencerState a, int b, int c) {
+		buttonStateGrid.StateChanged += delegate(SequencerState grid, int step, int row) {
 			sequencerStateChanged = true;
 		};
 		
